@@ -1,0 +1,8 @@
+namespace ALNERIX.Interfaces
+{
+    public interface IPrivilegeService
+    {
+        bool IsElevated { get; }
+        bool Elevate(string[] args);
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections;
+using UnityEngine;
+
+public class ColourOverride : MonoBehaviour
+{
+    Material[] materials;
+    public int myColourOffset;
+    void Start()
+    {
+        materials = GetComponent<Renderer>().materials;
+        
+
+    }
+    void OnEnable()
+    {
+        StartCoroutine(WatForFrame());
+    }
+    IEnumerator WatForFrame()
+    {
+        yield return new WaitForEndOfFrame();
+        SetColour();
+        AudioControls.instance.OnUpdateColours += SetColour;
+    }
+
+    public void SetColour()
+    {
+        for (int i = 0; i < materials.Length; i++)
+        {
+
+            int indChar = (AudioControls.instance.colourOffset + i + AudioControls.instance.currentVisualizer + myColourOffset) % (AudioControls.instance.globalColors.Length);
+
+            materials[i].color = AudioControls.instance.globalColors[indChar];
+        }
+    }
+}

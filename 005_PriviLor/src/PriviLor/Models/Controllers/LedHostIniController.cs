@@ -1,0 +1,6 @@
+namespace PriviLor.Models.Controllers
+{
+    internal class LedHostIniController
+    {
+    }
+}

@@ -1,0 +1,217 @@
+using Avalonia.Platform;
+using ReactiveUI;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace PriviLor.Models.Services
+{
+    public class HardwareSettingsService : IHardwareSettingService
+    {
+        private readonly IJsonService _jsonService;
+        private const string IniHeading = "[LEDHOST]";
+        
+        public HardwareSettingsService(IJsonService jsonService)
+        {
+            _jsonService = jsonService ?? throw new ArgumentNullException(nameof(jsonService));
+        }
+
+        public PanelConfigContainer LoadPanelConfigSettings(string filePath)
+        {
+            return _jsonService.ReadJsonFile<PanelConfigContainer>(filePath);
+        }
+
+        public async Task<bool> SavePanelConfigSettings(string filePath, PanelConfigContainer data)
+        {
+            await _jsonService.WriteJsonFileAsync<PanelConfigContainer>(filePath, data);
+            return true; 
+        }
+
+        public HardwareSettings ReadHardwareSettingsIni(string filepath)
+        {
+            HardwareSettings parsedHardwareSettings = new HardwareSettings();
+            parsedHardwareSettings.addFiles = new List<string>();
+            parsedHardwareSettings.currentPanelConfig = new PanelConfigSettings();
+            parsedHardwareSettings.currentPanelConfig.modules.Clear();
+            try
+            {
+                // Read the file and parse it line by line
+                var iniFile = File.ReadAllLines(filepath);
+                foreach (var line in iniFile)
+                {
+                    var trimmedLine = line.Trim();
+                    if (trimmedLine.StartsWith("//"))
+                    {
+                        if(trimmedLine.Contains($"Hardware Profile"))
+                        {
+                            parsedHardwareSettings.currentPanelConfig.sectionName = trimmedLine;
+                        }
+                        else if (trimmedLine.Contains($"General Hardware Settings"))
+                        {
+                            parsedHardwareSettings.generalHardwareSettings.sectionName = trimmedLine;
+                        }
+                        else if (trimmedLine.Contains($"Software Settings"))
+                        {
+                            parsedHardwareSettings.softwareSettings.sectionName = trimmedLine;
+                        }
+                        continue;
+                    }
+
+                    if (trimmedLine.StartsWith("model"))
+                    {
+                        parsedHardwareSettings.currentPanelConfig.model = line.Split('=')[1].Split(';')[0].Trim();
+                    }
+                    if (trimmedLine.StartsWith("config"))
+                    {
+                        parsedHardwareSettings.currentPanelConfig.config = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("offaxdist"))
+                    {
+                        parsedHardwareSettings.currentPanelConfig.offaxdist = float.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("xsiz"))
+                    {
+                        parsedHardwareSettings.currentPanelConfig.xsiz = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("ysiz"))
+                    {
+                        parsedHardwareSettings.currentPanelConfig.ysiz = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if(trimmedLine.StartsWith("mod["))
+                    {
+                        var fields = trimmedLine.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                        int x0 = 0, y0 = 0, xs = 0, ys = 0, rot = 0, rbswap = 0;
+
+                        foreach (var field in fields)
+                        {
+                            var keyValue = field.Split('=');
+                            var key = keyValue[0].Trim().Split('.')[1];  // Get the key (x0, y0, xs, ys, rot, rbswap)
+                            var value = keyValue[1].Trim();  // Clean spaces
+
+                            switch (key)
+                            {
+                                case "x0":
+                                    x0 = int.Parse(value);  // Set x0
+                                    break;
+                                case "y0":
+                                    y0 = int.Parse(value);  // Set y0
+                                    break;
+                                case "xs":
+                                    xs = int.Parse(value);  // Set xs
+                                    break;
+                                case "ys":
+                                    ys = int.Parse(value);  // Set ys
+                                    break;
+                                case "rot":
+                                    rot = int.Parse(value);  // Set rot
+                                    break;
+                                case "rbswap":
+                                    rbswap = int.Parse(value);  // Set rbswap
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }
+                        parsedHardwareSettings.currentPanelConfig.modules.Add(new Models.Module(x0, y0, xs, ys, rot, rbswap));
+                    }
+                    if (trimmedLine.StartsWith("comtyp"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.comtyp = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("ft_presc"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.ft_presc = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("timerscale"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.timerscale = float.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("minrpm"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.minrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("defrpm"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.defrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("maxrpm"))
+                    {
+                        parsedHardwareSettings.generalHardwareSettings.maxrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("dithmode"))
+                    {
+                        parsedHardwareSettings.softwareSettings.dithmode = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("dithresh"))
+                    {
+                        parsedHardwareSettings.softwareSettings.dithresh = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("gammapow"))
+                    {
+                        parsedHardwareSettings.softwareSettings.gammapow = float.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("drawbord"))
+                    {
+                        parsedHardwareSettings.softwareSettings.drawbord = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("rotoffs"))
+                    {
+                        parsedHardwareSettings.softwareSettings.rotoffs = int.Parse(line.Split('=')[1].Split(';')[0]);
+                    }
+                    if (trimmedLine.StartsWith("addfiles"))
+                    {
+                        parsedHardwareSettings.addFiles.Add((line.Split('=')[1]).Trim());
+                    }
+                }
+                return parsedHardwareSettings;
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine($"Error reading from file {filepath}: {e.Message}");
+                return null;
+            }
+        }
+
+        public bool WriteHardwareSettingsIni(string filepath, HardwareSettings hardwareSettings)
+        {
+            try
+            {
+                var sb = new StringBuilder();
+                sb.AppendLine(IniHeading);
+                sb.AppendLine();
+                sb.AppendLine($"\t{hardwareSettings.currentPanelConfig.sectionName}");
+                sb.AppendLine($"model={hardwareSettings.currentPanelConfig.model};");
+                sb.AppendLine($"config={hardwareSettings.currentPanelConfig.config}; offaxdist={hardwareSettings.currentPanelConfig.offaxdist}; xsiz={hardwareSettings.currentPanelConfig.xsiz}; ysiz={hardwareSettings.currentPanelConfig.ysiz}; //total pixel dimensions");
+                sb.AppendLine(hardwareSettings.currentPanelConfig.GetModuleConfigurations());
+                sb.AppendLine();
+                sb.AppendLine($"\t{hardwareSettings.generalHardwareSettings.sectionName}");
+                sb.AppendLine($"comtyp={hardwareSettings.generalHardwareSettings.comtyp};\t\t\t//0:USB, 1:FT->SPI");
+                sb.AppendLine($"ft_presc={hardwareSettings.generalHardwareSettings.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
+                sb.AppendLine($"timerscale={hardwareSettings.generalHardwareSettings.timerscale};\t\t\t// Use to calibrate crap timing of VoxieSpin vs LEDDriver. Should be near 1.0 (ex: 0.95..1.05)");
+                sb.AppendLine($"minrpm={hardwareSettings.generalHardwareSettings.minrpm}; defrpm={hardwareSettings.generalHardwareSettings.defrpm}; maxrpm={hardwareSettings.generalHardwareSettings.maxrpm}; //RPM buttons, increments of 100. DO NOT GO TOO HIGH!");
+                sb.AppendLine();
+                sb.AppendLine($"\t{hardwareSettings.softwareSettings.sectionName}");
+                sb.AppendLine($"dithmode={hardwareSettings.softwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
+                sb.AppendLine($"dithresh={hardwareSettings.softwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
+                sb.AppendLine($"gammapow={hardwareSettings.softwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
+                sb.AppendLine($"drawbord={hardwareSettings.softwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
+                sb.AppendLine();
+                foreach (string file in hardwareSettings.addFiles)
+                {
+                    sb.AppendLine($"addfiles={file}");
+                }
+                File.WriteAllText(filepath, sb.ToString());
+                return true;
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine($"Error writing Ini file to file {filepath} {e.Message}");
+                return false;
+            }
+        }
+    }
+}

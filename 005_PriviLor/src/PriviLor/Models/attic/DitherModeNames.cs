@@ -1,0 +1,7 @@
+namespace PriviLor.Models;
+
+public enum DitherModeNames
+{
+    Error_Diffusion,
+    Ordered
+}

@@ -1,0 +1,10 @@
+using Avalonia.Controls;
+
+namespace PriviLor.Views;
+public partial class LibraryDisplayView : UserControl
+{
+    public LibraryDisplayView()
+    {
+        InitializeComponent();
+    }
+}
