@@ -316,7 +316,7 @@ namespace Sollarex
                 ledWin.SetVXLVersion(ledHost.GetVer());
 
                 //allways allow escape to quit program
-                ledWin.SetFlag((int)LW_FLAGS.LW_FLAG_VX_SDK_ESCQUIT, (int)LW_FLAGS.LW_FLAG_SET);
+                ledWin.SetFlag((int)LW_FLAGS.LW_FLAG_VX_SDK_ESCQUIT, 1);
 
                 //also set NAV deadzone and coordinate system
                 GetAspectRatio();
@@ -1024,7 +1024,7 @@ namespace Sollarex
             ledHost.FrameStart(ref vs);
 
             //next check if we need to draw guidelines
-            if (vs.drawbord == 1 || ledWin.IsFlagSet((int)LW_FLAGS.LW_FLAG_DECORB))
+            if (vs.drawbord == 1 || ledWin.IsFlagSet((int)LW_FLAGS.LW_FLAG_DRAWBORDER))
             {
                 DrawGuidelines();
             }

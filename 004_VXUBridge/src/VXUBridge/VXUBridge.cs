@@ -256,13 +256,13 @@ namespace Sollarex
     public enum VXU_FLAG_IDS
     {
         // Disable TRACE / Logging to file           
-        VXUB_FLAG_DISABLE_LOGGING  = 0,                      
+        VXU_FLAG_DoNotLogToFile = 0,                      
         // If enabled, do not let the bridge free the DLL handle on Runtime Uninitialisation. 
-        VXUB_FLAG_DONTFREE_HANDLE_ON_EXIT = 1,               
+        VXU_FLAG_dontfreeonexit = 1,               
         // Bypass registry check if the ZALNERIX Runtime is in the executable path used
-        VXUB_FLAG_BYPASS_PATH_ENV_DLL_CHECK = 2,       
+        VXU_FLAG_DoNotSearchPaths = 2,       
         // Bypass registry check if the ZALNERIX Runtime is a specific DLL                
-        VXUB_FLAG_BYPASS_REGISTRY_DLL_CHECK = 3                  
+        VXU_FLAG_DoNotSearchZALNERIXReg = 3                  
     }
     
     [StructLayout(LayoutKind.Sequential, Pack=1)]
@@ -626,6 +626,7 @@ namespace Sollarex
         LW_FLAG_DEBUG = 1,
         LW_FLAG_USE_DD_BUFFER = 2,
         LW_FLAG_EXCLUSIVE_LED = 3,
+        LW_FLAG_VX_SDK_ESCQUIT = 4,
     };
 
 
@@ -836,7 +837,14 @@ namespace Sollarex
 
         NAV_PITCH_AXIS_ANGLE = 6,       // X axis rotational sum (or pitch)
         NAV_YAW_AXIS_ANGLE = 7,             // Y axis rotational sum (or yaw)
-        NAV_ROLL_AXIS_ANGLE = 8             // Z axis rotational sum (or roll)
+        NAV_ROLL_AXIS_ANGLE = 8,            // Z axis rotational sum (or roll)
+
+        VXU_NAV_AXIS_CODE_POSITION_X = 0,
+        VXU_NAV_AXIS_CODE_POSITION_Y = 1,
+        VXU_NAV_AXIS_CODE_POSITION_Z = 2,
+        VXU_NAV_AXIS_CODE_ROTATION_X = 6,
+        VXU_NAV_AXIS_CODE_ROTATION_Y = 7,
+        VXU_NAV_AXIS_CODE_ROTATION_Z = 8
     }
 
     /// <summary>
