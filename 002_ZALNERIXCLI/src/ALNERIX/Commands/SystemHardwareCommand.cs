@@ -64,7 +64,7 @@ namespace ALNERIX.Commands
                             {
                                 try
                                 {
-                                    setValues.Add(keyValue[0], keyValue[1]);
+                                    setValues.Add(keyValue[0].ToLower(), keyValue[1]);
                                 }
                                 catch (Exception ex)
                                 {
@@ -77,7 +77,7 @@ namespace ALNERIX.Commands
                             string[] keyValue = arg.Trim(['{', '}']).Split('=');
                             try
                             {
-                                setValues.Add(keyValue[0], null);
+                                setValues.Add(keyValue[0].ToLower(), null);
                             }
                             catch (Exception ex)
                             {
@@ -149,6 +149,7 @@ namespace ALNERIX.Commands
                     }
 
                     Theme.WriteHeadLine("Exporting Hardware Settings (from " + ledhost + ") to " + path); //might be default or custom
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
                     _hardwareSettingService.WriteHardwareSettingsIni(path, hardwareSetting);
                 }
                 else
@@ -225,6 +226,11 @@ namespace ALNERIX.Commands
                 }
             }
 
+
+            if (getset && setValues.Count == 0)
+            {
+                Theme.WriteErrorLine("Nothing to set: use -set PROPERTY=VALUE (make sure there is an =), e.g. defRpm=900");
+            }
 
             if (setValues.Count > 0)
             {

@@ -1,5 +1,6 @@
 using ALNERIX.DTOs;
 using ALNERIX.Interfaces;
+using ALNERIX.PackageEnums;
 
 namespace ALNERIX.Commands
 {

@@ -34,7 +34,7 @@ namespace ALNERIX.Commands
 
         public override void Execute(string[] args)
         {
-            if (Subcommands != null && args.Length > 0)
+            if (Subcommands != null && args.Any(Subcommands.ContainsKey))
             {
                 string[] subArgs = args.Where(x => !Subcommands.ContainsKey(x)).ToArray();
                 foreach (string arg in args)

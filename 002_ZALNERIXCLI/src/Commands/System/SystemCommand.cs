@@ -28,8 +28,8 @@ namespace ALNERIX.Commands
                 { "-packages", new CommandOption("removes all the package data, including cache and downloads", new List<string> { "removelib" }) },
                 { "-profiles", new CommandOption("removes all the profiles in the Runtime/"+PackageEnums.EnumExtensions.GetStringValue(PackageEnums.ZALNERIX_RUNTIME_PATHS.PROFILES) + " folder", new List<string> { "removelib" }) },
                 { "-shortcuts", new CommandOption("removes all the shortcuts in the Shortcut folder", new List<string> { "removelib" }) },
-                { "-clearDownloads", new CommandOption("removes all downloaded temporary data", new List<string> { "removelib" }) },
-                { "-clearCache", new CommandOption("removes all temporary cache data", new List<string> { "removelib" }) },
+                { "-cleardownloads", new CommandOption("removes all downloaded temporary data", new List<string> { "removelib" }) },
+                { "-clearcache", new CommandOption("removes all temporary cache data", new List<string> { "removelib" }) },
                 { "-test", new CommandOption("testing mode for removal - doesn't remove anything, just tests", new List<string> { "removelib" }) },
                 { "-force", new CommandOption("forces removal, bypassing user prompts", new List<string> { "removelib" }) }
             };
@@ -44,7 +44,7 @@ namespace ALNERIX.Commands
 
         public override void Execute(string[] args)
         {
-            if (Subcommands != null && args.Length > 0)
+            if (Subcommands != null && args.Any(Subcommands.ContainsKey))
             {
                 
                 string[] subsubargs = args.Where(x => !Subcommands.ContainsKey(x)).ToArray();

@@ -50,7 +50,7 @@ namespace ALNERIX.Services
             {
                 ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH => "ZALNERIX_APPLICATIONS_PATH",
                 ZALNERIX_PATHS.ZALNERIX_INSTALL_PATH => "ZALNERIX_INSTALL_PATH",
-                ZALNERIX_PATHS.ZALNERIX_LIGHTHOUSE_PATH => "ZALNERIX_UTILITIES_PATH",
+                ZALNERIX_PATHS.ZALNERIX_LIGHTHOUSE_PATH => "ZALNERIX_LIGHTHOUSE_PATH",
                 ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH => "ZALNERIX_MEDIA_PATH",
                 ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH => "ZALNERIX_RUNTIME_PATH",
                 ZALNERIX_PATHS.ZALNERIX_SDK_PATH => "ZALNERIX_SDK_PATH",
@@ -118,9 +118,8 @@ namespace ALNERIX.Services
             //LOOK IN USER REG SETTINGS FILE LOCATIONS...
             if (location == "")
             {
-                    RegistryKey? userHive = Registry.CurrentUser.OpenSubKey(_zalnerixRegKeyPath);
-                    string? register_location = userHive + fileName;
-                    if (register_location != null) {
+                    string? register_location = Path.Combine(GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), fileName);
+                    if (File.Exists(register_location)) {
                         FileFoundStr = FileFoundStr + fileName + "=REG_USR_RT;";
                         location = register_location;
                         return location;
@@ -139,9 +138,9 @@ namespace ALNERIX.Services
                 throw new ArgumentException("Invalid path specified.");
             }
 
-            if (!path.EndsWith(@"\"))
+            if (!Path.EndsInDirectorySeparator(path))
             {
-                path += @"\";
+                path += Path.DirectorySeparatorChar;
             }
 
             _registryService.SetValue(_zalnerixRegKeyPath, field.ToString(), path);

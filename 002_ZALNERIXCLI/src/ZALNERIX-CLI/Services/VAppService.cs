@@ -26,6 +26,10 @@ namespace ALNERIX.Services
             Dictionary<string, VApp> results = new Dictionary<string, VApp>();
             
             //get the list of app folders...
+            if (_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH) == "not found")
+            {
+                throw new DirectoryNotFoundException("ZALNERIX applications path not found.");
+            }
             string[] folders = Directory.GetDirectories(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH));
             
             foreach(string folder in folders) {

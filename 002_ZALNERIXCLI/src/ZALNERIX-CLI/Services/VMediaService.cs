@@ -24,6 +24,10 @@ namespace ALNERIX.Services
             Dictionary<string, VMedia> results = new Dictionary<string, VMedia>();
             
             //get the list of app folders...
+            if (_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH) == "not found")
+            {
+                throw new DirectoryNotFoundException("ZALNERIX media path not found.");
+            }
             string[] folders = Directory.GetDirectories(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH));
             
             foreach(string folder in folders) {

@@ -42,7 +42,7 @@ namespace ALNERIX.Services
             Dictionary<string, string> contentList = new Dictionary<string, string>();
 
             string packagesRootPath = _pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH);
-            if (string.IsNullOrEmpty(packagesRootPath)) 
+            if (string.IsNullOrEmpty(packagesRootPath) || packagesRootPath == "not found") 
             {
                 throw new DirectoryNotFoundException("ZALNERIX packages root path not found.");
             }
@@ -81,7 +81,6 @@ namespace ALNERIX.Services
             {
                 
                 string dir = Path.Combine(packagesRootPath, subPath);
-                _fileService.PathNeedsQuotes(ref dir);
                 // Check if directory exists
                 if (!Directory.Exists(dir))
                 {
@@ -110,7 +109,7 @@ namespace ALNERIX.Services
             string? packagePath = null; 
             
             string packagesRootPath = _pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH);
-            if (string.IsNullOrEmpty(packagesRootPath)) 
+            if (string.IsNullOrEmpty(packagesRootPath) || packagesRootPath == "not found") 
             {
                 throw new DirectoryNotFoundException("ZALNERIX packages root path not found.");
             }
@@ -136,7 +135,6 @@ namespace ALNERIX.Services
             foreach (string subPath in searchDirList)
             {
                 string packagePathToCheck = Path.Combine(packagesRootPath, subPath, fileNameSearchPattern);
-                _fileService.PathNeedsQuotes(ref packagePathToCheck);                
                 if (File.Exists(packagePathToCheck))
                 {
                     packagePath = packagePathToCheck;
@@ -162,7 +160,7 @@ namespace ALNERIX.Services
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
                 // Linux shortcut creation (.desktop file)
-                CreateLinuxShortcut(shortcutFilename, targetEXEPath, icoPath);
+                CreateLinuxShortcut(shortcutFilename, targetEXEPath, icoPath, launchArgs);
             }
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
             {
@@ -205,9 +203,11 @@ namespace ALNERIX.Services
         }
         
         // Placeholder for Linux shortcut creation logic
-        private void CreateLinuxShortcut(string shortcutFilename, string targetEXEPath, string icoPath)
+        private void CreateLinuxShortcut(string shortcutFilename, string targetEXEPath, string icoPath, string launchArgs)
         {
             // This should create a .desktop file on Linux
+            File.WriteAllText(shortcutFilename, $"[Desktop Entry]\nType=Application\nName={Path.GetFileNameWithoutExtension(shortcutFilename)}\n" +
+                                                $"Exec=\"{targetEXEPath}\" {launchArgs}\nPath={Path.GetDirectoryName(targetEXEPath)}\nIcon={icoPath}\n");
         }
 
         // Placeholder for macOS shortcut creation logic
@@ -237,30 +237,15 @@ namespace ALNERIX.Services
                 }
                 else if (packagePath.EndsWith(".tar.gz") || packagePath.EndsWith(ZALNERIX_PACKAGE_FILE_NAMES.VPACK_FILE_EXTENSION.GetStringValue()))
                 {
-                    using (Stream stream = File.OpenRead(packagePath))
-                    using (var archive = GZipArchive.Open(stream))
-                    {
-                        foreach (var entry in archive.Entries)
-                        {
-                            if (!entry.IsDirectory)
-                            {
-                                // Extract the entry
-                                entry.WriteToDirectory(extractPath, new ExtractionOptions()
-                                {
-                                    ExtractFullPath = true,
-                                    Overwrite = overwrite                                    
-                                });
-                                if (verbose)
-                                {
-                                    Theme.WriteLine("Extracted: " + entry.Key);
-                                }
-                            }
-                        }
-                    }
-
                     string tarPath = Path.Combine(extractPath, Path.GetFileNameWithoutExtension(packagePath));
                     // Ensure the tarPath ends with .tar if it does not already
                     tarPath = tarPath.EndsWith(".tar") ? tarPath : tarPath + ".tar";
+
+                    using (Stream stream = new GZipStream(File.OpenRead(packagePath), CompressionMode.Decompress))
+                    using (Stream tar = File.Create(tarPath))
+                    {
+                        stream.CopyTo(tar);
+                    }
 
                     if (File.Exists(tarPath))
                     {
@@ -277,6 +262,11 @@ namespace ALNERIX.Services
                                         ExtractFullPath = true,
                                         Overwrite = overwrite                                        
                                     });
+                                    if (!OperatingSystem.IsWindows())
+                                    {
+                                        // keep the execute bits of the package's programs
+                                        File.SetUnixFileMode(Path.Combine(extractPath, entry.Key), (UnixFileMode)(entry.Mode & 0x1FF));
+                                    }
                                     if (verbose)
                                     {
                                         Theme.WriteLine("Extracted: " + entry.Key);
@@ -392,7 +382,7 @@ namespace ALNERIX.Services
             Dictionary<string, VPackage> foundPackages = new Dictionary<string, VPackage>();
 
             string packagesRootPath = _pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH);
-            if (string.IsNullOrEmpty(packagesRootPath)) 
+            if (string.IsNullOrEmpty(packagesRootPath) || packagesRootPath == "not found") 
             {
                 throw new DirectoryNotFoundException("ZALNERIX packages root path not found.");
             }
@@ -432,7 +422,6 @@ namespace ALNERIX.Services
             foreach (string subPath in searchDirList)
             {       
                 string dir = Path.Combine(packagesRootPath, subPath);
-                _fileService.PathNeedsQuotes(ref dir);
                 if (!Directory.Exists(dir))
                 {
                     continue; // Skip if directory does not exist
@@ -510,7 +499,7 @@ namespace ALNERIX.Services
                 if (testObject.Path == null) 
                 {
                     Theme.WriteErrorLine("Package " + searchPattern + " not found");
-                    return "";
+                    return null;
                 }
                 packagePath = testObject.Path;
             }
@@ -534,7 +523,8 @@ namespace ALNERIX.Services
 
                 if (testObject.Path == null) 
                 {
-                    return Theme.WriteErrorLine("Package " + searchPattern + " not found");                   
+                    Theme.WriteErrorLine("Package " + searchPattern + " not found");
+                    return null;
                 }
                 packagePath = testObject.Path;
             }
@@ -563,7 +553,7 @@ namespace ALNERIX.Services
             return("Sucessfully installed all queued packages");
         }
         
-        public string InstallPackage(string packageSearchPattern, bool overWrite, bool preserveArchive = false)
+        public string InstallPackage(string packageSearchPattern, bool showOutput, bool testOnly = false)
         {
             string? packagePath;
             
@@ -571,7 +561,13 @@ namespace ALNERIX.Services
             
             VPackage? package = _packageDetailsService.CreateVPackageFromPath(packagePath);
 
-            return InstallPackage(package, overWrite, preserveArchive);
+            if (testOnly)
+            {
+                return _packageDetailsService.IsPackageValid(packagePath, true)
+                    ? Theme.WriteMarkLine($"Test: {package.Name} {package.Version} is a valid {package.Type.GetStringValue()} package; nothing was installed")
+                    : "Package is not valid";
+            }
+            return InstallPackage(package, showOutput);
 
         }
 
@@ -648,7 +644,7 @@ namespace ALNERIX.Services
                                 installerArgs.ShortCutType = PackageEnums.VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_ZALNERIX;
                                 break;
                             case "exe":
-                                installerArgs.ShortCutType = PackageEnums.VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_ZALNERIX;
+                                installerArgs.ShortCutType = PackageEnums.VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_EXE;
                                 break;
                             // Set to nothing
                             default:
@@ -842,11 +838,15 @@ namespace ALNERIX.Services
                 ? _pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH)
                 : packageMeta.Type == ZALNERIX_PACKAGE_TYPE.PACKAGE_MEDIA
                     ? _pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH)
-                    : "Package Installer doesn't know how to install package type";
+                    : null;
+            if (appPath == null || appPath == "not found")
+            {
+                return Theme.WriteErrorLine($"Package Installer doesn't know where to install package type {packageMeta.Type.GetStringValue()}: its path is not set");
+            }
 
             string lastFolder = packageMeta.PackageId;
             
-            string installToPath = Path.Combine(appPath,appPath,lastFolder);
+            string installToPath = Path.Combine(appPath,lastFolder);
             
             // Check if there is already a package with that name
             //  currently matching on PackageID only

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Diagnostics;
 using ZALNERIX_Common.DTOs;
 using ZALNERIX_Common.Interfaces;
@@ -304,6 +305,7 @@ public class HardwareSettingsService : IHardwareSettingsService
             fileContentBuilder.AppendLine($"ft_presc={settings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
             fileContentBuilder.AppendLine($"offaxdist={settings.CurrentPanelConfig.offaxdist}; hub75per={settings.CurrentPanelConfig.hub75per}; xsiz={settings.CurrentPanelConfig.xsiz}; ysiz={settings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
             fileContentBuilder.AppendLine($"minrpm={settings.CurrentPanelConfig.minrpm}; defrpm={settings.CurrentPanelConfig.defrpm}; maxrpm={settings.CurrentPanelConfig.maxrpm}; //RPM buttons");
+            fileContentBuilder.AppendLine($"config={settings.CurrentPanelConfig.config}; stprpm={settings.CurrentPanelConfig.stprpm};");
             
             fileContentBuilder.AppendLine($"{settings.CurrentPanelConfig.GetModuleConfigurations()}");
             fileContentBuilder.AppendLine();
@@ -313,6 +315,16 @@ public class HardwareSettingsService : IHardwareSettingsService
             foreach (var file in settings.AddFiles)
             {
                 fileContentBuilder.AppendLine($"addfiles={file}");
+            }
+
+            // keep the settings read from the file that none of the lines above writes
+            string written = fileContentBuilder.ToString();
+            foreach (var (key, value) in settings.RawValues)
+            {
+                if (!Regex.IsMatch(written, $@"(^|[\s;]){Regex.Escape(key)}=", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                {
+                    fileContentBuilder.AppendLine($"{key}={value};");
+                }
             }
             
             File.WriteAllText(filePath, fileContentBuilder.ToString());

@@ -39,7 +39,7 @@ namespace ALNERIX.Commands
             if (!System.IO.Directory.Exists(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH)))
             {
                 Theme.WriteErrorLine(
-                    "No media library at found at directory. The directory does not exist. Please set the app path using 'ZALNERIX media -set [path].'");
+                    "No media library at found at directory. The directory does not exist. Please set the app path using 'ZALNERIX media path -set [path]'.");
                 Theme.WriteMarkLine("Lib path is = " + _pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH));
                 return;
             }

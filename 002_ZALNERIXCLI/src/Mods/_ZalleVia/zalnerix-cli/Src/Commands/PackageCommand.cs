@@ -45,7 +45,7 @@ namespace ALNERIX.Commands
         }
         public override void Execute(string[] args)
         {
-            if (Subcommands != null && args.Length > 0)
+            if (Subcommands != null && args.Any(Subcommands.ContainsKey))
             {
                 // Get the remaining arguments that aren't subcommands
                 string[] subCommandArgs = args.Where(x => !Subcommands.ContainsKey(x)).ToArray();

@@ -1,4 +1,3 @@
-using ALNERIX.Data;
 using ALNERIX.DTOs;
 using ALNERIX.Interfaces;
 using ALNERIX.PackageEnums;
