@@ -1,0 +1,95 @@
+using System.Formats.Tar;
+using System.IO.Compression;
+using ALNERIX;
+using Stubs.Registry;
+
+// SOLLAREX_REGISTRY and the console are process-wide: the CLI's tests run one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZALNERIX.Tests;
+
+/// <summary>
+/// Runs the CLI as its Main joins it, on a temp folder with its own registry file.
+/// </summary>
+public sealed class Cli : IDisposable
+{
+    public const string Key = @"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX";
+    public readonly string Root = Directory.CreateTempSubdirectory("zalnerix-").FullName;
+
+    public Cli()
+    {
+        Environment.SetEnvironmentVariable("SOLLAREX_REGISTRY", Path.Combine(Root, "registry.json"));
+        Directory.CreateDirectory(In("runtime"));
+    }
+
+    public string In(params string[] parts) => Path.Combine([Root, .. parts]);
+
+    public void Set(string name, string value) => FileRegistry.SetValue(Key, name, value);
+
+    public string Run(params string[] args) => RunWithInput("", args);
+
+    public string RunWithInput(string input, params string[] args)
+    {
+        var (output, stdout, stdin) = (new StringWriter(), Console.Out, Console.In);
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(input));
+        try
+        {
+            Program.Main(args);
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+            Console.SetIn(stdin);
+        }
+        return output.ToString();
+    }
+
+    // runtime, packages, shortcuts, media and applications folders set up the way a user does it
+    public void Library()
+    {
+        Set("ZALNERIX_RUNTIME_PATH", In("runtime"));
+        Set("ZALNERIX_APPLICATIONS_PATH", In("apps"));
+        Run("package", "path", "-set", In("packages"), "-createdirs");
+        Run("package", "path", "-setshortcuts", In("shortcuts"));
+        Run("media", "path", "-set", In("media"), "-createdirs");
+    }
+
+    // a package made the way the README says: vpk-info.json and files, as .zip, .tar.gz or .vpk (gzip of a tar)
+    public string Package(string file, string metadata, params (string Name, string Content)[] files)
+    {
+        string source = Directory.CreateDirectory(In("source", file)).FullName;
+        File.WriteAllText(Path.Combine(source, "vpk-info.json"), metadata);
+        foreach (var (name, content) in files)
+        {
+            File.WriteAllText(Path.Combine(source, name), content);
+            File.SetUnixFileMode(Path.Combine(source, name), (UnixFileMode)0b111_101_101);
+        }
+        string path = In(file);
+        if (file.EndsWith(".zip"))
+        {
+            ZipFile.CreateFromDirectory(source, path);
+        }
+        else
+        {
+            using var gzip = new GZipStream(File.Create(path), CompressionLevel.Fastest);
+            TarFile.CreateFromDirectory(source, gzip, false);
+        }
+        return path;
+    }
+
+    // an app whose program writes the arguments it got to ran.txt beside it
+    public string App(string file, string packageId, string version, string extra = "") => Package(file,
+        $$"""{ "Name": "{{packageId}} app", "PackageId": "{{packageId}}", "Version": "{{version}}", "Type": "application", "ExecutableFile": "run.sh"{{extra}} }""",
+        ("run.sh", "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/ran.txt\"\n"));
+
+    public string Media(string file) => Package(file,
+        """{ "Name": "Cube", "PackageId": "cube", "Version": "1.0", "Type": "media", "DefaultViewer": "modelview", "MediaFileTypes": [".obj"], "LaunchParams": [ { "WriteFile": "view.cfg|models={fullpath}" } ] }""",
+        ("cube.obj", "v 0 0 0\n"));
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("SOLLAREX_REGISTRY", null);
+        Directory.Delete(Root, true);
+    }
+}
