@@ -72,8 +72,12 @@ public sealed class Cli : IDisposable
         }
         else
         {
-            using var gzip = new GZipStream(File.Create(path), CompressionLevel.Fastest);
-            TarFile.CreateFromDirectory(source, gzip, false);
+            // GNU format, as tar writes it (SharpCompress, which installs packages, reads no PAX headers)
+            using var tar = new TarWriter(new GZipStream(File.Create(path), CompressionLevel.Fastest), TarEntryFormat.Gnu);
+            foreach (string sourceFile in Directory.GetFiles(source))
+            {
+                tar.WriteEntry(sourceFile, Path.GetFileName(sourceFile));
+            }
         }
         return path;
     }
