@@ -74,7 +74,7 @@ namespace Sollarex
             return ledHostHandle;
         }
 
-        // vxl_init(): fills vs from LedHost.ini
+        // vxl_init(): the device fills vs (its size, rpm, gamma...); true when it is ready
         public bool InitaliseLedHostCS(ref vxl_state_t vs) => vxl_init(ref vs) != 0;
 
         public void UnLoadLedHostCS(ref vxl_state_t vs)

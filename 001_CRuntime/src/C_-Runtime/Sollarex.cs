@@ -150,6 +150,7 @@ namespace Sollarex
             catch (Exception ex)
             {
                 LogToFile(ex.Message); //this would happen if we failed to find files, add log entry saying this
+                return ex.Message;
             }
 
 
@@ -261,7 +262,7 @@ namespace Sollarex
 
             if (filePath == "" && (currentFlags & (1 << (int)VXU_FLAG_IDS.VXU_FLAG_DoNotSearchZALNERIXReg)) == 0)
             {
-                RegistryKey zalnerixSubKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
+                RegistryKey zalnerixSubKey = Registry.CurrentUser?.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
                 if (zalnerixSubKey != null)
                 {
                     if (zalnerixSubKey.GetValue("ZALNERIX_RUNTIME_PATH") is string zalnerixPath)
@@ -319,7 +320,9 @@ namespace Sollarex
                 ledWin.SetFlag((int)LW_FLAGS.LW_FLAG_VX_SDK_ESCQUIT, 1);
 
                 //also set NAV deadzone and coordinate system
-                GetAspectRatio();
+                aspectRatio.x = vs.xsiz / 64f;
+                aspectRatio.y = vs.ysiz / 64f;
+                aspectRatio.z = aspectRatio.y; //Always set to 'y' due to being the same for all V10/V20 LEDS
                 ledWin.SetNavDeadZone(0.1f);
                 ledWin.SetNavCoordinateSystem((int)VX_NAV_COORDINATE_SYSTEM.VX_NAV_COORDINATE_SYSTEM_CENTRE_OF_LED);
 
@@ -707,7 +710,7 @@ namespace Sollarex
             int i = 0;
             foreach (poltex voxel in vertices)
             {
-                if (sphereCount >= 0 && i > sphereCount)
+                if (sphereCount >= 0 && i >= sphereCount)
                     break;
 
                 ledHost.DrawSphere(ref vs, voxel.x, voxel.y, voxel.z, radius, 0, voxel.col);
@@ -750,29 +753,30 @@ namespace Sollarex
 
                 for (batchNo = 1; batchNo < numBatches + 1; batchNo++)
                 {
-                    v = 0;
+                    int threadBatchNo = batchNo; //each thread its own batch; they share the batch arrays, so one fills and draws at a time
                     threads[batchNo - 1] = new Thread(() =>
                     {
-                        for (i = batchNo * batchSize - batchSize;
-                            i < batchNo * batchSize;
-                            i++)
-                        {
-
-                            if (i >= vertice_count)
-                                break;
-
-                            if (!((vertices[i].v == -1 || vertices[i].col == 0)))
-                            { //if either error checks return as true: do not add it to the array (ignoring any removed voxels from NS)
-                                voxelBatchX[v] = vertices[i].x;
-                                voxelBatchY[v] = vertices[i].y;
-                                voxelBatchZ[v] = vertices[i].z;
-                                voxelBatchCol[v] = vertices[i].col;
-                                v++;
-                            }
-                        }
-                        voxelIndex = v;
                         lock (lockObject)
                         {
+                            v = 0;
+                            for (i = threadBatchNo * batchSize - batchSize;
+                                i < threadBatchNo * batchSize;
+                                i++)
+                            {
+
+                                if (i >= vertice_count)
+                                    break;
+
+                                if (!((vertices[i].v == -1 || vertices[i].col == 0)))
+                                { //if either error checks return as true: do not add it to the array (ignoring any removed voxels from NS)
+                                    voxelBatchX[v] = vertices[i].x;
+                                    voxelBatchY[v] = vertices[i].y;
+                                    voxelBatchZ[v] = vertices[i].z;
+                                    voxelBatchCol[v] = vertices[i].col;
+                                    v++;
+                                }
+                            }
+                            voxelIndex = v;
                             ledHost.DrawVox_Batch(ref vs, ref voxelBatchX[0], ref voxelBatchY[0], ref voxelBatchZ[0], ref voxelBatchCol[0], voxelIndex, 1);
                         }
                     });
@@ -829,7 +833,7 @@ namespace Sollarex
                 //we should have an array of size vertice_count already that has already been initialised (resized if need be in Python Wrapper)
                 //so we are allways writing to it.
 
-                if (vertice_count != voxelBatchX.Length)
+                if (vertice_count > voxelBatchX.Length)
                 {
                     Array.Resize(ref voxelBatchX, vertice_count);
                     Array.Resize(ref voxelBatchY, vertice_count);
@@ -863,7 +867,7 @@ namespace Sollarex
 
             foreach (poltex voxel in vertices)
             {
-                if (vertice_count >= 0 && i > vertice_count)
+                if (vertice_count >= 0 && i >= vertice_count)
                     break;
                 ledHost.DrawVox(ref vs, vertices[i].x, vertices[i].y, vertices[i].z, vertices[i].col);
                 i++;
@@ -892,7 +896,7 @@ namespace Sollarex
             if (!isActive())
                 return;
 
-            if (voxel_count != voxelBatchX.Length)
+            if (voxel_count > voxelBatchX.Length)
             {
                 Array.Resize(ref voxelBatchX, voxel_count);
                 Array.Resize(ref voxelBatchY, voxel_count);
@@ -920,7 +924,7 @@ namespace Sollarex
             if (!isActive())
                 return;
 
-            if (voxel_count != voxelBatchX.Length)
+            if (voxel_count > voxelBatchX.Length)
             {
                 Array.Resize(ref voxelBatchX, voxel_count);
                 Array.Resize(ref voxelBatchY, voxel_count);
@@ -1053,10 +1057,6 @@ namespace Sollarex
         #region VXFUNCS
         public float[] GetAspectRatio()
         {
-            aspectRatio.x = vs.xsiz / 64;
-            aspectRatio.y = vs.ysiz / 64;
-            aspectRatio.z = aspectRatio.y; //Always set to 'y' due to being the same for all V10/V20 LEDS
-
             return new float[] { aspectRatio.x, aspectRatio.y, aspectRatio.z };
         }
         #endregion
@@ -1620,7 +1620,7 @@ namespace Sollarex
                 stepColor[0] = 0xFF0000;
             }
 
-            double tv1 = currentVal / (maxVal - minVal);
+            double tv1 = (currentVal - minVal) / (maxVal - minVal);
 
             float tv2 = (float)(maxVal - minVal) / 4f;
             double[] steps = new double[] { maxVal, minVal + tv2 * 3.0f, minVal + tv2 * 2.0f, minVal + tv2, minVal };
@@ -1655,7 +1655,7 @@ namespace Sollarex
             }
             if (type < 2)
             {
-                LogToScreenExt((int)_x, (int)_y + _sizeY + 15, textColor, -1, $"{currentVal} {tv1 * 100.0} {37}");
+                LogToScreenExt((int)_x, (int)_y + _sizeY + 15, textColor, -1, $"{currentVal} {tv1 * 100.0} %");
             }
 
             double tv1_cap = tv1;
@@ -1715,9 +1715,9 @@ namespace Sollarex
             ledWin.SetFlags(newFlagValue);
         }
 
-        public void SetFlag(int value, int flag)
+        public void SetFlag(int flag, int value)
         {
-            ledWin.SetFlag(value, flag);
+            ledWin.SetFlag(flag, value);
         }
 
         public int GetFlags()
@@ -1737,7 +1737,7 @@ namespace Sollarex
             string[] LW_FLAG_NAMES = Enum.GetNames(typeof(LW_FLAGS));
             string[] VXU_FLAG_NAMES = Enum.GetNames(typeof(VXU_FLAG_IDS));
 
-            ScreenDrawRectangleFill(posX, posY, panelWidth, panelHeight, 0x00FF80);
+            ScreenDrawRectangleFill(posX, posY, posX + panelWidth, posY + panelHeight, 0x00FF80);
             LogToScreenExt(posX, posY, 0xFFFF, -1, "VXL Flags -- Report");
             posY += 10;
             posY += 10;
@@ -2045,7 +2045,7 @@ namespace Sollarex
         //Sets what device to use (if you have more than 1)
         public int SetSpaceNavInternalID(int newSpaceNavIndex)
         {
-            if (!isActive() || newSpaceNavIndex < 0 || newSpaceNavIndex > 4)
+            if (!isActive() || newSpaceNavIndex < 0 || newSpaceNavIndex > 3)
             {
                 return 1;
             }
