@@ -66,6 +66,16 @@ public class StartTests : IDisposable
         Assert.Contains("Sollarex ZALNERIX CLI Version: 1.0.0", _cli.Run("version", "-path"));
     }
 
+    [Theory]
+    [InlineData("ledhost", "LedHost.dll Version: ", "vxl_init:True")]
+    [InlineData("ledwin", "LedWin.dll Version: ", "lw_initwindow:True")]
+    public void VersionLedHostLedWin_LoadTheStandInDllAndReportItsExports(string dll, string version, string export)
+    {
+        string output = _cli.Run("version", dll, AppContext.BaseDirectory, "-path", "-report");
+        Assert.Contains(version, output);
+        Assert.Contains(export, output);
+    }
+
     [Fact]
     public void HardwareReport_PrintsEverySettingOfTheRuntimeIniOrTheGivenFile()
     {

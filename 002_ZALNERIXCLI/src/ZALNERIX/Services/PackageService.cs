@@ -547,7 +547,7 @@ namespace ALNERIX.Services
             
             foreach (var package in queuedPackages)
             {
-                InstallPackage(package.Value, overwrite, preserveArchive);
+                InstallPackage(package.Key, overwrite, preserveArchive);
             }
             
             return("Sucessfully installed all queued packages");
