@@ -14,7 +14,7 @@ namespace ZALNERIX.Tests;
 public sealed class Cli : IDisposable
 {
     public const string Key = @"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX";
-    public readonly string Root = Directory.CreateTempSubdirectory("zalnerix-").FullName;
+    public readonly string Root = Directory.CreateTempSubdirectory("zalnerix ").FullName; // a space in every path
 
     public Cli()
     {
@@ -41,6 +41,7 @@ public sealed class Cli : IDisposable
         {
             Console.SetOut(stdout);
             Console.SetIn(stdin);
+            Environment.ExitCode = 0;
         }
         return output.ToString();
     }

@@ -164,7 +164,7 @@ public class PackageTests : IDisposable
     {
         Directory.CreateDirectory(_cli.In("apps"));
         File.WriteAllText(_cli.In("corrupt.vpk"), "not a gzip");
-        Assert.Contains(message, _cli.Run(string.Format(args, _cli.Root).Split(' ')));
+        Assert.Contains(message, _cli.Run(args.Split(' ').Select(arg => string.Format(arg, _cli.Root)).ToArray()));
     }
 
     [Theory]
