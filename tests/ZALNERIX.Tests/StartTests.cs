@@ -32,7 +32,7 @@ public class StartTests : IDisposable
 
     public StartTests()
     {
-        _ini = _cli.In("runtime", "ledhost.ini");
+        _ini = _cli.In("runtime", "LedHost.ini");
         File.WriteAllText(_ini, Ini);
         _cli.Set("ZALNERIX_RUNTIME_PATH", _cli.In("runtime"));
     }

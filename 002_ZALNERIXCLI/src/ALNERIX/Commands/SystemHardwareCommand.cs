@@ -96,7 +96,7 @@ namespace ALNERIX.Commands
             {
                 if (path == string.Empty)
                 {
-                    path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "ledhost.ini");
+                    path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "LedHost.ini");
                 }
 
                 HardwareSettings? hardwareSetting = _hardwareSettingService.ReadHardwareSettingsIni(path);
@@ -139,13 +139,13 @@ namespace ALNERIX.Commands
             }
             else if (exportProfile)
             {
-                string ledhost = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "ledhost.ini");
+                string ledhost = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "LedHost.ini");
                 HardwareSettings? hardwareSetting = _hardwareSettingService.ReadHardwareSettingsIni(ledhost);
                 if (hardwareSetting != null)
                 {
                     if (path == string.Empty)
                     {
-                        path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "profiles", "ledhost.ini");
+                        path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "profiles", "LedHost.ini");
                     }
 
                     Theme.WriteHeadLine("Exporting Hardware Settings (from " + ledhost + ") to " + path); //might be default or custom
@@ -188,7 +188,7 @@ namespace ALNERIX.Commands
                     Theme.WriteHeadLine("Loading Hardware Settings from " + path);
                     HardwareSettings? hardwareSetting = _hardwareSettingService.ReadHardwareSettingsIni(path);
                     Theme.WriteHeadLine("Saving Hardware Settings to default ('ledhost.ini')");
-                    _hardwareSettingService.WriteHardwareSettingsIni(Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "ledhost.ini"), hardwareSetting);
+                    _hardwareSettingService.WriteHardwareSettingsIni(Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "LedHost.ini"), hardwareSetting);
                 }
 
             }
@@ -236,7 +236,7 @@ namespace ALNERIX.Commands
             {
                 if (path == string.Empty)
                 {
-                    path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "ledhost.ini");
+                    path = Path.Join(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "LedHost.ini");
                 }
 
                 HardwareSettings? hardwareSetting = _hardwareSettingService.ReadHardwareSettingsIni(path);
