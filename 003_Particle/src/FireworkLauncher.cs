@@ -83,7 +83,7 @@ public class FireworkLauncher : AudioSyncer
         {
             if(particle.speed - particle.timeAlive > 0f && Random.Range(0f, 1f) > 0.5f)
             {
-                return;
+                continue;
             }
 
             var exploded = Instantiate(explodePrefab, particle.transform.position, Quaternion.identity);

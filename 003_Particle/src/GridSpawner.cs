@@ -41,7 +41,7 @@ public class GridSpawner : MonoBehaviour
 
                 if (gameObject != null)
                 {
-                    gameObject.Initialise(x, gridHeight * gridHeight);
+                    gameObject.Initialise(incrementalBand, gridWidth * gridHeight);
                     gameObject.myBand = incrementalBand;
                 }
 

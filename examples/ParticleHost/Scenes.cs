@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+// The scenes, each built in a fresh player from the script classes with its inspector values, ready to run. The sound
+// is a clip of three tones (150, 700 and 3000 Hz) at the given level; they land in AudioPeer's bands 1 (and a little
+// in 2), 3 and 5 of 8.
+public static class Scenes
+{
+    public static AudioClip Chord(float level, float pulsesPerSecond = 0f)
+    {
+        return Host.Tones(level, pulsesPerSecond, 150f, 700f, 3000f);
+    }
+
+    public static AudioSyncScale Bar(string name, float beatHeight)
+    {
+        return Host.Prefab<AudioSyncScale>(name, b =>
+        {
+            b.restScale = Vector3.one;
+            b.beatScale = new Vector3(1f, beatHeight, 1f);
+            b.filterBias = 0.3f;
+        });
+    }
+
+    // AudioSyncScale bars spawned by a CircleSpawner, a GridSpawner (two kinds of bar) and a LineSpawner
+    public static Component[] Spawners(float level)
+    {
+        Host.NewScene(Chord(level));
+        AudioSyncScale bar = Bar("Bar", 4f);
+        AudioSyncScale tall = Bar("Tall", 8f);
+        var circle = Host.Spawn<CircleSpawner>("Circle", s =>
+        {
+            s.transform.position = new Vector3(0f, 2f, 0f);
+            s.prefab = bar.gameObject;
+            s.numberOfPrefabs = 8;
+            s.radius = 5f;
+            s.setBandCount = true;
+        });
+        var grid = Host.Spawn<GridSpawner>("Grid", s =>
+        {
+            s.prefab = new List<GameObject> { bar.gameObject, tall.gameObject };
+            s.gridWidth = 3;
+            s.gridHeight = 2;
+        });
+        var line = Host.Spawn<LineSpawner>("Line", s =>
+        {
+            s.prefab = bar.gameObject;
+            s.numberOfPrefabs = 4;
+            s.indexOffset = 4;
+            s.pointA = new Vector3(-6f, 0f, 8f);
+            s.pointB = new Vector3(6f, 0f, 8f);
+        });
+        return new Component[] { circle, grid, line };
+    }
+
+    public static ScrollSpawner Scroll()
+    {
+        Host.NewScene(Chord(0f));
+        GameObject rock = Host.Prefab<MeshFilter>("Rock").gameObject;
+        return Host.Spawn<ScrollSpawner>("Scroll", s =>
+        {
+            s.prefabs = new List<GameObject> { rock };
+            s.scrollSpeed = 4f;
+            s.respawnDistance = 8f;
+        });
+    }
+
+    // AudioSyncScale on a band with a tone (3) and on a silent one (4); four CloudScales
+    public static Component[] Scale(float level)
+    {
+        Host.NewScene(Chord(level));
+        var scales = new[] { 3, 4 }.Select(band => Host.Spawn<AudioSyncScale>("Scale band " + band, s =>
+        {
+            s.myBand = band;
+            s.restScale = Vector3.one;
+            s.beatScale = new Vector3(1f, 4f, 1f);
+            s.filterBias = 0.3f;
+        }));
+        var clouds = Enumerable.Range(0, 4).Select(i => Host.Spawn<CloudScale>("Cloud " + i, c => c.filterBias = 0.3f));
+        return scales.Cast<Component>().Concat(clouds).ToArray();
+    }
+
+    public static ColorAudioSync Colour(float level)
+    {
+        Host.NewScene(Chord(level));
+        return Host.Spawn<ColorAudioSync>("Colour", c =>
+        {
+            c.myBand = 3;
+            c.filterBias = 0.3f;
+            c.smoothValue = 5f;
+        }, typeof(MeshRenderer));
+    }
+
+    // AudioSyncBlendshape on band 1 drives blend shape 2 of the skin, which hides below a weight of 10
+    public static SkinnedMeshRenderer Blendshape(float level)
+    {
+        Host.NewScene(Chord(level));
+        var skin = Host.Spawn<SkinnedMeshRenderer>("Skin");
+        Host.Spawn<AudioSyncBlendshape>("Blend", b =>
+        {
+            b.skinnedMeshRenderer = skin;
+            b.blendShapeIndex = 2;
+            b.myBand = 1;
+            b.filterBias = 0.3f;
+            b.visibilityThreshold = 10f;
+        });
+        return skin;
+    }
+
+    // Three AudioParticles along a line, on bands 0, 3 and 2 (start colours from the gradient), the sound pulsing twice
+    // a second
+    public static List<AudioParticle> Particle(float level)
+    {
+        Host.NewScene(Chord(level, 2f));
+        var burst = Host.Prefab<AudioParticle>("Burst", p =>
+        {
+            p.colourGradient = Host.Rainbow();
+            p.filterBias = 0.1f;
+            var main = p.GetComponent<ParticleSystem>().main;
+            main.playOnAwake = false;
+        }, typeof(ParticleSystem));
+        var line = Host.Spawn<LineSpawner>("Line", s =>
+        {
+            s.prefab = burst.gameObject;
+            s.numberOfPrefabs = 3;
+            s.pointA = new Vector3(-4f, 0f, 0f);
+            s.pointB = new Vector3(4f, 0f, 0f);
+        });
+        var particles = line.transform.Cast<Transform>().Select(t => t.GetComponent<AudioParticle>()).ToList();
+        particles[1].myBand = 3;
+        return particles;
+    }
+
+    // A FireworkLauncher low in the display on band 3 (the sound pulsing once a second), its trails exploding into a
+    // half-second particle system
+    public static FireworkLauncher Firework(float level)
+    {
+        Host.NewScene(Chord(level, 1f));
+        var explosion = Host.Prefab<ParticleSystem>("Explosion", p =>
+        {
+            var main = p.main;
+            main.duration = 0.5f;
+            main.startLifetime = 0.5f;
+        });
+        var trail = Host.Prefab<FireworkTrail>("Trail", t => t.explodePrefab = explosion, typeof(ParticleSystem));
+        return Host.Spawn<FireworkLauncher>("Launcher", l =>
+        {
+            l.transform.position = new Vector3(0f, -8.4f, 0f);
+            l.particlePrefab = trail;
+            l.explodePrefab = explosion;
+            l.colourGradient = Host.Rainbow();
+            l.myBand = 3;
+            l.threshold = 0.2f;
+            l.filterBias = 0.3f;
+            l.Initialise(1, 2);
+        });
+    }
+
+    public static Popcorn Popcorn(float level)
+    {
+        Host.NewScene(Chord(level));
+        return Host.Spawn<Popcorn>("Popcorn", p =>
+        {
+            p.myBand = 3;
+            p.filterBias = 0.3f;
+            p.colGradient = Host.Rainbow();
+        }, typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+    }
+
+    // LineMesh, PipeMesh, ConcentricTrail or RingMesh with 8 vertices (or sides) a ring, a ring every 0.2 s
+    public static AudioSyncer Mesh(System.Type type, float level)
+    {
+        Host.NewScene(Chord(level));
+        var go = new GameObject(type.Name);
+        go.SetActive(false);
+        var mesh = (AudioSyncer)go.AddComponent(type);
+        mesh.filterBias = 0.3f;
+        switch (mesh)
+        {
+            case LineMesh line:
+                (line.vertexCount, line.setBandCount, line.interval, line.uvProjectionMode) = (8, true, 0.2f, LineMesh.UVProjection.Slope);
+                break;
+            case PipeMesh pipe:
+                (pipe.vertexCount, pipe.setBandCount, pipe.interval) = (8, true, 0.2f);
+                break;
+            case ConcentricTrail trail:
+                (trail.vertexCount, trail.interval, trail.restScale, trail.beatScale) = (8, 0.2f, 0.5f, 3f);
+                break;
+            case RingMesh ring:
+                ring.sides = 8;
+                break;
+        }
+        go.SetActive(true);
+        return mesh;
+    }
+
+    // A MicrophoneListener with its AudioSource and an AudioPeer; the stand-in microphone hears the tones
+    public static MicrophoneListener Microphone(float level)
+    {
+        Host.NewScene(Chord(0f));
+        UnityEngine.Microphone.input = Chord(level);
+        return Host.Spawn<MicrophoneListener>("Microphone", null, typeof(AudioSource), typeof(AudioPeer));
+    }
+}
