@@ -106,6 +106,7 @@ public class SettingOptionVisualiser : SettingOption
         base.ConfirmChange();
 
         string code = GetStringCode();
+        PlayerPrefs.SetString("SettingCode", code);
 
 
         previousSavedValue = currentValue;

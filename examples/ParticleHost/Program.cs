@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.ReactiveEffects.Base;
 using UnityEngine;
 
 // Runs the Particle scripts' scenes (Scenes.cs): `dotnet run --project examples/ParticleHost [scene]` (no scene: all).
@@ -23,10 +24,19 @@ public static class Program
         ["popcorn"] = Popcorn,
         ["meshes"] = Meshes,
         ["microphone"] = Microphone,
+        ["dancers"] = Dancers,
+        ["cloud"] = Cloud,
+        ["reactivepopcorn"] = ReactivePopcorn,
+        ["reactivefirework"] = ReactiveFirework,
+        ["reactivemeshes"] = ReactiveMeshes,
+        ["colours"] = Colours,
+        ["camera"] = Camera,
+        ["uipages"] = UIPages,
+        ["settings"] = Settings,
     };
 
     // Scenes whose output does not depend on the sound
-    private static readonly string[] Silent = { "scroll" };
+    private static readonly string[] Silent = { "scroll", "colours", "camera", "uipages", "settings" };
 
     public static int Main(string[] args)
     {
@@ -175,5 +185,119 @@ public static class Program
         yield return $"playing {source.isPlaying} clip '{source.clip.name}' ({source.clip.frequency} Hz, loop {source.loop}), " +
             $"recorded up to {UnityEngine.Microphone.GetPosition(null)}";
         yield return "bands " + Values(AudioPeer.instance.freqBandStereo);
+    }
+
+    private static IEnumerable<string> Dancers(float level)
+    {
+        VisualizationEffectBase[] dancers = Scenes.Dancers(level);
+        Host.Run(1f);
+        yield return $"HokeyPokey at {dancers[0].transform.localPosition} (4 from its parent when loudest, 2 when silent)";
+        yield return $"RingAround turned to {dancers[1].transform.forward} in 1 s (1 to 2 degrees a frame)";
+    }
+
+    private static IEnumerable<string> Cloud(float level)
+    {
+        ReactiveCloudScale cloud = Scenes.Cloud(level);
+        Host.Run(1f);
+        yield return $"rest {cloud.restScale}, beat {cloud.beatScale}, scale {cloud.transform.localScale}";
+    }
+
+    private static IEnumerable<string> ReactivePopcorn(float level)
+    {
+        ReactivePopcorn corn = Scenes.ReactivePopcorn(level);
+        Host.Run(1f);
+        yield return $"colour {corn.GetComponent<MeshRenderer>().material.color}, scale {corn.transform.localScale}";
+    }
+
+    private static IEnumerable<string> ReactiveFirework(float level)
+    {
+        ReactiveFirework firework = Scenes.ReactiveFirework(level);
+        var trails = new HashSet<FireworkTrail>();
+        float highest = float.NegativeInfinity;
+        for (int frame = 0; frame < 150; frame++)
+        {
+            Host.Run(Host.FrameTime);
+            trails.UnionWith(UnityEngine.Object.FindObjectsOfType<FireworkTrail>());
+            highest = trails.Where(t => t != null).Select(t => t.transform.position.y).Append(highest).Max();
+        }
+        int children = firework.transform.Cast<Transform>().Count();
+        firework.gameObject.SetActive(false);
+        Host.Run(Host.FrameTime);
+        yield return $"trails launched {trails.Count} (speeds {string.Join(" ", trails.Select(t => t.speed.ToString("F2")))}), highest {highest:F2}";
+        yield return $"children {children}; after disabling the firework {firework.transform.Cast<Transform>().Count()}";
+    }
+
+    private static IEnumerable<string> ReactiveMeshes(float level)
+    {
+        foreach (ReactiveLineMesh.UVProjection projection in Enum.GetValues<ReactiveLineMesh.UVProjection>())
+        {
+            Component line = Scenes.ReactiveMesh(typeof(ReactiveLineMesh), level, projection);
+            Host.Run(1.5f);
+            Vector2[] uv = line.GetComponent<MeshFilter>().mesh.uv;
+            yield return $"{Describe(line)}; {projection} uv u {uv.Min(p => p.x):F2}..{uv.Max(p => p.x):F2} v {uv.Min(p => p.y):F2}..{uv.Max(p => p.y):F2}";
+        }
+        foreach (Type type in new[] { typeof(ReactivePipeMesh), typeof(ReactiveConcentricTrail), typeof(ReactiveRingMesh) })
+        {
+            Component effect = Scenes.ReactiveMesh(type, level);
+            Host.Run(1.5f);
+            yield return Describe(effect);
+        }
+    }
+
+    private static IEnumerable<string> Colours(float level)
+    {
+        ColourOverride coloured = Scenes.ColourOverride();
+        Host.Run(Host.FrameTime);
+        yield return "palette " + string.Join(" ", AudioControls.instance.globalColors);
+        yield return "materials " + string.Join(" ", coloured.GetComponent<MeshRenderer>().materials.Select(m => m.color));
+        AudioControls.instance.colourOffset = 1;
+        yield return "colourOffset 1: " + string.Join(" ", coloured.GetComponent<MeshRenderer>().materials.Select(m => m.color));
+    }
+
+    private static IEnumerable<string> Camera(float level)
+    {
+        CameraShadowToggle toggle = Scenes.CameraShadowToggle();
+        yield return $"enabled: CameraOccluding {toggle.captureCam.CameraOccluding}";
+        toggle.gameObject.SetActive(false);
+        yield return $"disabled: CameraOccluding {toggle.captureCam.CameraOccluding}";
+    }
+
+    private static IEnumerable<string> UIPages(float level)
+    {
+        UIObjectDisabler[] pages = Scenes.UIPages();
+        foreach (int index in new[] { 0, 1 })
+        {
+            UIManager.instance.currentIndex = index;
+            Host.Run(Host.FrameTime);
+            yield return $"page {index}: " + string.Join(", ", pages.Select(p => $"{p.objectList[0].name} {(p.objectList[0].activeSelf ? "shown" : "hidden")}"));
+        }
+    }
+
+    private static IEnumerable<string> Settings(float level)
+    {
+        SettingOptionVisualiser option = Scenes.Settings();
+        PlayerPrefs.SetString("SettingCode", "TFTFTF");
+        option.LoadFromPlayerPrefs();
+        string State() => $"row {option.currentIndex} page {option.scrollPage}, shown {string.Join(" ", option.options.Where(o => o.activeSelf).Select(o => o.name))}, " +
+            $"code {option.GetStringCode()}, selected {option.selected}, saved {PlayerPrefs.GetString("SettingCode", "")}";
+        option.settingsPage.Select(option);
+        Host.Run(Host.FrameTime);
+        yield return "loaded and selected: " + State();
+        foreach (var (what, x, y, confirm, revert) in new[] { ("down", 0f, 1f, false, false), ("right", 1f, 0f, false, false), ("confirm", 0f, 0f, true, false) })
+        {
+            option.ReceiveInput(x, y, confirm, revert);
+            Host.Run(Host.FrameTime);
+            yield return $"{what}: " + State();
+        }
+        option.settingsPage.Select(option);
+        foreach (var (what, x, y, confirm, revert) in new[] { ("up x5", 0f, -1f, false, false), ("left", -1f, 0f, false, false), ("revert", 0f, 0f, false, true) })
+        {
+            for (int i = 0; i < (what == "up x5" ? 5 : 1); i++)
+            {
+                option.ReceiveInput(x, y, confirm, revert);
+            }
+            Host.Run(Host.FrameTime);
+            yield return $"{what}: " + State();
+        }
     }
 }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.ReactiveEffects.Base;
+using Sollarex.VxLit;
 using UnityEngine;
 
 // The scenes, each built in a fresh player from the script classes with its inspector values, ready to run. The sound
 // is a clip of three tones (150, 700 and 3000 Hz) at the given level; they land in AudioPeer's bands 1 (and a little
-// in 2), 3 and 5 of 8.
+// in 2), 3 and 5 of 8, and in LoopbackAudio's spectrum bins 1-2, 7-8 and 32 of 256.
 public static class Scenes
 {
     public static AudioClip Chord(float level, float pulsesPerSecond = 0f)
@@ -131,23 +133,28 @@ public static class Scenes
         return particles;
     }
 
-    // A FireworkLauncher low in the display on band 3 (the sound pulsing once a second), its trails exploding into a
-    // half-second particle system
-    public static FireworkLauncher Firework(float level)
+    // The firework trail prefab, exploding into a half-second particle system
+    public static FireworkTrail Trail()
     {
-        Host.NewScene(Chord(level, 1f));
         var explosion = Host.Prefab<ParticleSystem>("Explosion", p =>
         {
             var main = p.main;
             main.duration = 0.5f;
             main.startLifetime = 0.5f;
         });
-        var trail = Host.Prefab<FireworkTrail>("Trail", t => t.explodePrefab = explosion, typeof(ParticleSystem));
+        return Host.Prefab<FireworkTrail>("Trail", t => t.explodePrefab = explosion, typeof(ParticleSystem));
+    }
+
+    // A FireworkLauncher low in the display on band 3 (the sound pulsing once a second)
+    public static FireworkLauncher Firework(float level)
+    {
+        Host.NewScene(Chord(level, 1f));
+        FireworkTrail trail = Trail();
         return Host.Spawn<FireworkLauncher>("Launcher", l =>
         {
             l.transform.position = new Vector3(0f, -8.4f, 0f);
             l.particlePrefab = trail;
-            l.explodePrefab = explosion;
+            l.explodePrefab = trail.explodePrefab;
             l.colourGradient = Host.Rainbow();
             l.myBand = 3;
             l.threshold = 0.2f;
@@ -200,5 +207,130 @@ public static class Scenes
         Host.NewScene(Chord(0f));
         UnityEngine.Microphone.input = Chord(level);
         return Host.Spawn<MicrophoneListener>("Microphone", null, typeof(AudioSource), typeof(AudioPeer));
+    }
+
+    // HokeyPokey 4 units from its parent (it moves towards the parent when quiet) and RingAround, which spins faster
+    // when loud; both with three times the gain
+    public static VisualizationEffectBase[] Dancers(float level)
+    {
+        Host.NewScene(Chord(level));
+        var parent = new GameObject("Parent");
+        var hokey = Host.Spawn<HokeyPokey>("HokeyPokey", h =>
+        {
+            h.transform.parent = parent.transform;
+            h.transform.localPosition = new Vector3(4f, 0f, 0f);
+            h.visualiserAmpMod = 3f;
+        });
+        var ring = Host.Spawn<RingAround>("RingAround", r => r.visualiserAmpMod = 3f);
+        return new VisualizationEffectBase[] { hokey, ring };
+    }
+
+    // ReactiveCloudScale on bins 6 to 9 (the 700 Hz tone)
+    public static ReactiveCloudScale Cloud(float level)
+    {
+        Host.NewScene(Chord(level));
+        return Host.Spawn<ReactiveCloudScale>("Cloud", c =>
+        {
+            (c.startSampleIndex, c.endSampleIndex, c.visualiserAmpMod) = (6, 9, 2f);
+            c.beatScale = new Vector3(1f, 2f, 1f);
+        });
+    }
+
+    // ReactivePopcorn on bins 6 to 9, its colour shifting with the sound
+    public static ReactivePopcorn ReactivePopcorn(float level)
+    {
+        Host.NewScene(Chord(level));
+        return Host.Spawn<ReactivePopcorn>("Popcorn", p =>
+        {
+            (p.startSampleIndex, p.endSampleIndex, p.colourShift) = (6, 9, true);
+            p.colGradient = Host.Rainbow();
+        }, typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+    }
+
+    // ReactiveFirework low in the display on bins 6 to 9 (the sound pulsing once a second); its trails are its children
+    public static ReactiveFirework ReactiveFirework(float level)
+    {
+        Host.NewScene(Chord(level, 1f));
+        FireworkTrail trail = Trail();
+        return Host.Spawn<ReactiveFirework>("Firework", f =>
+        {
+            f.transform.position = new Vector3(0f, -8.4f, 0f);
+            (f.startSampleIndex, f.endSampleIndex, f.AudioSampleIndex) = (6, 9, 7);
+            f.particlePrefab = trail;
+            f.explodePrefab = trail.explodePrefab;
+            f.colourGradient = Host.Rainbow();
+        });
+    }
+
+    // ReactiveLineMesh (in the given UV projection), ReactivePipeMesh, ReactiveConcentricTrail or ReactiveRingMesh on
+    // bins 0 to 32, 8 vertices a ring, a ring every 0.2 s
+    public static VisualizationEffectBase ReactiveMesh(System.Type type, float level, ReactiveLineMesh.UVProjection projection = ReactiveLineMesh.UVProjection.Height)
+    {
+        Host.NewScene(Chord(level));
+        var go = new GameObject(type.Name);
+        go.SetActive(false);
+        go.AddComponent<MeshFilter>();
+        var mesh = (VisualizationEffectBase)go.AddComponent(type);
+        switch (mesh)
+        {
+            case ReactiveLineMesh line:
+                (line.vertexCount, line.interval, line.uvProjectionMode) = (8, 0.2f, projection);
+                break;
+            case ReactivePipeMesh pipe:
+                (pipe.vertexCount, pipe.interval) = (8, 0.2f);
+                break;
+            case ReactiveConcentricTrail trail:
+                (trail.vertexCount, trail.interval, trail.beatMagnitude, trail.multi) = (8, 0.2f, 100f, 2f);
+                break;
+            case ReactiveRingMesh ring:
+                (ring.curveRadius, ring.torusRadius, ring.curveSegmentCount, ring.torusSegmentCount) = (4f, 0.5f, 8, 6);
+                (ring.restScale, ring.beatScale) = (0f, 3f);
+                break;
+        }
+        go.SetActive(true);
+        return mesh;
+    }
+
+    // An object with two materials coloured from AudioControls' palette
+    public static ColourOverride ColourOverride()
+    {
+        Host.NewScene(Chord(0f));
+        return Host.Spawn<ColourOverride>("Coloured", c =>
+        {
+            var renderer = c.GetComponent<MeshRenderer>();
+            renderer.materials = new[] { new Material(renderer.material), new Material(renderer.material) };
+        }, typeof(MeshRenderer));
+    }
+
+    public static CameraShadowToggle CameraShadowToggle()
+    {
+        Host.NewScene(Chord(0f));
+        var capture = Host.Spawn<VxLitRendererV4>("Capture camera");
+        return Host.Spawn<CameraShadowToggle>("Shadows", t => t.captureCam = capture);
+    }
+
+    // Two UIObjectDisablers, for UI pages 0 and 1, each with one object
+    public static UIObjectDisabler[] UIPages()
+    {
+        Host.NewScene(Chord(0f));
+        return new[] { 0, 1 }.Select(page => Host.Spawn<UIObjectDisabler>("Page " + page, d =>
+        {
+            d.uiIndexEnable = page;
+            d.objectList.Add(new GameObject("Shown on page " + page));
+        })).ToArray();
+    }
+
+    // A SettingOptionVisualiser on a settings page: four option rows, six visualisers to enable
+    public static SettingOptionVisualiser Settings()
+    {
+        Host.NewScene(Chord(0f));
+        var page = Host.Spawn<SettingsPage>("Settings");
+        return Host.Spawn<SettingOptionVisualiser>("Visualisers", o =>
+        {
+            o.settingsPage = page;
+            o.options = Enumerable.Range(0, 4).Select(i => new GameObject("Option " + i)).ToList();
+            o.visualisers = Enumerable.Range(0, 6).Select(i => new GameObject("Visualiser " + i)).ToList();
+            o.enabledArray = Enumerable.Repeat(true, 6).ToList();
+        });
     }
 }

@@ -58,6 +58,7 @@ public class ReactiveFirework : VisualizationEffectBase
             activeParticles.Add(instance); // Add to the list
             cooldown = cooldownMax;
         }
+        previousAudioValue = totalAmplitude;
     }
     void OnDisable()
     {
