@@ -76,7 +76,7 @@ public class App : Application
             }
         };
         this.RequestedThemeVariant = variant;
-        var oldTheme = new FluentTheme();
+        var oldTheme = this.Styles.OfType<FluentTheme>().First();
         this.Styles.Remove(oldTheme);
 
         this.Styles.Add(fluentTheme);
@@ -100,7 +100,7 @@ public class App : Application
             Trace.WriteLine("** Creating App Window **");
             desktop.MainWindow = DIUtils.GetRequiredService<MainWindow>();
             var mainWindow = DIUtils.GetRequiredService<MainWindow>();
-            mainWindow.ApplyTheme(null, null);
+            mainWindow.ApplyTheme();
             desktop.ShutdownRequested += DesktopOnShutdownRequested;
 
         }

@@ -8,6 +8,7 @@ using PriviLor.Models.Services;
 using PriviLor.ViewModels;
 using PriviLor.Views;
 using static System.Net.Mime.MediaTypeNames;
+using Stubs.Registry;
 
 namespace PriviLor {
     public class Bootstrapper
@@ -23,7 +24,7 @@ namespace PriviLor {
         private static void ConfigureServices()
         {
             var services = Locator.CurrentMutable;
-            services.RegisterLazySingleton(() => new RegistryService(), typeof(IRegistryService));
+            services.RegisterLazySingleton(() => OperatingSystem.IsWindows() ? new RegistryService() : (IRegistryService)new PriviLorFileRegistryService(), typeof(IRegistryService));
             services.RegisterLazySingleton(() => new ProgramLauncher(), typeof(IProgramLauncher));
             services.RegisterLazySingleton(() => new ThemeController(), typeof(ThemeController));
             services.RegisterLazySingleton(() => new AppSettings(), typeof(AppSettings));
@@ -63,7 +64,6 @@ namespace PriviLor {
             else
             {
                 Trace.Write("AppSettings.json not found generating new file...");
-                appSettings = new AppSettings();
                 fileIOService.SaveAppSettingsToFile(appSettings);
                 Trace.Write(" Done.\n");
             }
@@ -126,7 +126,7 @@ namespace PriviLor {
             if(fileLoadHadwareSettings == null)
             {
                 Trace.WriteLine("Couldn't load LedHost.ini making a default");
-                hardwareSettings.currentPanelConfig = _panelContainer.PanelConfigList[0];
+                hardwareSettings.CurrentPanelConfig = _panelContainer.PanelConfigList[0];
             }
             else
             {

@@ -22,9 +22,7 @@ public partial class MainWindow : Window
     /// <summary>
     ///     Apply the theme updated change
     /// </summary>
-    /// <param name="sender">Sender object</param>
-    /// <param name="e">Received event arguments</param>
-    public void ApplyTheme(object sender, RoutedEventArgs e)
+    public void ApplyTheme()
     {
         (DataContext as MainWindowViewModel)?.ApplyThemeFromView();
         DataContext = DIUtils.GetRequiredService<MainWindowViewModel>();

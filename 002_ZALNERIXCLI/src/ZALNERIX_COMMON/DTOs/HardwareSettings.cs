@@ -17,11 +17,28 @@ public class HardwareSettings
     public SoftwareSettings SoftwareSettings
     {
         get { return softwareSettings; }
+        set { softwareSettings = value; }
     }
 
     public List<string> AddFiles { get; set; } = new List<string>();
 
     public Dictionary<string, string> RawValues { get; set; } = new ();
+
+    /// <summary>
+    /// Takes every value of the given settings (copies: later edits of either leave the other alone).
+    /// </summary>
+    public void UpdateAllHardwareSettings(HardwareSettings? hardwareSettings)
+    {
+        if (hardwareSettings == null || hardwareSettings == this)
+            return;
+        Name = hardwareSettings.Name;
+        CurrentPanelConfig = new PanelConfigSettings();
+        CurrentPanelConfig.UpdateSettings(hardwareSettings.CurrentPanelConfig);
+        generalHardwareSettings = hardwareSettings.GeneralHardwareSettings;
+        softwareSettings = hardwareSettings.SoftwareSettings;
+        AddFiles = new List<string>(hardwareSettings.AddFiles);
+        RawValues = new Dictionary<string, string>(hardwareSettings.RawValues);
+    }
 }
 
 
@@ -82,6 +99,24 @@ public class PanelConfigSettings
         }
         return moduleConfigurations.ToString();
     }
+
+    public void SetDefault()
+    {
+        UpdateSettings(new PanelConfigSettings());
+    }
+
+    /// <summary>
+    /// Takes every value of the given profile; [null] leaves this one as it is.
+    /// </summary>
+    public void UpdateSettings(PanelConfigSettings? panelConfigSettings)
+    {
+        if (panelConfigSettings == null || panelConfigSettings == this)
+            return;
+        foreach (var property in typeof(PanelConfigSettings).GetProperties().Where(p => p.CanWrite))
+            property.SetValue(this, property.GetValue(panelConfigSettings));
+        _modules.Clear();
+        _modules.AddRange(panelConfigSettings.modules);
+    }
     
     public override string ToString()
     {
@@ -108,6 +143,8 @@ public class PanelConfigSettings
 public class GeneralHardwareSettings
 {
         public string sectionName { get; set; } = "// General Hardware Settings:";
+        public int? comtyp { get; set; } = 0;
+        public float? timerscale { get; set; } = 1.0f;
         public int? disablemot { get; set; } = 0;
         public int? minsliceby { get; set; } = 384;
         public int? badslicemode { get; set; } = 0;

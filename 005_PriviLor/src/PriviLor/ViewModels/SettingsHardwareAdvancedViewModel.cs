@@ -128,7 +128,7 @@ namespace PriviLor.ViewModels
 
         private void UpdateAddedPathListFromHardwareSettings()
         {
-            CurrentlyAddedFiles = new ObservableCollection<string>(_HardwareSettings.addFiles);
+            CurrentlyAddedFiles = new ObservableCollection<string>(_HardwareSettings.AddFiles);
         }
      
         private async Task LaunchLedHostActionAsync()
@@ -149,7 +149,7 @@ namespace PriviLor.ViewModels
 
         public override void RefreshCurrentValues()
         {
-            CurrentProfileToString = _HardwareSettings.currentPanelConfig.ToString();
+            CurrentProfileToString = _HardwareSettings.CurrentPanelConfig.ToString();
 
             InstalledProfiles = new ObservableCollection<string>();
 
@@ -204,12 +204,12 @@ namespace PriviLor.ViewModels
 
                 HardwareSettings tempHardwareSettings = new HardwareSettings();
                 tempHardwareSettings.UpdateAllHardwareSettings(_HardwareSettings);
-                tempHardwareSettings.addFiles.Clear();
+                tempHardwareSettings.AddFiles.Clear();
 
                 foreach (string currentFile in CurrentlyAddedFiles)
                 {
                     if (currentFile != "none")        //Clear generates "none"
-                        tempHardwareSettings.addFiles.Add(currentFile);
+                        tempHardwareSettings.AddFiles.Add(currentFile);
                 }
 
                 PanelConfigSettings? selectedPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
@@ -217,7 +217,7 @@ namespace PriviLor.ViewModels
                     selectedPanelConfig = _PanelConfigContainer.PanelConfigList[0];
 
                 
-                tempHardwareSettings.currentPanelConfig = selectedPanelConfig;
+                tempHardwareSettings.CurrentPanelConfig = selectedPanelConfig;
 
                 _HardwareSettingsService.WriteHardwareSettingsIni(pathToFile, tempHardwareSettings);
             }
@@ -331,7 +331,7 @@ namespace PriviLor.ViewModels
                 RefreshCurrentValues();
                 UpdateSelectedProfileToString();
 
-                importedHardwareSettings.currentPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
+                importedHardwareSettings.CurrentPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
 
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
                 _App.SetFooterText("Hardware Settings Imported", "", 2000);
@@ -396,24 +396,24 @@ namespace PriviLor.ViewModels
         {
             if (hasAddFilesSettingsBeenChanged == true)
             {
-                _HardwareSettings.addFiles.Clear();
+                _HardwareSettings.AddFiles.Clear();
                 foreach (string currentFile in CurrentlyAddedFiles)
                 {
                     if (currentFile != "none")      //Clear generates "none"
-                        _HardwareSettings.addFiles.Add(currentFile);
+                        _HardwareSettings.AddFiles.Add(currentFile);
                 }
                 hasAddFilesSettingsBeenChanged = false;
             }
 
             if (hasHardwareSettingsBeenImported == true)
             {
-                importedHardwareSettings.currentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
                 _HardwareSettingsService.WriteHardwareSettingsIni(_AppSettings.LedHostPath, importedHardwareSettings);
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
             }
             else
             {
-                _HardwareSettings.currentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                _HardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
                 _HardwareSettingsService.WriteHardwareSettingsIni(_AppSettings.LedHostPath, _HardwareSettings);
                 _HardwareSettings.UpdateAllHardwareSettings(_HardwareSettings);
             }

@@ -136,17 +136,17 @@ namespace PriviLor.ViewModels
                     DitherModeNames.Error_Diffusion.ToString(),
                     DitherModeNames.Ordered.ToString()
                 };
-                _userHardwareSettings = _HardwareSettings.softwareSettings.ToUserHardwareSettings();
-                if (_HardwareSettings != null && _HardwareSettings.currentPanelConfig!= null)
+                _userHardwareSettings = _HardwareSettings.SoftwareSettings.ToUserHardwareSettings();
+                if (_HardwareSettings != null && _HardwareSettings.CurrentPanelConfig!= null)
                 {
-                    CurrentProfile = _HardwareSettings.currentPanelConfig.model;
+                    CurrentProfile = _HardwareSettings.CurrentPanelConfig.model;
                 }
             }
             catch(Exception)
             {
             }
             string ditherModeString = DitherModeNames.Error_Diffusion.ToString();
-            switch (_HardwareSettings.softwareSettings.dithmode)
+            switch (_HardwareSettings.SoftwareSettings.dithmode)
             {
                 case 0:
                     ditherModeString = DitherModeNames.Error_Diffusion.ToString();
@@ -205,7 +205,7 @@ namespace PriviLor.ViewModels
             _userHardwareSettings.drawBorder = EnableBorderValue==true ? 1 : 0;
             _userHardwareSettings.gammaThresholdIndex = GammaThresholdValue;
 
-            _HardwareSettings.softwareSettings = _userHardwareSettings.ToSoftwareSettings();
+            _HardwareSettings.SoftwareSettings = _userHardwareSettings.ToSoftwareSettings();
             DIUtils.GetRequiredService<IHardwareSettingService>().WriteHardwareSettingsIni(_AppSettings.LedHostPath, _HardwareSettings);
             RefreshCurrentValues();
             _App.SetFooterText("Settings Saved");
@@ -227,7 +227,7 @@ namespace PriviLor.ViewModels
                 panelConfigSettings.SetDefault();
                 panelConfigContainer.PanelConfigList.Add(panelConfigSettings);
             }
-            _HardwareSettings.currentPanelConfig = panelConfigContainer.PanelConfigList[0];
+            _HardwareSettings.CurrentPanelConfig = panelConfigContainer.PanelConfigList[0];
             RefreshCurrentValues();
             _App.SetFooterText("Settings Defaulted");
         }

@@ -98,6 +98,8 @@ namespace PriviLor.ViewModels
         private void LoadSettingsAction()
         {
             var data = _FileIOService.LoadAppSettingsFromFile();
+            if (data == null)
+                return;
             _AppSettings.Theme.ThemeName = data.Theme.ThemeName;
             _AppSettings.UpdateTheme(data);
             RefreshCurrentValues();

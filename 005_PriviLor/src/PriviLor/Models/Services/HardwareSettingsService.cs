@@ -34,9 +34,9 @@ namespace PriviLor.Models.Services
         public HardwareSettings ReadHardwareSettingsIni(string filepath)
         {
             HardwareSettings parsedHardwareSettings = new HardwareSettings();
-            parsedHardwareSettings.addFiles = new List<string>();
-            parsedHardwareSettings.currentPanelConfig = new PanelConfigSettings();
-            parsedHardwareSettings.currentPanelConfig.modules.Clear();
+            parsedHardwareSettings.AddFiles = new List<string>();
+            parsedHardwareSettings.CurrentPanelConfig = new PanelConfigSettings();
+            parsedHardwareSettings.CurrentPanelConfig.modules.Clear();
             try
             {
                 // Read the file and parse it line by line
@@ -48,38 +48,38 @@ namespace PriviLor.Models.Services
                     {
                         if(trimmedLine.Contains($"Hardware Profile"))
                         {
-                            parsedHardwareSettings.currentPanelConfig.sectionName = trimmedLine;
+                            parsedHardwareSettings.CurrentPanelConfig.sectionName = trimmedLine;
                         }
                         else if (trimmedLine.Contains($"General Hardware Settings"))
                         {
-                            parsedHardwareSettings.generalHardwareSettings.sectionName = trimmedLine;
+                            parsedHardwareSettings.GeneralHardwareSettings.sectionName = trimmedLine;
                         }
                         else if (trimmedLine.Contains($"Software Settings"))
                         {
-                            parsedHardwareSettings.softwareSettings.sectionName = trimmedLine;
+                            parsedHardwareSettings.SoftwareSettings.sectionName = trimmedLine;
                         }
                         continue;
                     }
 
                     if (trimmedLine.StartsWith("model"))
                     {
-                        parsedHardwareSettings.currentPanelConfig.model = line.Split('=')[1].Split(';')[0].Trim();
+                        parsedHardwareSettings.CurrentPanelConfig.model = line.Split('=')[1].Split(';')[0].Trim();
                     }
                     if (trimmedLine.StartsWith("config"))
                     {
-                        parsedHardwareSettings.currentPanelConfig.config = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.config = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("offaxdist"))
                     {
-                        parsedHardwareSettings.currentPanelConfig.offaxdist = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("xsiz"))
                     {
-                        parsedHardwareSettings.currentPanelConfig.xsiz = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.xsiz = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("ysiz"))
                     {
-                        parsedHardwareSettings.currentPanelConfig.ysiz = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.ysiz = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if(trimmedLine.StartsWith("mod["))
                     {
@@ -116,55 +116,55 @@ namespace PriviLor.Models.Services
                                     break;
                             }
                         }
-                        parsedHardwareSettings.currentPanelConfig.modules.Add(new Models.Module(x0, y0, xs, ys, rot, rbswap));
+                        parsedHardwareSettings.CurrentPanelConfig.modules.Add(new Module(x0, y0, xs, ys, rot, rbswap));
                     }
                     if (trimmedLine.StartsWith("comtyp"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.comtyp = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.GeneralHardwareSettings.comtyp = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("ft_presc"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.ft_presc = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.ft_presc = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("timerscale"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.timerscale = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("minrpm"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.minrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.minrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("defrpm"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.defrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.defrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("maxrpm"))
                     {
-                        parsedHardwareSettings.generalHardwareSettings.maxrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.maxrpm = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("dithmode"))
                     {
-                        parsedHardwareSettings.softwareSettings.dithmode = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.dithmode = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("dithresh"))
                     {
-                        parsedHardwareSettings.softwareSettings.dithresh = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.dithresh = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("gammapow"))
                     {
-                        parsedHardwareSettings.softwareSettings.gammapow = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.gammapow = float.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("drawbord"))
                     {
-                        parsedHardwareSettings.softwareSettings.drawbord = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.drawbord = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("rotoffs"))
                     {
-                        parsedHardwareSettings.softwareSettings.rotoffs = int.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.rotoffs = int.Parse(line.Split('=')[1].Split(';')[0]);
                     }
                     if (trimmedLine.StartsWith("addfiles"))
                     {
-                        parsedHardwareSettings.addFiles.Add((line.Split('=')[1]).Trim());
+                        parsedHardwareSettings.AddFiles.Add((line.Split('=')[1]).Trim());
                     }
                 }
                 return parsedHardwareSettings;
@@ -183,24 +183,24 @@ namespace PriviLor.Models.Services
                 var sb = new StringBuilder();
                 sb.AppendLine(IniHeading);
                 sb.AppendLine();
-                sb.AppendLine($"\t{hardwareSettings.currentPanelConfig.sectionName}");
-                sb.AppendLine($"model={hardwareSettings.currentPanelConfig.model};");
-                sb.AppendLine($"config={hardwareSettings.currentPanelConfig.config}; offaxdist={hardwareSettings.currentPanelConfig.offaxdist}; xsiz={hardwareSettings.currentPanelConfig.xsiz}; ysiz={hardwareSettings.currentPanelConfig.ysiz}; //total pixel dimensions");
-                sb.AppendLine(hardwareSettings.currentPanelConfig.GetModuleConfigurations());
+                sb.AppendLine($"\t{hardwareSettings.CurrentPanelConfig.sectionName}");
+                sb.AppendLine($"model={hardwareSettings.CurrentPanelConfig.model};");
+                sb.AppendLine($"config={hardwareSettings.CurrentPanelConfig.config}; offaxdist={hardwareSettings.CurrentPanelConfig.offaxdist}; xsiz={hardwareSettings.CurrentPanelConfig.xsiz}; ysiz={hardwareSettings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
+                sb.AppendLine(hardwareSettings.CurrentPanelConfig.GetModuleConfigurations());
                 sb.AppendLine();
-                sb.AppendLine($"\t{hardwareSettings.generalHardwareSettings.sectionName}");
-                sb.AppendLine($"comtyp={hardwareSettings.generalHardwareSettings.comtyp};\t\t\t//0:USB, 1:FT->SPI");
-                sb.AppendLine($"ft_presc={hardwareSettings.generalHardwareSettings.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
-                sb.AppendLine($"timerscale={hardwareSettings.generalHardwareSettings.timerscale};\t\t\t// Use to calibrate crap timing of VoxieSpin vs LEDDriver. Should be near 1.0 (ex: 0.95..1.05)");
-                sb.AppendLine($"minrpm={hardwareSettings.generalHardwareSettings.minrpm}; defrpm={hardwareSettings.generalHardwareSettings.defrpm}; maxrpm={hardwareSettings.generalHardwareSettings.maxrpm}; //RPM buttons, increments of 100. DO NOT GO TOO HIGH!");
+                sb.AppendLine($"\t{hardwareSettings.GeneralHardwareSettings.sectionName}");
+                sb.AppendLine($"comtyp={hardwareSettings.GeneralHardwareSettings.comtyp};\t\t\t//0:USB, 1:FT->SPI");
+                sb.AppendLine($"ft_presc={hardwareSettings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
+                sb.AppendLine($"timerscale={hardwareSettings.GeneralHardwareSettings.timerscale};\t\t\t// Use to calibrate crap timing of VoxieSpin vs LEDDriver. Should be near 1.0 (ex: 0.95..1.05)");
+                sb.AppendLine($"minrpm={hardwareSettings.CurrentPanelConfig.minrpm}; defrpm={hardwareSettings.CurrentPanelConfig.defrpm}; maxrpm={hardwareSettings.CurrentPanelConfig.maxrpm}; //RPM buttons, increments of 100. DO NOT GO TOO HIGH!");
                 sb.AppendLine();
-                sb.AppendLine($"\t{hardwareSettings.softwareSettings.sectionName}");
-                sb.AppendLine($"dithmode={hardwareSettings.softwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
-                sb.AppendLine($"dithresh={hardwareSettings.softwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
-                sb.AppendLine($"gammapow={hardwareSettings.softwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
-                sb.AppendLine($"drawbord={hardwareSettings.softwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
+                sb.AppendLine($"\t{hardwareSettings.SoftwareSettings.sectionName}");
+                sb.AppendLine($"dithmode={hardwareSettings.SoftwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
+                sb.AppendLine($"dithresh={hardwareSettings.SoftwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
+                sb.AppendLine($"gammapow={hardwareSettings.SoftwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
+                sb.AppendLine($"drawbord={hardwareSettings.SoftwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
                 sb.AppendLine();
-                foreach (string file in hardwareSettings.addFiles)
+                foreach (string file in hardwareSettings.AddFiles)
                 {
                     sb.AppendLine($"addfiles={file}");
                 }

@@ -3,7 +3,7 @@ using Avalonia.Input;
 using Avalonia.Markup.Xaml;
 using Newtonsoft.Json;
 using System.Net.Http;
-using PriviLor.ViewModels.MainPageViewModels.LibraryViewModels;
+using PriviLor.ViewModels;
 
 
 namespace PriviLor.Views;
