@@ -126,9 +126,15 @@ public class AppTests
         Assert.True(start.Lifetime.RequestShutdown());
     }
 
+    /// <summary>Waits for what the app writes in the background (a file it is still writing counts as not yet).</summary>
     internal static async Task WaitFor(Func<bool> condition)
     {
-        for (int i = 0; i < 200 && !condition(); i++)
+        bool Met()
+        {
+            try { return condition(); }
+            catch (IOException) { return false; }
+        }
+        for (int i = 0; i < 200 && !Met(); i++)
             await Task.Delay(10);
         Assert.True(condition());
     }

@@ -5,7 +5,11 @@ using Avalonia.Data.Core.Plugins;
 using Avalonia.Headless;
 using Avalonia.ReactiveUI;
 using System.Reflection;
+using Avalonia.Platform.Storage;
 using PriviLor.Models;
+using PriviLor.Models.Services;
+using Splat;
+using ZALNERIX_Common.DTOs;
 using PriviLor.ViewModels;
 using PriviLor.Views;
 
@@ -75,17 +79,85 @@ public sealed class PriviLorStart
     }
 
     public string AppDataFile(string name) => File.ReadAllText(Path.Combine(AppData, name));
+
+    /// <summary>Writes PanelProfiles.json (before a start) with one default profile per model, xsiz 64 times its place.</summary>
+    public PriviLorStart WriteProfiles(params string[] models)
+    {
+        var container = new PanelConfigContainer();
+        foreach (var model in models)
+            container.PanelConfigList.Add(new PanelConfigSettings { model = model, xsiz = 64 * (container.PanelConfigList.Count + 1) });
+        Directory.CreateDirectory(AppData);
+        new JsonService().WriteJsonFile(Path.Combine(AppData, "PanelProfiles.json"), container);
+        return this;
+    }
+
+    /// <summary>The Hardware Advanced page made as SettingsViewModel makes it, over file pickers that answer what the test sets.</summary>
+    public SettingsHardwareAdvancedViewModel AdvancedPage(out Pickers pickers)
+    {
+        pickers = Pickers.Over(DIUtils.GetRequiredService<IFileIOService>());
+        Locator.CurrentMutable.RegisterConstant((IFileIOService)(object)pickers, typeof(IFileIOService));
+        return new SettingsHardwareAdvancedViewModel();
+    }
+}
+
+/// <summary>The app's IFileIOService with its file and folder pickers answering Picked (a path) instead of asking a user.</summary>
+public class Pickers : DispatchProxy
+{
+    private IFileIOService _service = null!;
+    public string? Picked { get; set; }
+
+    public static Pickers Over(IFileIOService service)
+    {
+        var pickers = (Pickers)(object)Create<IFileIOService, Pickers>();
+        pickers._service = service;
+        return pickers;
+    }
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
+    {
+        "DoOpenFolderPickerAsync" => Task.FromResult(Picked == null ? null : Bag.Of<IStorageFolder>(("Path", new Uri(Picked)))),
+        "DoOpenFilePickerAsync" or "DoSaveFilePickerAsync" => Task.FromResult(Picked == null ? null : Bag.Of<IStorageFile>(("Path", new Uri(Picked)))),
+        _ => method.Invoke(_service, args)
+    };
+}
+
+/// <summary>
+/// An object of an interface Avalonia does not let user code implement: its properties kept in a bag, calls answered by Call.
+/// </summary>
+public class Bag : DispatchProxy
+{
+    private readonly Dictionary<string, object?> _properties = new();
+
+    public static T Of<T>(params (string Name, object? Value)[] properties) where T : class
+    {
+        var bag = Create<T, Bag>();
+        foreach (var (name, value) in properties)
+            ((Bag)(object)bag)._properties[name] = value;
+        return bag;
+    }
+
+    public object? this[string name] => _properties.GetValueOrDefault(name);
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args)
+    {
+        if (method!.Name.StartsWith("get_"))
+            return _properties.GetValueOrDefault(method.Name[4..]);
+        if (method.Name.StartsWith("set_"))
+            _properties[method.Name[4..]] = args![0];
+        return Call(method.Name, args);
+    }
+
+    protected virtual object? Call(string name, object?[]? args) => null;
 }
 
 /// <summary>
 /// The desktop lifetime the start hands the main window to (Avalonia's own one would stop the test dispatcher on Shutdown).
 /// </summary>
-public class TestLifetime : DispatchProxy
+public class TestLifetime : Bag
 {
-    private readonly Dictionary<string, object?> _properties = new();
     private EventHandler<ShutdownRequestedEventArgs>? _shutdownRequested;
     public int ShutdownCalls { get; private set; }
-    public Window? MainWindow => _properties.GetValueOrDefault("MainWindow") as Window;
+    public Window? MainWindow => this["MainWindow"] as Window;
 
     public static TestLifetime Create() => (TestLifetime)(object)Create<IClassicDesktopStyleApplicationLifetime, TestLifetime>();
 
@@ -97,22 +169,12 @@ public class TestLifetime : DispatchProxy
         return !e.Cancel;
     }
 
-    protected override object? Invoke(MethodInfo? method, object?[]? args)
+    protected override object? Call(string name, object?[]? args)
     {
-        switch (method!.Name)
-        {
-            case "add_ShutdownRequested":
-                _shutdownRequested += (EventHandler<ShutdownRequestedEventArgs>)args![0]!;
-                break;
-            case "Shutdown":
-                ShutdownCalls++;
-                break;
-            case var name when name.StartsWith("set_"):
-                _properties[name[4..]] = args![0];
-                break;
-            case var name when name.StartsWith("get_"):
-                return _properties.GetValueOrDefault(name[4..]);
-        }
+        if (name == "add_ShutdownRequested")
+            _shutdownRequested += (EventHandler<ShutdownRequestedEventArgs>)args![0]!;
+        if (name == "Shutdown")
+            ShutdownCalls++;
         return null;
     }
 }

@@ -121,12 +121,12 @@ namespace PriviLor {
             
             // Trying to load LedHost.ini
             Trace.WriteLine("Attempting to read the LedHost.ini...");
-            var ledHostPath = Path.Combine(fileIOService.GetFilePath(IFileIOService.FilePaths.Runtime), "LedHost.ini");
+            var ledHostPath = appSettings.LedHostPath;
             var fileLoadHadwareSettings = _hardwareService.ReadHardwareSettingsIni(ledHostPath);
             if(fileLoadHadwareSettings == null)
             {
                 Trace.WriteLine("Couldn't load LedHost.ini making a default");
-                hardwareSettings.CurrentPanelConfig = _panelContainer.PanelConfigList[0];
+                hardwareSettings.CurrentPanelConfig.UpdateSettings(_panelContainer.PanelConfigList[0]);
             }
             else
             {

@@ -10,6 +10,7 @@ using PriviLor.Models;
 using PriviLor.Models.Services;
 using Avalonia.Platform.Storage;
 using System.Runtime;
+using System.IO;
 
 
 
@@ -121,6 +122,7 @@ namespace PriviLor.ViewModels
         private void ClearAllPathsAction()
         {
             CurrentlyAddedFiles.Clear();
+            hasAddFilesSettingsBeenChanged = true;
             _App.SetFooterText("Additional paths cleared", "", 2000);
             NewPathString = null;
         }
@@ -129,13 +131,14 @@ namespace PriviLor.ViewModels
         private void UpdateAddedPathListFromHardwareSettings()
         {
             CurrentlyAddedFiles = new ObservableCollection<string>(_HardwareSettings.AddFiles);
+            this.RaisePropertyChanged(nameof(CurrentlyAddedFiles));
         }
      
         private async Task LaunchLedHostActionAsync()
         {
-            IProgramLauncher programLauncher = new ProgramLauncher();
+            IProgramLauncher programLauncher = DIUtils.GetRequiredService<IProgramLauncher>();
 
-            string ledHostFileName = _FileIOService.GetFilePath(IFileIOService.FilePaths.Utilities) + "LedHost.exe";
+            string ledHostFileName = Path.Combine(_FileIOService.GetFilePath(IFileIOService.FilePaths.Utilities) ?? "", "LedHost.exe");
 
             ProcessStartInfo processStartInfo = new ProcessStartInfo
             {
@@ -144,7 +147,8 @@ namespace PriviLor.ViewModels
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
-            await programLauncher.LaunchAppAsync(processStartInfo);
+            if (!await programLauncher.LaunchAppAsync(processStartInfo))
+                _App.SetFooterText("LedHost could not be started: " + ledHostFileName, "", 4000);
         }
 
         public override void RefreshCurrentValues()
@@ -163,8 +167,7 @@ namespace PriviLor.ViewModels
 
             if (SelectedInstalledProfile == null)
                 SelectedInstalledProfile = InstalledProfiles[0];
-          
-            SelectedInstalledProfile = InstalledProfiles[0];
+            this.RaisePropertyChanged(nameof(InstalledProfiles));
         }
 
         private void UpdateSelectedProfileToString()
@@ -273,7 +276,7 @@ namespace PriviLor.ViewModels
                     selectedFolderPathStr = _FileIOService.GetRelativePath(selectedFolderPathStr, _FileIOService.GetFilePath(IFileIOService.FilePaths.Runtime));
 
 
-                string pathToFile = selectedFolderPathStr+ "\\*.*";
+                string pathToFile = Path.Join(selectedFolderPathStr, "*.*");
 
                 await AddToPath(pathToFile);
                 _App.SetFooterText("Folder Added to LedHost Paths", "", 2000);
@@ -326,14 +329,18 @@ namespace PriviLor.ViewModels
                 string pathToFile = storageFile.Path.LocalPath;
 
                 importedHardwareSettings = _HardwareSettingsService.ReadHardwareSettingsIni(pathToFile);
+                if (importedHardwareSettings == null)
+                    return;
                 hasHardwareSettingsBeenImported = true;
 
                 RefreshCurrentValues();
                 UpdateSelectedProfileToString();
 
-                importedHardwareSettings.CurrentPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
+                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
 
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
+                UpdateAddedPathListFromHardwareSettings();
+                RefreshCurrentValues();
                 _App.SetFooterText("Hardware Settings Imported", "", 2000);
             }
             catch (Exception ex) { }
@@ -358,6 +365,8 @@ namespace PriviLor.ViewModels
                 string pathToFile = storageFile.Path.LocalPath;
 
                 importedPanelConfigContainer  = _HardwareSettingsService.LoadPanelConfigSettings(pathToFile);
+                if (importedPanelConfigContainer == null)
+                    return;
                 hasPanelSettingsBeenImported = true;
 
                 _PanelConfigContainer.UpdateSettings(importedPanelConfigContainer);
@@ -408,8 +417,10 @@ namespace PriviLor.ViewModels
             if (hasHardwareSettingsBeenImported == true)
             {
                 importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                importedHardwareSettings.AddFiles = _HardwareSettings.AddFiles;
                 _HardwareSettingsService.WriteHardwareSettingsIni(_AppSettings.LedHostPath, importedHardwareSettings);
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
+                hasHardwareSettingsBeenImported = false;
             }
             else
             {
@@ -421,6 +432,7 @@ namespace PriviLor.ViewModels
             if(hasPanelSettingsBeenImported == true)
             {
                 _HardwareSettingsService.SavePanelConfigSettings(_FileIOService.GetFilePath(IFileIOService.FilePaths.HardwarePanelConfigJson), importedPanelConfigContainer);
+                hasPanelSettingsBeenImported = false;
             }
             UpdateAddedPathListFromHardwareSettings();
             RefreshCurrentValues();

@@ -136,6 +136,7 @@ namespace PriviLor.ViewModels
                     DitherModeNames.Error_Diffusion.ToString(),
                     DitherModeNames.Ordered.ToString()
                 };
+                this.RaisePropertyChanged(nameof(DitherModes));
                 _userHardwareSettings = _HardwareSettings.SoftwareSettings.ToUserHardwareSettings();
                 if (_HardwareSettings != null && _HardwareSettings.CurrentPanelConfig!= null)
                 {
@@ -220,14 +221,14 @@ namespace PriviLor.ViewModels
         private void LoadDefaultSettingsAction()
         {
             var panelConfigContainer = DIUtils.GetRequiredService<PanelConfigContainer>();
-            _HardwareSettings = new HardwareSettings();
+            _HardwareSettings.UpdateAllHardwareSettings(new HardwareSettings());
             if(panelConfigContainer.PanelConfigList.Count == 0)
             {
                 var panelConfigSettings = new PanelConfigSettings();
                 panelConfigSettings.SetDefault();
                 panelConfigContainer.PanelConfigList.Add(panelConfigSettings);
             }
-            _HardwareSettings.CurrentPanelConfig = panelConfigContainer.PanelConfigList[0];
+            _HardwareSettings.CurrentPanelConfig.UpdateSettings(panelConfigContainer.PanelConfigList[0]);
             RefreshCurrentValues();
             _App.SetFooterText("Settings Defaulted");
         }

@@ -3,6 +3,7 @@ using ReactiveUI;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -41,7 +42,8 @@ namespace PriviLor.Models.Services
             {
                 // Read the file and parse it line by line
                 var iniFile = File.ReadAllLines(filepath);
-                foreach (var line in iniFile)
+                // Several keys may share a line (key=value; key=value;), module lines are read whole
+                foreach (var line in iniFile.SelectMany(l => l.TrimStart().StartsWith("mod[") ? new[] { l } : l.Split(';')))
                 {
                     var trimmedLine = line.Trim();
                     if (trimmedLine.StartsWith("//"))
@@ -71,7 +73,7 @@ namespace PriviLor.Models.Services
                     }
                     if (trimmedLine.StartsWith("offaxdist"))
                     {
-                        parsedHardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(line.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                     }
                     if (trimmedLine.StartsWith("xsiz"))
                     {
@@ -128,7 +130,7 @@ namespace PriviLor.Models.Services
                     }
                     if (trimmedLine.StartsWith("timerscale"))
                     {
-                        parsedHardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(line.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                     }
                     if (trimmedLine.StartsWith("minrpm"))
                     {
@@ -152,7 +154,7 @@ namespace PriviLor.Models.Services
                     }
                     if (trimmedLine.StartsWith("gammapow"))
                     {
-                        parsedHardwareSettings.SoftwareSettings.gammapow = float.Parse(line.Split('=')[1].Split(';')[0]);
+                        parsedHardwareSettings.SoftwareSettings.gammapow = float.Parse(line.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                     }
                     if (trimmedLine.StartsWith("drawbord"))
                     {
@@ -185,20 +187,21 @@ namespace PriviLor.Models.Services
                 sb.AppendLine();
                 sb.AppendLine($"\t{hardwareSettings.CurrentPanelConfig.sectionName}");
                 sb.AppendLine($"model={hardwareSettings.CurrentPanelConfig.model};");
-                sb.AppendLine($"config={hardwareSettings.CurrentPanelConfig.config}; offaxdist={hardwareSettings.CurrentPanelConfig.offaxdist}; xsiz={hardwareSettings.CurrentPanelConfig.xsiz}; ysiz={hardwareSettings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"config={hardwareSettings.CurrentPanelConfig.config}; offaxdist={hardwareSettings.CurrentPanelConfig.offaxdist}; xsiz={hardwareSettings.CurrentPanelConfig.xsiz}; ysiz={hardwareSettings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
                 sb.AppendLine(hardwareSettings.CurrentPanelConfig.GetModuleConfigurations());
                 sb.AppendLine();
                 sb.AppendLine($"\t{hardwareSettings.GeneralHardwareSettings.sectionName}");
-                sb.AppendLine($"comtyp={hardwareSettings.GeneralHardwareSettings.comtyp};\t\t\t//0:USB, 1:FT->SPI");
-                sb.AppendLine($"ft_presc={hardwareSettings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
-                sb.AppendLine($"timerscale={hardwareSettings.GeneralHardwareSettings.timerscale};\t\t\t// Use to calibrate crap timing of VoxieSpin vs LEDDriver. Should be near 1.0 (ex: 0.95..1.05)");
-                sb.AppendLine($"minrpm={hardwareSettings.CurrentPanelConfig.minrpm}; defrpm={hardwareSettings.CurrentPanelConfig.defrpm}; maxrpm={hardwareSettings.CurrentPanelConfig.maxrpm}; //RPM buttons, increments of 100. DO NOT GO TOO HIGH!");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"comtyp={hardwareSettings.GeneralHardwareSettings.comtyp};\t\t\t//0:USB, 1:FT->SPI");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"ft_presc={hardwareSettings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"timerscale={hardwareSettings.GeneralHardwareSettings.timerscale};\t\t\t// Use to calibrate crap timing of VoxieSpin vs LEDDriver. Should be near 1.0 (ex: 0.95..1.05)");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"minrpm={hardwareSettings.CurrentPanelConfig.minrpm}; defrpm={hardwareSettings.CurrentPanelConfig.defrpm}; maxrpm={hardwareSettings.CurrentPanelConfig.maxrpm}; //RPM buttons, increments of 100. DO NOT GO TOO HIGH!");
                 sb.AppendLine();
                 sb.AppendLine($"\t{hardwareSettings.SoftwareSettings.sectionName}");
-                sb.AppendLine($"dithmode={hardwareSettings.SoftwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
-                sb.AppendLine($"dithresh={hardwareSettings.SoftwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
-                sb.AppendLine($"gammapow={hardwareSettings.SoftwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
-                sb.AppendLine($"drawbord={hardwareSettings.SoftwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"dithmode={hardwareSettings.SoftwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"dithresh={hardwareSettings.SoftwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"gammapow={hardwareSettings.SoftwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"rotoffs={hardwareSettings.SoftwareSettings.rotoffs};\t\t\t//Offset default angle in degrees (add to IR sensor)");
+                sb.AppendLine(CultureInfo.InvariantCulture, $"drawbord={hardwareSettings.SoftwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
                 sb.AppendLine();
                 foreach (string file in hardwareSettings.AddFiles)
                 {
