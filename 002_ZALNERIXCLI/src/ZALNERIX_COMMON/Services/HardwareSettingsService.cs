@@ -114,6 +114,14 @@ public class HardwareSettingsService : IHardwareSettingsService
                         }
                         else
                         {
+                            if (_parameter.Contains("comtyp="))
+                            {
+                                hardwareSettings.GeneralHardwareSettings.comtyp = int.Parse(parameter.Split('=')[1].Split(';')[0]);
+                            }
+                            if (_parameter.Contains("timerscale="))
+                            {
+                                hardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(parameter.Split('=')[1].Split(';')[0]);
+                            }
                             if (_parameter.Contains("disablemot="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.disablemot = int.Parse(parameter.Split('=')[1].Split(';')[0]);
@@ -281,6 +289,7 @@ public class HardwareSettingsService : IHardwareSettingsService
             fileContentBuilder.AppendLine();
             
             fileContentBuilder.AppendLine($"\t{settings.GeneralHardwareSettings.sectionName}");
+            fileContentBuilder.AppendLine($"comtyp={settings.GeneralHardwareSettings.comtyp}; timerscale={settings.GeneralHardwareSettings.timerscale};");
             fileContentBuilder.AppendLine($"disablemot={settings.GeneralHardwareSettings.disablemot};\t\t\t//Global motor disable");
             fileContentBuilder.AppendLine($"badslicemode={settings.GeneralHardwareSettings.badslicemode};\t\t\t//0=clear slice, 1=retain old slice (for missed packets)");
             fileContentBuilder.AppendLine($"minsliceby={settings.GeneralHardwareSettings.minsliceby};\t\t\t//<=256:bad; 288:almost works, 320:seems ok; 384:definitely safe\n");
