@@ -385,6 +385,7 @@ namespace Sollarex
                         ledWin.Dispose();
                         while (NativeMethods.FreeLibrary(LedWinHandle)) { }; //loop the freeing of the library (it keeps a reference count of each has been called)
                         LedWinHandle = IntPtr.Zero;       //Oh & make sure to pass it the handle back so we don't use any invalid handles
+                        ledWin = null;                    //its delegates point into the freed DLL (GetDLLPathInfo asks ledWin while loading again)
                         LogToFile("Freed LedWin.DLL handle ( ledWinCS.Dispose() )& Set Handle to IntPtr.Zero");
                     }
 
