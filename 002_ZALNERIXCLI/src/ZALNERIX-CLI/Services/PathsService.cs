@@ -46,11 +46,24 @@ namespace ALNERIX.Services
         }
         public string GetPathFromReg(ZALNERIX_PATHS folderName)
         {
-            string value_name = folderName switch
+            string value_name = RegistryValueName(folderName);
+            
+            if (_registryService.ValueExists(_zalnerixRegKeyPath, value_name) == false)
+            {
+                return "not found";
+            }
+
+            return _registryService.GetValue(_zalnerixRegKeyPath, value_name);
+        }
+
+        // the registry value a path is kept under, for reading and writing alike
+        private static string RegistryValueName(ZALNERIX_PATHS folderName)
+        {
+            return folderName switch
             {
                 ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH => "ZALNERIX_APPLICATIONS_PATH",
                 ZALNERIX_PATHS.ZALNERIX_INSTALL_PATH => "ZALNERIX_INSTALL_PATH",
-                ZALNERIX_PATHS.ZALNERIX_LIGHTHOUSE_PATH => "ZALNERIX_LIGHTHOUSE_PATH",
+                ZALNERIX_PATHS.ZALNERIX_LIGHTHOUSE_PATH => "ZALNERIX_UTILITIES_PATH",
                 ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH => "ZALNERIX_MEDIA_PATH",
                 ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH => "ZALNERIX_RUNTIME_PATH",
                 ZALNERIX_PATHS.ZALNERIX_SDK_PATH => "ZALNERIX_SDK_PATH",
@@ -60,13 +73,6 @@ namespace ALNERIX.Services
                 ZALNERIX_PATHS.ZALNERIX_SHORTCUTS_PATH => "ZALNERIX_SHORTCUTS_PATH",
                 _ => throw new ArgumentOutOfRangeException(nameof(folderName), folderName, null)
             };
-            
-            if (_registryService.ValueExists(_zalnerixRegKeyPath, value_name) == false)
-            {
-                return "not found";
-            }
-
-            return _registryService.GetValue(_zalnerixRegKeyPath, value_name);
         }
 
         public string FindPathFromZALNERIXFile(string fileName, bool alwaysLookLocalFirst = false)
@@ -143,7 +149,7 @@ namespace ALNERIX.Services
                 path += Path.DirectorySeparatorChar;
             }
 
-            _registryService.SetValue(_zalnerixRegKeyPath, field.ToString(), path);
+            _registryService.SetValue(_zalnerixRegKeyPath, RegistryValueName(field), path);
 
             return 0;
         }

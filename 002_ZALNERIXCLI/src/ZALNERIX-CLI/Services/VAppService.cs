@@ -26,11 +26,12 @@ namespace ALNERIX.Services
             Dictionary<string, VApp> results = new Dictionary<string, VApp>();
             
             //get the list of app folders...
-            if (_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH) == "not found")
+            string libraryPath = _pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH);
+            if (libraryPath == "not found")
             {
                 throw new DirectoryNotFoundException("ZALNERIX applications path not found.");
             }
-            string[] folders = Directory.GetDirectories(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_APPLICATIONS_PATH));
+            string[] folders = Directory.GetDirectories(libraryPath);
             
             foreach(string folder in folders) {
 

@@ -24,11 +24,12 @@ namespace ALNERIX.Services
             Dictionary<string, VMedia> results = new Dictionary<string, VMedia>();
             
             //get the list of app folders...
-            if (_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH) == "not found")
+            string libraryPath = _pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH);
+            if (libraryPath == "not found")
             {
                 throw new DirectoryNotFoundException("ZALNERIX media path not found.");
             }
-            string[] folders = Directory.GetDirectories(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH));
+            string[] folders = Directory.GetDirectories(libraryPath);
             
             foreach(string folder in folders) {
 
