@@ -25,7 +25,8 @@ public class HardwareSettings
     public Dictionary<string, string> RawValues { get; set; } = new ();
 
     /// <summary>
-    /// Takes every value of the given settings (copies: later edits of either leave the other alone).
+    /// Takes every value of the given settings: the panel profile, files and raw values as copies,
+    /// the general and software settings as the same objects (the pages replace those whole).
     /// </summary>
     public void UpdateAllHardwareSettings(HardwareSettings? hardwareSettings)
     {

@@ -69,10 +69,13 @@ namespace Assets.Scripts.ReactiveEffects.Base
                 return;
             }
             analysedFrame = Time.frameCount;
-            left = new float[spectrumSize];
-            right = new float[spectrumSize];
-            raw = new float[spectrumSize];
-            postScaled = new float[spectrumSize];
+            if (raw == null || raw.Length != spectrumSize)
+            {
+                left = new float[spectrumSize];
+                right = new float[spectrumSize];
+                raw = new float[spectrumSize];
+                postScaled = new float[spectrumSize];
+            }
             AudioListener.GetSpectrumData(left, 0, FFTWindow.Blackman);
             AudioListener.GetSpectrumData(right, 1, FFTWindow.Blackman);
 
