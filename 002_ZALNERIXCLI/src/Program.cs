@@ -20,7 +20,7 @@ public static class Program
             var packageService = new PackageService(pathsService, fileService, packageDetailsService, appSettings);
             var appService = new VAppService(pathsService, packageDetailsService, packageService, fileService);
             var mediaService = new VMediaService(pathsService, packageDetailsService, packageService, fileService);
-            var processLaunchService = new ProcessLaunchService(appService);
+            var processLaunchService = new ProcessLaunchService(appService, pathsService, new HardwareSettingsService());
             using var ledHostService = new LedHostService(pathsService);
             using var ledWinService = new LedWinService(pathsService);
 

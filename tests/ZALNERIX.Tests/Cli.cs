@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Formats.Tar;
 using System.IO.Compression;
 using ALNERIX;
@@ -46,6 +47,17 @@ public sealed class Cli : IDisposable
         return output.ToString();
     }
 
+    // the CLI in a process of its own, as a user starts it: what it and the programs it starts print
+    public string RunProcess(params string[] args)
+    {
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, ArgumentList = { Path.Combine(AppContext.BaseDirectory, "ZALNERIX.dll") } };
+        args.ToList().ForEach(start.ArgumentList.Add);
+        using var process = Process.Start(start)!;
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+
     // runtime, packages, shortcuts, media and applications folders set up the way a user does it
     public void Library()
     {
@@ -88,8 +100,8 @@ public sealed class Cli : IDisposable
         $$"""{ "Name": "{{packageId}} app", "PackageId": "{{packageId}}", "Version": "{{version}}", "Type": "application", "ExecutableFile": "run.sh"{{extra}} }""",
         ("run.sh", "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/ran.txt\"\n"));
 
-    public string Media(string file) => Package(file,
-        """{ "Name": "Cube", "PackageId": "cube", "Version": "1.0", "Type": "media", "DefaultViewer": "modelview", "MediaFileTypes": [".obj"], "LaunchParams": [ { "WriteFile": "view.cfg|models={fullpath}" } ] }""",
+    public string Media(string file, string viewer = "modelview") => Package(file,
+        $$"""{ "Name": "Cube", "PackageId": "cube", "Version": "1.0", "Type": "media", "DefaultViewer": "{{viewer}}", "MediaFileTypes": [".obj"], "LaunchParams": [ { "WriteFile": "view.cfg|models={fullpath}" } ] }""",
         ("cube.obj", "v 0 0 0\n"));
 
     public void Dispose()

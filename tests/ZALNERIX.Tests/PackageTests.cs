@@ -77,6 +77,18 @@ public class PackageTests : IDisposable
         Assert.Empty(Directory.GetFiles(_cli.In("packages", "queued")));
     }
 
+    [Theory]
+    [InlineData("hello-1.0.vpk")]
+    [InlineData("hello")]
+    public void PackageInstall_FindsAQueuedPackageByItsFileNameOrPackageId(string name)
+    {
+        Queued(_cli.App("hello-1.0.vpk", "hello", "1.0"));
+
+        _cli.Run("package", "install", name);
+
+        Assert.True(File.Exists(_cli.In("apps", "hello", "run.sh")));
+    }
+
     [Fact]
     public void PackageInstall_ANewerVersionReplacesTheOlderOneAndAnOlderGoesToCache()
     {
@@ -113,16 +125,34 @@ public class PackageTests : IDisposable
         Assert.False(File.Exists(_cli.In("shortcuts", "Cube.lnk")));
     }
 
-    [Fact]
-    public void MediaRun_LaunchesTheViewerAppWithTheMediaPath()
+    [Theory]
+    [InlineData("modelview")]
+    [InlineData("voxatron")]
+    public void MediaRun_LaunchesTheViewerAppWithTheMediaPath(string viewer)
     {
-        _cli.Run("package", "install", _cli.App("modelview.zip", "modelview", "1.0"));
-        _cli.Run("package", "install", _cli.Media("cube.vpk"));
+        _cli.Run("package", "install", _cli.App(viewer + ".zip", viewer, "1.0"));
+        _cli.Run("package", "install", _cli.Media("cube.vpk", viewer));
 
         _cli.Run("media", "run", "cube", "0");
 
-        Assert.Equal($"-batchmode -modelspath={_cli.In("media", "cube")}\n", File.ReadAllText(_cli.In("apps", "modelview", "ran.txt")));
+        Assert.Equal($"-batchmode -modelspath={_cli.In("media", "cube")}\n", File.ReadAllText(_cli.In("apps", viewer, "ran.txt")));
         Assert.Equal($"models={_cli.In("media", "cube")}", File.ReadAllText(_cli.In("media", "cube", "view.cfg")));
+    }
+
+    [Fact]
+    public void MediaRun_LedHostAddsTheMediaFolderToLedHostIniOnceAndStartsLedHostWhichPrintsIt()
+    {
+        _cli.Set("ZALNERIX_UTILITIES_PATH", _cli.In("utilities"));
+        Directory.CreateDirectory(_cli.In("utilities"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "LedHost.exe"), _cli.In("utilities", "LedHost.exe"));
+        File.WriteAllText(_cli.In("runtime", "LedHost.ini"), "[LEDHOST]\n// Lab unit\n");
+        _cli.Run("package", "install", _cli.Media("cube.vpk", "ledhost"));
+
+        _cli.RunProcess("media", "run", "cube");
+        string output = _cli.RunProcess("media", "run", "cube");
+
+        Assert.Contains($"LedHost stand-in started in {_cli.In("utilities")}", output);
+        Assert.Single(output.Split('\n'), line => line == $"addfiles={_cli.In("media", "cube", "*.*")}");
     }
 
     [Fact]

@@ -104,6 +104,14 @@ public class StartTests : IDisposable
     }
 
     [Fact]
+    public void HardwareSetAndGet_MinSliceBy()
+    {
+        _cli.Run("system", "hardware", "-set", "minsliceby=288");
+
+        Assert.Contains("minsliceby : 288", _cli.Run("system", "hardware", "-get", "minsliceby="));
+    }
+
+    [Fact]
     public void Profiles_AreExportedListedAndApplied()
     {
         _cli.Run("system", "hardware", "-exportprofile", _cli.In("runtime", "profiles", "Fast.ini"));

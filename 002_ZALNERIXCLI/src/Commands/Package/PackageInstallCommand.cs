@@ -58,7 +58,7 @@ namespace ALNERIX.Commands
                     {
                         packagePath = arg;
                     }
-                    else if (arg.Contains("*"))
+                    else
                     {
                         packagePath = _packageService.FindFirstPackagePath(arg);
                     }

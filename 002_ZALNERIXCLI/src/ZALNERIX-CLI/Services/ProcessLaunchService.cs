@@ -2,15 +2,21 @@ using ALNERIX.DTOs;
 using System.Diagnostics;
 using ALNERIX.Interfaces;
 using ALNERIX.PackageEnums;
+using ZALNERIX_Common.DTOs;
+using ZALNERIX_Common.Interfaces;
 
 namespace ALNERIX.Services
 {
     public class ProcessLaunchService : IProcessLaunchService
     {
         private readonly IVAppService _appService;
-        public ProcessLaunchService(IVAppService appService)
+        private readonly IPathsService _pathsService;
+        private readonly IHardwareSettingsService _hardwareSettingsService;
+        public ProcessLaunchService(IVAppService appService, IPathsService pathsService, IHardwareSettingsService hardwareSettingsService)
         {
             _appService = appService;
+            _pathsService = pathsService;
+            _hardwareSettingsService = hardwareSettingsService;
         }
         public string Launch(string executablePath, string[]? arguments = null, ProcessStartInfo? startInfo = null)
         {
@@ -255,10 +261,41 @@ namespace ALNERIX.Services
                         args = [.. args.Concat(new string[] { "-batchmode" })];
                         args = [.. args.Concat(new string[] { "-modelspath=" + '"' + media.Path + '"' })];
                     }
-                    break;
+
+                    VApp voxatron_query = new VApp();
+                    voxatron_query.ResetProperties();
+                    voxatron_query.PackageId = "voxatron";
+                    VApp? voxatron = _appService.FindFirstInstalledApp(voxatron_query);
+
+                    if (voxatron == null)
+                    {
+                        return Theme.WriteErrorLine("Voxatron not found... cannot launch " + media.Name);
+                    }
+                    return LaunchApp(voxatron, args);
                 
                 case VPACK_META_MEDIA_VIEWER_TYPES.VPACK_META_MEDIA_VIEWER_LEDHOST:
-                    throw new NotImplementedException("Ledhost viewer not implemented yet");
+                    Theme.WriteLine("Opening " + media.Name + "... in LedHost");
+                    // show the media folder in LedHost.exe through the addfiles of LedHost.ini, as Hardware Advanced in PriviLor does
+                    string ledHostIni = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), "LedHost.ini");
+                    HardwareSettings? hardwareSettings = _hardwareSettingsService.ReadHardwareSettingsIni(ledHostIni);
+                    if (hardwareSettings == null)
+                    {
+                        return Theme.WriteErrorLine("LedHost.ini file not found at " + ledHostIni);
+                    }
+                    string mediaFiles = Path.Join(media.Path, "*.*");
+                    if (!hardwareSettings.AddFiles.Contains(mediaFiles))
+                    {
+                        hardwareSettings.AddFiles.Add(mediaFiles);
+                        _hardwareSettingsService.WriteHardwareSettingsIni(ledHostIni, hardwareSettings);
+                    }
+
+                    string utilitiesPath = _pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_UTILITIES_PATH);
+                    string ledHostExe = Path.Join(utilitiesPath, "LedHost.exe");
+                    if (!File.Exists(ledHostExe))
+                    {
+                        return Theme.WriteErrorLine("LedHost.exe not found at " + ledHostExe + "... cannot launch " + media.Name);
+                    }
+                    return Launch(ledHostExe, startInfo: new ProcessStartInfo(ledHostExe) { WorkingDirectory = utilitiesPath, UseShellExecute = useShell });
                 
                 default:
                     Theme.WriteLine("Default viewer not found for " + media.Name+ "... using default viewer");

@@ -25,6 +25,7 @@ public class HardwareSettingsService : IHardwareSettingsService
             "timerscale" => "float",
             "disablemot" => "int",
             "badslicemode" => "int",
+            "minsliceby" => "int",
             "dithmode" => "int",
             "dithresh" => "int",
             "gammapow" => "float",
