@@ -1,8 +1,12 @@
 /* Stand-in for LedHost.dll, the rotating-LED display device. Headless: what each frame draws is recorded as voxels
    (x, y, z, colour; polar calls at x = depth*cos(angle), y = depth*sin(angle), z = height, angle 0..65535 a turn),
    vxl_saveply writes them as a PLY file and vxl_rend2d projects them into LedWin's 2D buffer for the emulator view.
-   Space navs are read from LedInput.txt (see vxl.h). */
+   Space navs are read from LedInput.txt (see vxl.h). vxl_init reads the LedHost.ini beside this LedHost.dll, else the
+   one in the current folder. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <math.h>
+#include <stddef.h>
 #include <stdlib.h>
 #include <string.h>
 #include "vxl.h"
@@ -50,6 +54,75 @@ static int rgb(int col)
     return col & 0xFFFFFF;
 }
 
+/* LedHost.ini's key=value; pairs (several a line, // comments) that set a vxl_state_t field: defrpm sets rpm,
+   mod[i].x0/y0/xs/ys/rot/rbswap module i */
+#define INIKEY(key, field, type) { key, offsetof(vxl_state_t, field), type }
+static const struct { const char *key; size_t at; char type; } inikeys[] = {
+    INIKEY("xsiz", xsiz, 'i'), INIKEY("ysiz", ysiz, 'i'), INIKEY("minrpm", minrpm, 'i'), INIKEY("defrpm", rpm, 'i'),
+    INIKEY("maxrpm", maxrpm, 'i'), INIKEY("stprpm", stprpm, 'i'), INIKEY("gammapow", gammapow, 'f'),
+    INIKEY("dithmode", dithmode, 'i'), INIKEY("dithresh", dithresh, 'i'), INIKEY("drawbord", drawbord, 'i'),
+    INIKEY("drawbilin", drawbilin, 'i'), INIKEY("wireframe", wireframe, 'i'), INIKEY("offaxdist", offaxdist, 'f'),
+    INIKEY("hub75per", hub75per, 's'), INIKEY("ft_presc", ft_presc, 'i'), INIKEY("badslicemode", badslicemode, 'i'),
+};
+static const char *modkeys[] = { "x0", "y0", "xs", "ys", "rot", "rbswap" };
+
+static FILE *openini(void)
+{
+    Dl_info dl;
+    char path[4096], *slash;
+    FILE *f = 0;
+
+    if (dladdr((void *)openini, &dl) && dl.dli_fname && strlen(dl.dli_fname) + 12 < sizeof path)
+    {
+        strcpy(path, dl.dli_fname);
+        slash = strrchr(path, '/');
+        strcpy(slash ? slash + 1 : path, "LedHost.ini");
+        f = fopen(path, "r");
+    }
+    return f ? f : fopen("LedHost.ini", "r");
+}
+
+static void readini(vxl_state_t *vs)
+{
+    FILE *f = openini();
+    char line[1024], key[32], name[8], *at, *field;
+    double v;
+    int i, m;
+
+    if (!f)
+        return;
+    while (fgets(line, sizeof line, f))
+    {
+        if ((at = strstr(line, "//")))
+            *at = 0;
+        for (at = strtok(line, ";"); at; at = strtok(0, ";"))
+        {
+            if (sscanf(at, " %31[^= \t] = %lf", key, &v) != 2)
+                continue;
+            if (sscanf(key, "mod[%d].%7s", &m, name) == 2 && m >= 0 && m < 16)
+                for (i = 0; i < 6; i++)
+                    if (strcmp(name, modkeys[i]) == 0)
+                    {
+                        ((int *)&vs->module[m])[i] = (int)v;
+                        if (vs->modulen <= m)
+                            vs->modulen = m + 1;
+                    }
+            for (i = 0; i < (int)(sizeof inikeys / sizeof *inikeys); i++)
+                if (strcmp(key, inikeys[i].key) == 0)
+                {
+                    field = (char *)vs + inikeys[i].at;
+                    if (inikeys[i].type == 'f')
+                        *(float *)field = (float)v;
+                    else if (inikeys[i].type == 's')
+                        *(short *)field = (short)v;
+                    else
+                        *(int *)field = (int)v;
+                }
+        }
+    }
+    fclose(f);
+}
+
 int vxl_init(vxl_state_t *vs)
 {
     memset(vs, 0, sizeof *vs);
@@ -57,6 +130,11 @@ int vxl_init(vxl_state_t *vs)
     vs->xsiz = 160;
     vs->ysiz = 160;
     vs->zsiz = 256;
+    vs->minrpm = 300;
+    vs->maxrpm = 1200;
+    vs->rpm = 900;
+    vs->gammapow = 2.2f;
+    readini(vs);
     vs->xres = vs->xsiz;
     vs->yres = vs->ysiz;
     vs->xysiz = vs->xsiz * vs->ysiz;
@@ -69,13 +147,9 @@ int vxl_init(vxl_state_t *vs)
     vs->boundr = sqrtf(0.25f + vs->xsiz * vs->xsiz * 0.25f);
     vs->boundr2 = vs->boundr + 1.0f;
     vs->boundz = vs->zsiz / vs->boundr;
-    vs->minrpm = 300;
-    vs->maxrpm = 1200;
-    vs->rpm = 900;
-    vs->gammapow = 2.2f;
     vs->draw3d = 1;
-    vs->modulen = 1;
-    vs->module[0] = (module_t){ 0, 0, vs->xsiz, vs->ysiz, 0, 0 };
+    if (vs->modulen == 0)
+        vs->module[vs->modulen++] = (module_t){ 0, 0, vs->xsiz, vs->ysiz, 0, 0 };
     voxeln = 0;
     return 1;
 }

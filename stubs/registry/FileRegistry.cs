@@ -1,6 +1,7 @@
 // Stand-in for the Windows registry (this machine has none): values kept in a JSON file,
 // path from the environment variable SOLLAREX_REGISTRY, default ~/.sollarex/registry.json.
 // Layout: { "HKEY_CURRENT_USER\\Software\\Sollarex\\ZALNERIX": { "ZALNERIX_RUNTIME_PATH": "/opt/runtime" } }
+#nullable enable
 using System.Text.Json;
 
 namespace Stubs.Registry

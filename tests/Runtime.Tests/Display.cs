@@ -25,6 +25,7 @@ namespace Runtime.Tests
                     File.Copy(Path.Combine(AppContext.BaseDirectory, file), Path.Combine(Folder, file));
             }
             Directory.SetCurrentDirectory(Folder);
+            Environment.SetEnvironmentVariable("SOLLAREX_REGISTRY", Path.Combine(Folder, "registry.json")); // the registry stand-in, where Load looks last
             if (start)
             {
                 Assert.EndsWith("loadded successfully", Vx.Load());

@@ -1,5 +1,6 @@
 using System.Reflection;
 using Sollarex;
+using Stubs.Registry;
 using Xunit;
 
 namespace Runtime.Tests
@@ -32,6 +33,35 @@ namespace Runtime.Tests
 
             Assert.Equal(message, display.Vx.Load());
             Assert.False(display.Vx.isLoaded());
+        }
+
+        [Fact]
+        public void Load_FromAnotherFolder_FindsTheFilesInTheRegistryStandInsRuntimeFolder()
+        {
+            using Display display = new Display(start: false);
+            FileRegistry.SetValue(@"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX", "ZALNERIX_RUNTIME_PATH", display.Folder);
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(display.Folder, "elsewhere")).FullName);
+
+            Assert.EndsWith("loadded successfully", display.Vx.Load());
+            Assert.Contains("LedHost.dll=REG_USR_RT;LedHost.ini=REG_USR_RT;LedWin.dll=REG_USR_RT;", display.Vx.GetDLLPathInfo());
+        }
+
+        [Fact]
+        public void Initialise_TheDeviceTakesItsSettingsFromLedHostIni()
+        {
+            using Display display = new Display(start: false);
+            RuntimeVXL vx = display.Vx;
+            File.WriteAllText("LedHost.ini", "[LEDHOST]\n// Small\n\t// Panel Settings:\noffaxdist=0; hub75per=1; xsiz=128; ysiz=128; //total pixel dimensions\n" +
+                "minrpm=100; defrpm=700; maxrpm=800; //RPM buttons\ngammapow=1.8;\t\t\t//Gamma\n" +
+                "mod[0].x0=0; mod[0].y0=0; mod[0].xs=64; mod[0].ys=128; mod[0].rot=0; mod[0].rbswap=0;\n" +
+                "mod[1].x0=64; mod[1].y0=0; mod[1].xs=64; mod[1].ys=128; mod[1].rot=2; mod[1].rbswap=1;\n");
+            vx.Load();
+
+            vx.Initialise();
+            Assert.Equal(new[] { 128, 128, 256 }, vx.GetLEDSizeDimensions());
+            Assert.Equal((700, 800, 1.8f), (vx.GetRPMValue(), vx.GetRPMMaxValue(), vx.GetGamma()));
+            vxl_state_t vs = vx.GetVxlState();
+            Assert.Equal((100, 127, 2, 64, 2, 1), (vs.minrpm, vs.xsizm1, vs.modulen, vs.module1.x0, vs.module1.rot, vs.module1.rbswap));
         }
 
         [Fact]

@@ -33,6 +33,15 @@ namespace Runtime.Tests
         }
 
         [Fact]
+        public void CentralRotationOffset_ReadsAWholeDegreeBackAsSet()
+        {
+            using Display display = new Display();
+
+            display.Vx.SetCentralRotationOffset(100);
+            Assert.Equal(100, display.Vx.GetCentralRotationOffset());
+        }
+
+        [Fact]
         public void EmulatorCameraAndWindow()
         {
             using Display display = new Display();

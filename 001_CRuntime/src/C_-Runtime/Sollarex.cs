@@ -263,9 +263,9 @@ namespace Sollarex
             if (filePath == "" && (currentFlags & (1 << (int)VXU_FLAG_IDS.VXU_FLAG_DoNotSearchZALNERIXReg)) == 0)
             {
                 RegistryKey zalnerixSubKey = Registry.CurrentUser?.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
-                if (zalnerixSubKey != null)
+                if (zalnerixSubKey != null || !OperatingSystem.IsWindows())
                 {
-                    if (zalnerixSubKey.GetValue("ZALNERIX_RUNTIME_PATH") is string zalnerixPath)
+                    if ((OperatingSystem.IsWindows() ? zalnerixSubKey.GetValue("ZALNERIX_RUNTIME_PATH") : Stubs.Registry.FileRegistry.GetValue(@"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX", "ZALNERIX_RUNTIME_PATH")) is string zalnerixPath)
                     {
                         string dllName = Path.Combine(zalnerixPath, fileName);
                         if (System.IO.File.Exists(dllName))
@@ -2220,7 +2220,7 @@ namespace Sollarex
             {
                 return -1;
             }
-            return vs.rotoffs16 * 360 / 65536;
+            return (int)Math.Round(vs.rotoffs16 * 360.0 / 65536);
         }
 
         public bool SetDisplay2D(int hibernateLeds)
