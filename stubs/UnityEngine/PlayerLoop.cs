@@ -28,8 +28,8 @@ namespace UnityEngine
             Microphone.End(null);
         }
 
-        // One frame in Unity's order: Start (for scripts not started yet), Update, coroutines, LateUpdate,
-        // end-of-frame coroutines, then the destroys that are due
+        // One frame in Unity's order: Start (for scripts not started yet), physics (each Rigidbody moves by its velocity),
+        // Update, coroutines, LateUpdate, end-of-frame coroutines, then the destroys that are due
         public static void Frame(float deltaTime)
         {
             Time.frameCount++;
@@ -43,6 +43,10 @@ namespace UnityEngine
                     c.started = true;
                     Send(c, "Start");
                 }
+            }
+            foreach (Rigidbody body in Running().OfType<Rigidbody>())
+            {
+                body.transform.position += body.velocity * deltaTime;
             }
             foreach (Component c in Running())
             {
