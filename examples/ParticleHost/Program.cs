@@ -13,7 +13,6 @@ public static class Program
 
     private static readonly Dictionary<string, Func<float, IEnumerable<string>>> All = new Dictionary<string, Func<float, IEnumerable<string>>>
     {
-        ["bands"] = Bands,
         ["spawners"] = Spawners,
         ["scroll"] = Scroll,
         ["scale"] = Scale,
@@ -21,12 +20,12 @@ public static class Program
         ["blendshape"] = Blendshape,
         ["particle"] = Particle,
         ["firework"] = Firework,
-        ["popcorn"] = Popcorn,
+        ["popcorn"] = level => Popcorns(Scenes.Popcorn(level)),
         ["meshes"] = Meshes,
         ["microphone"] = Microphone,
         ["dancers"] = Dancers,
         ["cloud"] = Cloud,
-        ["reactivepopcorn"] = ReactivePopcorn,
+        ["reactivepopcorn"] = level => Popcorns(Scenes.ReactivePopcorn(level)),
         ["reactivefirework"] = ReactiveFirework,
         ["reactivemeshes"] = ReactiveMeshes,
         ["colours"] = Colours,
@@ -60,19 +59,6 @@ public static class Program
         return 0;
     }
 
-    private static string Values(float[] values)
-    {
-        return string.Join(" ", values.Select(v => v.ToString("F3")));
-    }
-
-    private static IEnumerable<string> Bands(float level)
-    {
-        Host.NewScene(Scenes.Chord(level));
-        Host.Run(0.2f);
-        yield return "stereo " + Values(AudioPeer.instance.freqBandStereo);
-        yield return "left   " + Values(AudioPeer.instance.freqBandL);
-    }
-
     private static IEnumerable<string> Spawners(float level)
     {
         Component[] spawners = Scenes.Spawners(level);
@@ -84,25 +70,15 @@ public static class Program
     private static IEnumerable<string> Scroll(float level)
     {
         ScrollSpawner scroll = Scenes.Scroll();
-        var seen = new HashSet<Transform>();
-        for (int frame = 1; frame <= 150; frame++)
-        {
-            Host.Run(Host.FrameTime);
-            seen.UnionWith(scroll.transform.Cast<Transform>());
-            if (frame % 50 == 0)
-            {
-                yield return $"after {frame / 50} s: {string.Join(" ", scroll.transform.Cast<Transform>().Select(t => t.position))}; spawned so far {seen.Count}";
-            }
-        }
+        Host.Run(3f);
+        yield return $"after 3 s (scrolled 12, respawn distance 8): {string.Join(" ", scroll.transform.Cast<Transform>().Select(t => t.position))}";
     }
 
     private static IEnumerable<string> Scale(float level)
     {
-        Component[] scales = Scenes.Scale(level);
+        CloudScale[] clouds = Scenes.Scale(level);
         Host.Run(1f);
-        return scales.Select(s => s is CloudScale c
-            ? $"{c.name}: band {c.myBand} rest {c.restScale} beat {c.beatScale} scale {c.transform.localScale}"
-            : $"{s.name}: scale {s.transform.localScale}");
+        return clouds.Select(c => $"{c.name}: band {c.myBand} rest {c.restScale} beat {c.beatScale} scale {c.transform.localScale}");
     }
 
     private static IEnumerable<string> Colour(float level)
@@ -122,48 +98,38 @@ public static class Program
     private static IEnumerable<string> Particle(float level)
     {
         List<AudioParticle> particles = Scenes.Particle(level);
-        var largest = new float[particles.Count];
-        for (int frame = 0; frame < 100; frame++)
-        {
-            Host.Run(Host.FrameTime);
-            for (int i = 0; i < particles.Count; i++)
-            {
-                largest[i] = Mathf.Max(largest[i], particles[i].transform.localScale.y);
-            }
-        }
-        return particles.Select((p, i) => $"band {p.myBand}: start colour {p.GetComponent<ParticleSystem>().main.startColor.color}, " +
-            $"playing {p.GetComponent<ParticleSystem>().isPlaying}, largest scale on beats {largest[i]:F2}");
+        Host.Run(0.56f);
+        return particles.Select(p => $"band {p.myBand}: start colour {p.GetComponent<ParticleSystem>().main.startColor.color}, " +
+            $"playing {p.GetComponent<ParticleSystem>().isPlaying}, scale just after a beat {p.transform.localScale.y:F2}");
     }
 
     private static IEnumerable<string> Firework(float level)
     {
         Scenes.Firework(level);
-        var trails = new HashSet<FireworkTrail>();
-        var explosions = new HashSet<ParticleSystem>();
-        float highest = float.NegativeInfinity;
-        for (int frame = 0; frame < 200; frame++)
-        {
-            Host.Run(Host.FrameTime);
-            trails.UnionWith(UnityEngine.Object.FindObjectsOfType<FireworkTrail>());
-            highest = trails.Where(t => t != null).Select(t => t.transform.position.y).Append(highest).Max();
-            explosions.UnionWith(UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name.StartsWith("Explosion")));
-        }
-        yield return $"trails launched {trails.Count}, highest {highest:F2}, still flying {trails.Count(t => t != null)}";
-        yield return $"explosions {explosions.Count} (colour {explosions.FirstOrDefault()?.main.startColor.color}), still burning {explosions.Count(e => e != null)}";
+        Host.Run(4f);
+        yield return $"after 4 s: trails flying {UnityEngine.Object.FindObjectsOfType<FireworkTrail>().Length}, " +
+            $"explosions burning {UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Count(p => p.name.StartsWith("Explosion"))}";
     }
 
-    private static IEnumerable<string> Popcorn(float level)
+    // After 1 s, each popcorn's colour, scale and place (the scene returns the one in the air)
+    private static IEnumerable<string> Popcorns<T>(T inTheAir) where T : Component
     {
-        Popcorn corn = Scenes.Popcorn(level);
         Host.Run(1f);
-        yield return $"colour {corn.GetComponent<MeshRenderer>().material.color}, scale {corn.transform.localScale}";
+        return UnityEngine.Object.FindObjectsOfType<T>().Select(p =>
+            $"{p.name}: colour {p.GetComponent<MeshRenderer>().material.color}, scale {p.transform.localScale}, at {p.transform.position}");
     }
 
     private static IEnumerable<string> Meshes(float level)
     {
-        foreach (Type type in new[] { typeof(LineMesh), typeof(PipeMesh), typeof(ConcentricTrail), typeof(RingMesh) })
+        return MeshScenes(type => Scenes.Mesh(type, level), typeof(LineMesh), typeof(PipeMesh), typeof(ConcentricTrail), typeof(RingMesh));
+    }
+
+    // Each mesh effect in a scene of its own, after 1.5 s
+    private static IEnumerable<string> MeshScenes(Func<Type, Component> scene, params Type[] types)
+    {
+        foreach (Type type in types)
         {
-            Component effect = Scenes.Mesh(type, level);
+            Component effect = scene(type);
             Host.Run(1.5f);
             yield return Describe(effect);
         }
@@ -184,7 +150,7 @@ public static class Program
         var source = listener.GetComponent<AudioSource>();
         yield return $"playing {source.isPlaying} clip '{source.clip.name}' ({source.clip.frequency} Hz, loop {source.loop}), " +
             $"recorded up to {UnityEngine.Microphone.GetPosition(null)}";
-        yield return "bands " + Values(AudioPeer.instance.freqBandStereo);
+        yield return "bands " + string.Join(" ", AudioPeer.instance.freqBandStereo.Select(v => v.ToString("F3")));
     }
 
     private static IEnumerable<string> Dancers(float level)
@@ -202,46 +168,19 @@ public static class Program
         yield return $"rest {cloud.restScale}, beat {cloud.beatScale}, scale {cloud.transform.localScale}";
     }
 
-    private static IEnumerable<string> ReactivePopcorn(float level)
-    {
-        ReactivePopcorn corn = Scenes.ReactivePopcorn(level);
-        Host.Run(1f);
-        yield return $"colour {corn.GetComponent<MeshRenderer>().material.color}, scale {corn.transform.localScale}";
-    }
-
     private static IEnumerable<string> ReactiveFirework(float level)
     {
         ReactiveFirework firework = Scenes.ReactiveFirework(level);
-        var trails = new HashSet<FireworkTrail>();
-        float highest = float.NegativeInfinity;
-        for (int frame = 0; frame < 150; frame++)
-        {
-            Host.Run(Host.FrameTime);
-            trails.UnionWith(UnityEngine.Object.FindObjectsOfType<FireworkTrail>());
-            highest = trails.Where(t => t != null).Select(t => t.transform.position.y).Append(highest).Max();
-        }
-        int children = firework.transform.Cast<Transform>().Count();
+        Host.Run(1.2f);
+        yield return $"children after 1.2 s: {string.Join(" ", firework.transform.Cast<Transform>().Select(t => t.name))}";
         firework.gameObject.SetActive(false);
         Host.Run(Host.FrameTime);
-        yield return $"trails launched {trails.Count} (speeds {string.Join(" ", trails.Select(t => t.speed.ToString("F2")))}), highest {highest:F2}";
-        yield return $"children {children}; after disabling the firework {firework.transform.Cast<Transform>().Count()}";
+        yield return $"after disabling the firework {firework.transform.Cast<Transform>().Count()}";
     }
 
     private static IEnumerable<string> ReactiveMeshes(float level)
     {
-        foreach (ReactiveLineMesh.UVProjection projection in Enum.GetValues<ReactiveLineMesh.UVProjection>())
-        {
-            Component line = Scenes.ReactiveMesh(typeof(ReactiveLineMesh), level, projection);
-            Host.Run(1.5f);
-            Vector2[] uv = line.GetComponent<MeshFilter>().mesh.uv;
-            yield return $"{Describe(line)}; {projection} uv u {uv.Min(p => p.x):F2}..{uv.Max(p => p.x):F2} v {uv.Min(p => p.y):F2}..{uv.Max(p => p.y):F2}";
-        }
-        foreach (Type type in new[] { typeof(ReactivePipeMesh), typeof(ReactiveConcentricTrail), typeof(ReactiveRingMesh) })
-        {
-            Component effect = Scenes.ReactiveMesh(type, level);
-            Host.Run(1.5f);
-            yield return Describe(effect);
-        }
+        return MeshScenes(type => Scenes.ReactiveMesh(type, level), typeof(ReactiveLineMesh), typeof(ReactivePipeMesh), typeof(ReactiveConcentricTrail), typeof(ReactiveRingMesh));
     }
 
     private static IEnumerable<string> Colours(float level)
@@ -278,26 +217,13 @@ public static class Program
         SettingOptionVisualiser option = Scenes.Settings();
         PlayerPrefs.SetString("SettingCode", "TFTFTF");
         option.LoadFromPlayerPrefs();
-        string State() => $"row {option.currentIndex} page {option.scrollPage}, shown {string.Join(" ", option.options.Where(o => o.activeSelf).Select(o => o.name))}, " +
-            $"code {option.GetStringCode()}, selected {option.selected}, saved {PlayerPrefs.GetString("SettingCode", "")}";
-        option.settingsPage.Select(option);
-        Host.Run(Host.FrameTime);
-        yield return "loaded and selected: " + State();
-        foreach (var (what, x, y, confirm, revert) in new[] { ("down", 0f, 1f, false, false), ("right", 1f, 0f, false, false), ("confirm", 0f, 0f, true, false) })
+        option.selected = true;
+        foreach (var (what, x, y, confirm) in new[] { ("loaded and selected", 0f, 0f, false), ("down", 0f, 1f, false), ("right", 1f, 0f, false), ("confirm", 0f, 0f, true) })
         {
-            option.ReceiveInput(x, y, confirm, revert);
+            option.ReceiveInput(x, y, confirm, false);
             Host.Run(Host.FrameTime);
-            yield return $"{what}: " + State();
-        }
-        option.settingsPage.Select(option);
-        foreach (var (what, x, y, confirm, revert) in new[] { ("up x5", 0f, -1f, false, false), ("left", -1f, 0f, false, false), ("revert", 0f, 0f, false, true) })
-        {
-            for (int i = 0; i < (what == "up x5" ? 5 : 1); i++)
-            {
-                option.ReceiveInput(x, y, confirm, revert);
-            }
-            Host.Run(Host.FrameTime);
-            yield return $"{what}: " + State();
+            yield return $"{what}: row {option.currentIndex} page {option.scrollPage}, shown {string.Join(" ", option.options.Where(o => o.activeSelf).Select(o => o.name))}, " +
+                $"code {option.GetStringCode()}, selected {option.selected}, saved {PlayerPrefs.GetString("SettingCode", "")}";
         }
     }
 }

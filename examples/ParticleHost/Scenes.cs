@@ -67,19 +67,11 @@ public static class Scenes
         });
     }
 
-    // AudioSyncScale on a band with a tone (3) and on a silent one (4); four CloudScales
-    public static Component[] Scale(float level)
+    // Four CloudScales (each picks its size, and so its band, at Start)
+    public static CloudScale[] Scale(float level)
     {
         Host.NewScene(Chord(level));
-        var scales = new[] { 3, 4 }.Select(band => Host.Spawn<AudioSyncScale>("Scale band " + band, s =>
-        {
-            s.myBand = band;
-            s.restScale = Vector3.one;
-            s.beatScale = new Vector3(1f, 4f, 1f);
-            s.filterBias = 0.3f;
-        }));
-        var clouds = Enumerable.Range(0, 4).Select(i => Host.Spawn<CloudScale>("Cloud " + i, c => c.filterBias = 0.3f));
-        return scales.Cast<Component>().Concat(clouds).ToArray();
+        return Enumerable.Range(0, 4).Select(i => Host.Spawn<CloudScale>("Cloud " + i, c => c.filterBias = 0.3f)).ToArray();
     }
 
     public static ColorAudioSync Colour(float level)
@@ -165,13 +157,28 @@ public static class Scenes
 
     public static Popcorn Popcorn(float level)
     {
-        Host.NewScene(Chord(level));
-        return Host.Spawn<Popcorn>("Popcorn", p =>
+        return Popcorns<Popcorn>(level, p =>
         {
             p.myBand = 3;
             p.filterBias = 0.3f;
+            p.maxForceRadius = 3f;
             p.colGradient = Host.Rainbow();
+        });
+    }
+
+    // A floor (its top at height 0) with a popcorn resting on it and a neighbouring popcorn in the air beside it, out of
+    // reach of the floor; returns the one in the air
+    private static T Popcorns<T>(float level, System.Action<T> setup) where T : Component
+    {
+        Host.NewScene(Chord(level));
+        Host.Spawn<Collider>("Floor", f => (f.transform.position, f.transform.localScale) = (new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 10f)));
+        T Corn(string name, Vector3 at) => Host.Spawn<T>(name, p =>
+        {
+            p.transform.position = at;
+            setup(p);
         }, typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+        Corn("On the floor", new Vector3(0f, 0.5f, 0f));
+        return Corn("In the air", new Vector3(1f, 2.5f, 0f));
     }
 
     // LineMesh, PipeMesh, ConcentricTrail or RingMesh with 8 vertices (or sides) a ring, a ring every 0.2 s
@@ -236,15 +243,14 @@ public static class Scenes
         });
     }
 
-    // ReactivePopcorn on bins 6 to 9, its colour shifting with the sound
+    // ReactivePopcorn on bins 6 to 9, its colour shifting with the sound; its push reaches a small part of maxForceRadius
     public static ReactivePopcorn ReactivePopcorn(float level)
     {
-        Host.NewScene(Chord(level));
-        return Host.Spawn<ReactivePopcorn>("Popcorn", p =>
+        return Popcorns<ReactivePopcorn>(level, p =>
         {
-            (p.startSampleIndex, p.endSampleIndex, p.colourShift) = (6, 9, true);
+            (p.startSampleIndex, p.endSampleIndex, p.colourShift, p.maxForceRadius) = (6, 9, true, 30f);
             p.colGradient = Host.Rainbow();
-        }, typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+        });
     }
 
     // ReactiveFirework low in the display on bins 6 to 9 (the sound pulsing once a second); its trails are its children
@@ -262,9 +268,9 @@ public static class Scenes
         });
     }
 
-    // ReactiveLineMesh (in the given UV projection), ReactivePipeMesh, ReactiveConcentricTrail or ReactiveRingMesh on
-    // bins 0 to 32, 8 vertices a ring, a ring every 0.2 s
-    public static VisualizationEffectBase ReactiveMesh(System.Type type, float level, ReactiveLineMesh.UVProjection projection = ReactiveLineMesh.UVProjection.Height)
+    // ReactiveLineMesh, ReactivePipeMesh, ReactiveConcentricTrail or ReactiveRingMesh on bins 0 to 32, 8 vertices a ring,
+    // a ring every 0.2 s
+    public static VisualizationEffectBase ReactiveMesh(System.Type type, float level)
     {
         Host.NewScene(Chord(level));
         var go = new GameObject(type.Name);
@@ -274,7 +280,7 @@ public static class Scenes
         switch (mesh)
         {
             case ReactiveLineMesh line:
-                (line.vertexCount, line.interval, line.uvProjectionMode) = (8, 0.2f, projection);
+                (line.vertexCount, line.interval) = (8, 0.2f);
                 break;
             case ReactivePipeMesh pipe:
                 (pipe.vertexCount, pipe.interval) = (8, 0.2f);

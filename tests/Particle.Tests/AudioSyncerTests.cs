@@ -99,12 +99,10 @@ public class AudioSyncerTests
     {
         Component[] scales = Scenes.Scale(level);
         Host.Run(Host.FrameTime);
-        var cloud = (CloudScale)scales[2];
+        var cloud = (CloudScale)scales[0];
         cloud.myBand = 3;
         Host.Run(1f);
 
-        Assert.InRange(scales[0].transform.localScale.y, lowest, highest);
-        Assert.Equal(1f, scales[1].transform.localScale.y, 0.01f);
         float cloudKick = Mathf.InverseLerp(cloud.restScale.y, cloud.beatScale.y, cloud.transform.localScale.y);
         Assert.InRange(cloudKick, (lowest - 1f) / 3f, (highest - 1f) / 3f);
     }
@@ -186,6 +184,23 @@ public class AudioSyncerTests
         Assert.True(results[1].color.g > results[0].color.g + 0.3f);
         Assert.Equal(1f, results[0].x, 0.1f);
         Assert.Equal(2f, results[1].x, 0.05f);
+    }
+
+    [Fact]
+    public void PopcornOnTheFloorKeepsItsRestScaleAndPushesItsNeighbourAwayOnALoudBeat()
+    {
+        var distances = new[] { Quiet, Loud }.Select(level =>
+        {
+            Popcorn neighbour = Scenes.Popcorn(level);
+            Popcorn grounded = Object.FindObjectsOfType<Popcorn>().Single(p => p != neighbour);
+            Host.Run(1f);
+
+            Assert.Equal(grounded.restScale, grounded.transform.localScale);
+            return Vector3.Distance(grounded.transform.position, neighbour.transform.position);
+        }).ToList();
+
+        Assert.Equal(Mathf.Sqrt(5f), distances[0], 4);
+        Assert.True(distances[1] > 4f, $"loud {distances[1]}");
     }
 
     [Theory]

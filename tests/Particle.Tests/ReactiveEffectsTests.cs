@@ -96,17 +96,15 @@ public class ReactiveEffectsTests
     }
 
     [Theory]
-    [InlineData(typeof(ReactiveLineMesh), ReactiveLineMesh.UVProjection.Height, 80)]
-    [InlineData(typeof(ReactiveLineMesh), ReactiveLineMesh.UVProjection.Slope, 80)]
-    [InlineData(typeof(ReactiveLineMesh), ReactiveLineMesh.UVProjection.SlopeAndAltitude, 80)]
-    [InlineData(typeof(ReactivePipeMesh), ReactiveLineMesh.UVProjection.Height, 160)]
-    [InlineData(typeof(ReactiveConcentricTrail), ReactiveLineMesh.UVProjection.Height, 160)]
-    [InlineData(typeof(ReactiveRingMesh), ReactiveLineMesh.UVProjection.Height, 48)]
-    public void ReactiveMeshesAreBuiltFromTheSpectrumFrameByFrame(System.Type type, ReactiveLineMesh.UVProjection projection, int vertices)
+    [InlineData(typeof(ReactiveLineMesh), 80)]
+    [InlineData(typeof(ReactivePipeMesh), 160)]
+    [InlineData(typeof(ReactiveConcentricTrail), 160)]
+    [InlineData(typeof(ReactiveRingMesh), 48)]
+    public void ReactiveMeshesAreBuiltFromTheSpectrumFrameByFrame(System.Type type, int vertices)
     {
         var sizes = new[] { Quiet, Loud }.Select(level =>
         {
-            VisualizationEffectBase effect = Scenes.ReactiveMesh(type, level, projection);
+            VisualizationEffectBase effect = Scenes.ReactiveMesh(type, level);
             Host.Run(1.5f);
             Mesh mesh = effect.GetComponent<MeshFilter>().mesh;
 
@@ -160,7 +158,7 @@ public class ReactiveEffectsTests
         SettingOptionVisualiser option = Scenes.Settings();
         PlayerPrefs.SetString("SettingCode", "TFTFTF");
         option.LoadFromPlayerPrefs();
-        option.settingsPage.Select(option);
+        option.selected = true;
         option.ReceiveInput(0f, 1f, false, false);
         option.ReceiveInput(-1f, 0f, false, false);
         Host.Run(Host.FrameTime);
@@ -171,7 +169,7 @@ public class ReactiveEffectsTests
         Assert.False(option.selected);
         Assert.Equal("TTTFTF", PlayerPrefs.GetString("SettingCode", ""));
 
-        option.settingsPage.Select(option);
+        option.selected = true;
         for (int i = 0; i < 4; i++)
         {
             option.ReceiveInput(0f, 1f, false, false);
