@@ -91,6 +91,8 @@ namespace Runtime.Tests
             Assert.Contains("VX CS shutdown successful", log);
 
             Assert.EndsWith("loadded successfully", vx.Load()); // freed handles load again
+            Assert.EndsWith("already loaded", vx.Load()); // a second Load keeps the loaded host and window
+            Assert.Equal(2, File.ReadAllLines("VXU_CS_BRIDGE.log").Count(line => line == "new LedWin Made"));
         }
 
         [Fact]

@@ -145,6 +145,7 @@ namespace Sollarex
                 {
                     LogToFile("LedHost.DLL & LedWin.DLL already loaded");
                     System.Console.Write("LedHost.DLL & LedWin.DLL already loaded");
+                    return (GetVersion() + "\n " + GetIVersion() + "\nLedHost.DLL & LedWin.DLL already loaded"); //keep the live host and window
                 }
             }
             catch (Exception ex)
