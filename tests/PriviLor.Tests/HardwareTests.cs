@@ -81,6 +81,7 @@ public class HardwareTests
 
         pickers.Picked = Path.Combine(start.Root, "missing.ini");
         await page.ImportLedHostCommand.Execute();
+        Assert.Equal($"Hardware Settings could not be imported: {pickers.Picked}", start.MainViewModel.FooterMessageText);
         pickers.Picked = imported;
         await page.ImportLedHostCommand.Execute();
         Assert.Equal(128, DIUtils.GetRequiredService<HardwareSettings>().SoftwareSettings.dithresh);
@@ -97,6 +98,10 @@ public class HardwareTests
         var exported = new HardwareSettingsService(new JsonService()).ReadHardwareSettingsIni(pickers.Picked);
         Assert.Equal(("VX2", 128), (exported.CurrentPanelConfig.model, exported.SoftwareSettings.dithresh));
         Assert.Equal(new[] { @"C:\Media\*.*" }, exported.AddFiles);
+
+        pickers.Picked = Path.Combine(start.Root, "none", "export.ini");
+        await page.ExportLedHostCommand.Execute();
+        Assert.Equal($"Hardware Settings could not be exported: {pickers.Picked}", start.MainViewModel.FooterMessageText);
     }
 
     [AvaloniaFact]
@@ -109,6 +114,7 @@ public class HardwareTests
 
         pickers.Picked = Path.Combine(start.Root, "missing.json");
         await page.ImportProfilesCommand.Execute();
+        Assert.Equal($"Profiles could not be imported: {pickers.Picked}", start.MainViewModel.FooterMessageText);
         pickers.Picked = Path.Combine(other.AppData, "PanelProfiles.json");
         await page.ImportProfilesCommand.Execute();
         Assert.Equal(new[] { "VX7", "VX9" }, page.InstalledProfiles);
@@ -118,6 +124,9 @@ public class HardwareTests
         pickers.Picked = Path.Combine(start.Root, "Profiles.json");
         await page.ExportProfilesCommand.Execute();
         await WaitFor(() => File.Exists(pickers.Picked) && File.ReadAllText(pickers.Picked).Contains("VX9"));
+        pickers.Picked = Path.Combine(start.Root, "none", "Profiles.json");
+        await page.ExportProfilesCommand.Execute();
+        Assert.Equal($"Profiles could not be exported: {pickers.Picked}", start.MainViewModel.FooterMessageText);
         start.Start();
         Assert.Equal(new[] { "VX7", "VX9" }, DIUtils.GetRequiredService<PanelConfigContainer>().PanelConfigList.Select(p => p.model));
     }

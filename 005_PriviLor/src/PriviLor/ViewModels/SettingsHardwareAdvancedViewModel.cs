@@ -222,9 +222,10 @@ namespace PriviLor.ViewModels
                 
                 tempHardwareSettings.CurrentPanelConfig = selectedPanelConfig;
 
-                _HardwareSettingsService.WriteHardwareSettingsIni(pathToFile, tempHardwareSettings);
+                if (!_HardwareSettingsService.WriteHardwareSettingsIni(pathToFile, tempHardwareSettings))
+                    _App.SetFooterText("Hardware Settings could not be exported: " + pathToFile, "", 4000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { _App.SetFooterText("Hardware Settings could not be exported: " + ex.Message, "", 4000); }
         }
 
         private async Task AddPathByFileAction()
@@ -330,7 +331,10 @@ namespace PriviLor.ViewModels
 
                 importedHardwareSettings = _HardwareSettingsService.ReadHardwareSettingsIni(pathToFile);
                 if (importedHardwareSettings == null)
+                {
+                    _App.SetFooterText("Hardware Settings could not be imported: " + pathToFile, "", 4000);
                     return;
+                }
                 hasHardwareSettingsBeenImported = true;
 
                 RefreshCurrentValues();
@@ -343,7 +347,11 @@ namespace PriviLor.ViewModels
                 RefreshCurrentValues();
                 _App.SetFooterText("Hardware Settings Imported", "", 2000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                hasHardwareSettingsBeenImported = false;    //Save keeps the settings in use
+                _App.SetFooterText("Hardware Settings could not be imported: " + ex.Message, "", 4000);
+            }
         }
 
         private async Task ImportHardwareProfiles()
@@ -366,7 +374,10 @@ namespace PriviLor.ViewModels
 
                 importedPanelConfigContainer  = _HardwareSettingsService.LoadPanelConfigSettings(pathToFile);
                 if (importedPanelConfigContainer == null)
+                {
+                    _App.SetFooterText("Profiles could not be imported: " + pathToFile, "", 4000);
                     return;
+                }
                 hasPanelSettingsBeenImported = true;
 
                 _PanelConfigContainer.UpdateSettings(importedPanelConfigContainer);
@@ -396,9 +407,10 @@ namespace PriviLor.ViewModels
 
                 string pathToFile = storageFile.Path.LocalPath;
 
-                _HardwareSettingsService.SavePanelConfigSettings(pathToFile, _PanelConfigContainer);
+                if (!await _HardwareSettingsService.SavePanelConfigSettings(pathToFile, _PanelConfigContainer))
+                    _App.SetFooterText("Profiles could not be exported: " + pathToFile, "", 4000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { _App.SetFooterText("Profiles could not be exported: " + ex.Message, "", 4000); }
         }
 
         private void SaveSettingsAction()

@@ -28,8 +28,7 @@ namespace PriviLor.Models.Services
 
         public async Task<bool> SavePanelConfigSettings(string filePath, PanelConfigContainer data)
         {
-            await _jsonService.WriteJsonFileAsync<PanelConfigContainer>(filePath, data);
-            return true; 
+            return await _jsonService.WriteJsonFileAsync<PanelConfigContainer>(filePath, data);
         }
 
         public HardwareSettings ReadHardwareSettingsIni(string filepath)
