@@ -1,6 +1,9 @@
+using System.Globalization;
 using ALNERIX;
+using ALNERIX.DTOs;
 using ALNERIX.Services;
 using Stubs.Registry;
+using ZALNERIX_COMMON.Services;
 
 namespace ZALNERIX.Tests;
 
@@ -156,5 +159,109 @@ public class StartTests : IDisposable
         {
             Directory.SetCurrentDirectory(current);
         }
+    }
+
+    [Fact]
+    public void HardwareSet_KeepsDecimalsAndMinusSignsAsTheIniWritesThemUnderAnyCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("sv-SE"); // comma decimals, U+2212 minus
+        try
+        {
+            Assert.Contains("Updated timerscale to 1.25", _cli.Run("system", "hardware", "-set", "timerscale=1.25"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        string ini = File.ReadAllText(_ini);
+        foreach (string kept in new[] { "timerscale=1.25", "gammapow=2.2", "offaxdist=-9.5", "ft_presc=-1" })
+        {
+            Assert.Contains(kept, ini);
+        }
+    }
+
+    [Theory]
+    [InlineData("light")]
+    [InlineData("highcontrast")]
+    public void Theme_EveryTextShowsOnTheThemesBackground(string theme)
+    {
+        _cli.Run("-theme", theme, "version");
+        try
+        {
+            foreach (string text in new[] { "heading", "sub", "main", "mark", "warning", "error" })
+            {
+                Assert.NotEqual(Theme.GetBackgroundColor(), Theme.GetColor(text));
+            }
+        }
+        finally
+        {
+            Theme.SetTheme("");
+        }
+    }
+
+    [Fact]
+    public void LedHostAndLedWin_FreeInstanceBeforeCreateAndAgainAtDisposeIsSafe()
+    {
+        var paths = new PathsService(new CliFileRegistryService(), new AppSettings());
+        using var ledHost = new LedHostService(paths);
+        using var ledWin = new LedWinService(paths);
+        ledHost.FreeInstance();
+        ledWin.FreeInstance();
+
+        ledHost.CreateInstance(new Sollarex.vxl_state_t(), AppContext.BaseDirectory);
+        ledWin.CreateInstance(AppContext.BaseDirectory);
+        ledHost.FreeInstance();
+        ledWin.FreeInstance();
+        Assert.Equal("LedHost not loaded", ledHost.GetVersion());
+        Assert.Equal("LedWin not loaded", ledWin.GetVersion());
+    }
+
+    // the launch service as Main joins it, on apps and media installed by the CLI
+    private ProcessLaunchService Launcher(out VAppService apps, out VMediaService media)
+    {
+        _cli.Library();
+        var paths = new PathsService(new CliFileRegistryService(), new AppSettings());
+        var (files, details) = (new FileService(), new PackageDetailsService());
+        var packages = new PackageService(paths, files, details, new AppSettings());
+        apps = new VAppService(paths, details, packages, files);
+        media = new VMediaService(paths, details, packages, files);
+        return new ProcessLaunchService(apps, paths, new HardwareSettingsService());
+    }
+
+    private static T Query<T>(string packageId) where T : VPackageCore, new()
+    {
+        var query = new T();
+        query.ResetProperties();
+        query.PackageId = packageId;
+        return query;
+    }
+
+    [Fact]
+    public void LaunchWithoutShell_AChildWritingMuchToStandardErrorFinishesAndBothOutputsAreKept()
+    {
+        var launcher = Launcher(out var apps, out _);
+        _cli.Run("package", "install", _cli.Package("loud.zip", """{ "Name": "Loud", "PackageId": "loud", "Version": "1.0", "Type": "application", "ExecutableFile": "run.sh" }""",
+            ("run.sh", "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' e >&2\necho out\n")));
+
+        var launch = Task.Run(() => launcher.LaunchApp(apps.FindFirstInstalledApp(Query<VApp>("loud"))!, useShell: false));
+
+        Assert.True(launch.Wait(TimeSpan.FromSeconds(30)), "the launch hangs");
+        Assert.StartsWith("out\n\r\nError: eee", launch.Result);
+        Assert.EndsWith(new string('e', 1000), launch.Result);
+    }
+
+    [Fact]
+    public void LaunchMedia_WithoutArgumentsGivesTheViewerTheMediaPathAsOneArgument()
+    {
+        var launcher = Launcher(out _, out var media);
+        _cli.Run("package", "install", _cli.Package("modelview.zip", """{ "Name": "ModelView", "PackageId": "modelview", "Version": "1.0", "Type": "application", "ExecutableFile": "run.sh" }""",
+            ("run.sh", "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$(dirname \"$0\")/ran.txt\"\n")));
+        _cli.Run("package", "install", _cli.Media("cube.vpk"));
+
+        launcher.LaunchMedia(media.FindFirstInstalledMedia(Query<VMedia>("cube"))!);
+
+        Assert.Equal($"-batchmode\n-modelspath={_cli.In("media", "cube")}\n", File.ReadAllText(_cli.In("apps", "modelview", "ran.txt")));
     }
 }

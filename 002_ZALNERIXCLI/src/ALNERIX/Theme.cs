@@ -41,10 +41,10 @@ public static class Theme
             },
             { "light", new Dictionary<string, ConsoleColor>
                 {
-                    { "heading", ConsoleColor.White },
+                    { "heading", ConsoleColor.DarkBlue },
                     { "sub", ConsoleColor.Gray },
                     { "main", ConsoleColor.Black },
-                    { "mark", ConsoleColor.White },
+                    { "mark", ConsoleColor.DarkMagenta },
                     { "warning", ConsoleColor.Yellow },
                     { "error", ConsoleColor.Red },
                     { "background", ConsoleColor.White }
@@ -76,7 +76,7 @@ public static class Theme
                 {
                     { "heading", ConsoleColor.White },
                     { "sub", ConsoleColor.Yellow },
-                    { "main", ConsoleColor.Black },
+                    { "main", ConsoleColor.White },
                     { "mark", ConsoleColor.White },
                     { "warning", ConsoleColor.Magenta },
                     { "error", ConsoleColor.Red },

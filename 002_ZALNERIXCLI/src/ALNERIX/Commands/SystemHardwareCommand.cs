@@ -1,3 +1,4 @@
+using System.Globalization;
 using ALNERIX.DTOs;
 using ALNERIX.Interfaces;
 using ZALNERIX_Common.DTOs;
@@ -283,7 +284,7 @@ namespace ALNERIX.Commands
                                     }
                                     break;
                                 case "float":
-                                    if (float.TryParse(setting.Value, out float floatValue))
+                                    if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
                                     {
                                         hardwareSetting.GeneralHardwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.GeneralHardwareSettings, floatValue);
@@ -320,7 +321,7 @@ namespace ALNERIX.Commands
                                     }
                                     break;
                                 case "float":
-                                    if (float.TryParse(setting.Value, out float floatValue))
+                                    if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
                                     {
                                         hardwareSetting.SoftwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.SoftwareSettings, floatValue);
@@ -357,7 +358,7 @@ namespace ALNERIX.Commands
                                     }
                                     break;
                                 case "float":
-                                    if (float.TryParse(setting.Value, out float floatValue))
+                                    if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
                                     {
                                         hardwareSetting.CurrentPanelConfig.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.CurrentPanelConfig, floatValue);

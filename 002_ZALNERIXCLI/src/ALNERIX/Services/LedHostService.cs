@@ -119,8 +119,9 @@ public class LedHostService : ILedHostService, IDisposable
 
     public void FreeInstance() 
     {
-        _ledHost.UnLoadLedHostCS(ref _vs);
-        _ledHost.Dispose();
+        _ledHost?.UnLoadLedHostCS(ref _vs);
+        _ledHost?.Dispose();
+        _ledHost = null;
     }
 
     public void Dispose()

@@ -47,9 +47,9 @@ public class LedWinService : ILedWinService, IDisposable
     }
     public void FreeInstance()
     {
-        _ledWin.UninitWindow();
-        _ledWin.Dispose();
-        
+        _ledWin?.UninitWindow();
+        _ledWin?.Dispose();
+        _ledWin = null;
     }
     public string GetVersion()
     {

@@ -55,8 +55,9 @@ namespace ALNERIX.Services
                         var error = process.StandardError;
 
 
+                        var errorRead = error.ReadToEndAsync(); // read both pipes at once, so a full one blocks neither side
                         output = reader.ReadToEnd();
-                        var errorOutput = error.ReadToEnd();
+                        var errorOutput = errorRead.Result;
                         process.WaitForExit();
 
                         if (!string.IsNullOrEmpty(errorOutput))
@@ -223,7 +224,7 @@ namespace ALNERIX.Services
                     Theme.WriteLine("Opening "+media.Name+"... in ModelView");
                     if (args == null)
                     {
-                        args = ["-batchmode", "-modelspath=" + media.Path];
+                        args = ["-batchmode", "-modelspath=" + '"' + media.Path + '"'];
                     }
                     else
                     {
@@ -254,7 +255,7 @@ namespace ALNERIX.Services
                     Theme.WriteLine("Opening " + media.Name + "... in Voxatron");
                     if (args == null)
                     {
-                        args = ["-modelspath=" + media.Path];
+                        args = ["-modelspath=" + '"' + media.Path + '"'];
                     }
                     else
                     {

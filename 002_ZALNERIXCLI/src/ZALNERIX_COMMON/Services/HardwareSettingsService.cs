@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -121,7 +122,7 @@ public class HardwareSettingsService : IHardwareSettingsService
                             }
                             if (_parameter.Contains("timerscale="))
                             {
-                                hardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(parameter.Split('=')[1].Split(';')[0]);
+                                hardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
                             if (_parameter.Contains("disablemot="))
                             {
@@ -145,7 +146,7 @@ public class HardwareSettingsService : IHardwareSettingsService
                             }
                             if (_parameter.Contains("gammapow="))
                             {
-                                hardwareSettings.SoftwareSettings.gammapow = float.Parse(parameter.Split('=')[1].Split(';')[0]);
+                                hardwareSettings.SoftwareSettings.gammapow = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
                             if (_parameter.Contains("drawbord="))
                             {
@@ -185,7 +186,7 @@ public class HardwareSettingsService : IHardwareSettingsService
                             }
                             if (_parameter.Contains("offaxdist="))
                             {
-                                hardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(parameter.Split('=')[1].Split(';')[0]);
+                                hardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
                             if (_parameter.Contains("xsiz="))
                             {
@@ -290,7 +291,7 @@ public class HardwareSettingsService : IHardwareSettingsService
             fileContentBuilder.AppendLine();
             
             fileContentBuilder.AppendLine($"\t{settings.GeneralHardwareSettings.sectionName}");
-            fileContentBuilder.AppendLine($"comtyp={settings.GeneralHardwareSettings.comtyp}; timerscale={settings.GeneralHardwareSettings.timerscale};");
+            fileContentBuilder.AppendLine(CultureInfo.InvariantCulture, $"comtyp={settings.GeneralHardwareSettings.comtyp}; timerscale={settings.GeneralHardwareSettings.timerscale};");
             fileContentBuilder.AppendLine($"disablemot={settings.GeneralHardwareSettings.disablemot};\t\t\t//Global motor disable");
             fileContentBuilder.AppendLine($"badslicemode={settings.GeneralHardwareSettings.badslicemode};\t\t\t//0=clear slice, 1=retain old slice (for missed packets)");
             fileContentBuilder.AppendLine($"minsliceby={settings.GeneralHardwareSettings.minsliceby};\t\t\t//<=256:bad; 288:almost works, 320:seems ok; 384:definitely safe\n");
@@ -298,10 +299,10 @@ public class HardwareSettingsService : IHardwareSettingsService
             fileContentBuilder.AppendLine();
             
             fileContentBuilder.AppendLine($"\t{settings.SoftwareSettings.sectionName}");
-            fileContentBuilder.AppendLine($"rotoffs={settings.SoftwareSettings.rotoffs};\t\t\t//Offset default angle in degrees (add to IR sensor)");
+            fileContentBuilder.AppendLine(CultureInfo.InvariantCulture, $"rotoffs={settings.SoftwareSettings.rotoffs};\t\t\t//Offset default angle in degrees (add to IR sensor)");
             fileContentBuilder.AppendLine($"dithmode={settings.SoftwareSettings.dithmode};\t\t\t//0=error diffusion (good), 1=ordered dither (crap/negligibly faster)");
             fileContentBuilder.AppendLine($"dithresh={settings.SoftwareSettings.dithresh};\t\t\t//Initial voxel density threshold (brightness)");
-            fileContentBuilder.AppendLine($"gammapow={settings.SoftwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
+            fileContentBuilder.AppendLine(CultureInfo.InvariantCulture, $"gammapow={settings.SoftwareSettings.gammapow};\t\t\t//Gamma for proper color intensity (recommend 2.0)");
             fileContentBuilder.AppendLine($"drawbord={settings.SoftwareSettings.drawbord};\t\t\t//0=hide border, 1=show border");
             fileContentBuilder.AppendLine($"drawbilin={settings.SoftwareSettings.drawbilin};\t\t\t//Toggles bilinear filtering 0 = off, 1 = on. default is 1");
             fileContentBuilder.AppendLine($"wireframe={settings.SoftwareSettings.wireframe};\t\t\t//Renders meshs called through vxl_drawpol() as wireframe");
@@ -312,8 +313,8 @@ public class HardwareSettingsService : IHardwareSettingsService
             
             fileContentBuilder.AppendLine($"\t{settings.CurrentPanelConfig.sectionName}");
             fileContentBuilder.AppendLine($"model={settings.CurrentPanelConfig.model};");
-            fileContentBuilder.AppendLine($"ft_presc={settings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
-            fileContentBuilder.AppendLine($"offaxdist={settings.CurrentPanelConfig.offaxdist}; hub75per={settings.CurrentPanelConfig.hub75per}; xsiz={settings.CurrentPanelConfig.xsiz}; ysiz={settings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
+            fileContentBuilder.AppendLine(CultureInfo.InvariantCulture, $"ft_presc={settings.CurrentPanelConfig.ft_presc};\t\t\t//-1=100MHz, 2=50MHz, 4=25MHz, 6=16.67MHz, 8=12.5MHz, 10=10MHz, 12=8.33MHz, 14=7.14MHz, 16=6.25MHz");
+            fileContentBuilder.AppendLine(CultureInfo.InvariantCulture, $"offaxdist={settings.CurrentPanelConfig.offaxdist}; hub75per={settings.CurrentPanelConfig.hub75per}; xsiz={settings.CurrentPanelConfig.xsiz}; ysiz={settings.CurrentPanelConfig.ysiz}; //total pixel dimensions");
             fileContentBuilder.AppendLine($"minrpm={settings.CurrentPanelConfig.minrpm}; defrpm={settings.CurrentPanelConfig.defrpm}; maxrpm={settings.CurrentPanelConfig.maxrpm}; //RPM buttons");
             fileContentBuilder.AppendLine($"config={settings.CurrentPanelConfig.config}; stprpm={settings.CurrentPanelConfig.stprpm};");
             
