@@ -117,6 +117,19 @@ public class ReactiveEffectsTests
         Assert.True(sizes[1] > sizes[0] + 0.5f, $"quiet {sizes[0]}, loud {sizes[1]}");
     }
 
+    // Quiet tones raise a low, gentle landscape: its slope shading stays low towards the next band as along the line
+    [Theory]
+    [InlineData(ReactiveLineMesh.UVProjection.Slope)]
+    [InlineData(ReactiveLineMesh.UVProjection.SlopeAndAltitude)]
+    public void ReactiveLineMeshShadesTheSlopeToItsNeighbouringBands(ReactiveLineMesh.UVProjection mode)
+    {
+        var line = (ReactiveLineMesh)Scenes.ReactiveMesh(typeof(ReactiveLineMesh), Quiet);
+        line.uvProjectionMode = mode;
+        Host.Run(1.5f);
+
+        Assert.All(line.GetComponent<MeshFilter>().mesh.uv, uv => Assert.InRange(uv.x, 0.02f, 0.1f));
+    }
+
     [Fact]
     public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChanges()
     {

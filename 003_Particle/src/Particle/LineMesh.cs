@@ -257,7 +257,7 @@ public class LineMesh : AudioSyncer
                             {
                                 //get planes cutting from one end of mesh to another (not including walls of mesh)
                                 Vector3 startToEnd = startR[j] - backBand[j];
-                                Vector3 endToStart = endR[j] - frontBand[j];
+                                Vector3 endToStart = startR[j] - frontBand[j];
 
                                 //entend that cut by getting its planar intercepts between end and beginning of sample
                                 Vector3 startToEnda = new Vector3(startToEnd.x, 0, startToEnd.z);

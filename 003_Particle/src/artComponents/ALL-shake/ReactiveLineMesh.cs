@@ -252,7 +252,7 @@ public class ReactiveLineMesh : VisualizationEffectBase
                             if (j < vertexCount)
                             {
                                 Vector3 direction1 = vertices1[j] - bandPreviousVertices[j];
-                                Vector3 direction2 = vertices2[j] - bandNextVertices[j];
+                                Vector3 direction2 = vertices1[j] - bandNextVertices[j];
 
                                 Vector3 planeVector1 = new Vector3(direction1.x, 0f, direction1.z);
                                 Vector3 planeVector2 = new Vector3(direction2.x, 0f, direction2.z);
@@ -299,7 +299,7 @@ public class ReactiveLineMesh : VisualizationEffectBase
                             if (j < vertexCount)
                             {
                                 Vector3 direction1 = vertices1[j] - bandPreviousVertices[j];
-                                Vector3 direction2 = vertices2[j] - bandNextVertices[j];
+                                Vector3 direction2 = vertices1[j] - bandNextVertices[j];
 
                                 Vector3 planeVector1 = new Vector3(direction1.x, 0f, direction1.z);
                                 Vector3 planeVector2 = new Vector3(direction2.x, 0f, direction2.z);
