@@ -74,7 +74,7 @@ public class SettingOptionVisualiser : SettingOption
             {
                 currentIndex = 0;
                 scrollPage++;
-                if (scrollPage > Mathf.CeilToInt(visualisers.Count / 4))
+                if (scrollPage >= Mathf.CeilToInt(visualisers.Count / 4f))
                 {
                     scrollPage = 0;
                 }
@@ -89,12 +89,12 @@ public class SettingOptionVisualiser : SettingOption
                 scrollPage--;
                 if(scrollPage < 0)
                 {
-                    scrollPage = Mathf.CeilToInt(visualisers.Count / 4);
+                    scrollPage = Mathf.CeilToInt(visualisers.Count / 4f) - 1;
                 }
             }
         }
 
-        if (Mathf.Abs(xAxis) > 0.33f)
+        if (Mathf.Abs(xAxis) > 0.33f && (scrollPage * 4) + currentIndex < enabledArray.Count)
         {
             int enabledIndex = (scrollPage * 4) + currentIndex;
             enabledArray[enabledIndex] = !enabledArray[enabledIndex];
@@ -119,6 +119,7 @@ public class SettingOptionVisualiser : SettingOption
         base.RevertChange();
 
         currentValue = previousSavedValue;
+        LoadFromPlayerPrefs();
         settingsPage.Deselect();
     }
 }

@@ -190,8 +190,27 @@ public class ReactiveEffectsTests
         option.ReceiveInput(1f, 0f, false, false);
         option.ReceiveInput(0f, 0f, false, true);
         Assert.Equal((1, 1), (option.currentIndex, option.scrollPage));
-        Assert.Equal("TTTFTT", option.GetStringCode());
+        Assert.Equal("TTTFTF", option.GetStringCode());
         Assert.False(option.selected);
         Assert.Equal("TTTFTF", PlayerPrefs.GetString("SettingCode", ""));
+    }
+
+    // Six visualisers fill page 0 and half of page 1; eight fill both pages
+    [Fact]
+    public void SettingOptionVisualiserScrollsOverItsPagesOnlyAndTogglesOnlyItsVisualisers()
+    {
+        SettingOptionVisualiser option = Scenes.Settings();
+        option.selected = true;
+        option.ReceiveInput(0f, -1f, false, false);
+        option.ReceiveInput(1f, 0f, false, false);
+
+        Assert.Equal((3, 1, "TTTTTT"), (option.currentIndex, option.scrollPage, option.GetStringCode()));
+        option.visualisers.AddRange(new[] { new GameObject("Visualiser 6"), new GameObject("Visualiser 7") });
+        option.enabledArray.AddRange(new[] { true, true });
+        foreach (var (x, y) in new[] { (1f, 0f), (0f, 1f), (1f, 0f), (0f, -1f) })
+        {
+            option.ReceiveInput(x, y, false, false);
+        }
+        Assert.Equal((3, 1, "FTTTTTTF"), (option.currentIndex, option.scrollPage, option.GetStringCode()));
     }
 }
