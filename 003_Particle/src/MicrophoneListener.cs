@@ -12,7 +12,7 @@ public class MicrophoneListener : MonoBehaviour
         Debug.Log("ready?");
         AudioSource _audioSource = GetComponent<AudioSource>();
 
-        _audioSource.clip = Microphone.Start("Microphone (Realtek(R) Audio)", true, 1, 44100);
+        _audioSource.clip = Microphone.Start(null, true, 1, 44100);
 
         _audioSource.loop = true;
         while (!(Microphone.GetPosition(null) > 0)) { }
