@@ -146,7 +146,12 @@ namespace UnityEngine
                 components.Remove(component);
                 return;
             }
-            var go = (GameObject)target;
+            if (!(target is GameObject go))
+            {
+                // An asset (a Mesh): it is only marked destroyed
+                target.destroyed = true;
+                return;
+            }
             go.destroyed = true;
             Refresh(go);
             MarkDestroyed(go);

@@ -130,6 +130,22 @@ public class ReactiveEffectsTests
         Assert.All(line.GetComponent<MeshFilter>().mesh.uv, uv => Assert.InRange(uv.x, 0.02f, 0.1f));
     }
 
+    // A silent ring: the same mesh wherever its object stands and however it is turned; each frame's mesh replaces the last
+    [Fact]
+    public void ReactiveRingMeshIsBuiltAroundItsOwnCentreAndReleasesTheMeshItReplaces()
+    {
+        VisualizationEffectBase ring = Scenes.ReactiveMesh(typeof(ReactiveRingMesh), 0f);
+        Host.Run(Host.FrameTime);
+        Mesh first = ring.GetComponent<MeshFilter>().mesh;
+        Vector3[] atTheOrigin = first.vertices;
+        ring.transform.position = new Vector3(3f, 2f, 0f);
+        ring.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        Host.Run(Host.FrameTime);
+
+        Assert.True(first == null);
+        Assert.Equal(atTheOrigin, ring.GetComponent<MeshFilter>().mesh.vertices);
+    }
+
     [Fact]
     public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChanges()
     {

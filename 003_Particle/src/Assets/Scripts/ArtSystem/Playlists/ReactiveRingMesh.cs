@@ -42,6 +42,7 @@ public class ReactiveRingMesh : Assets.Scripts.ReactiveEffects.Base.Visualizatio
     void GenerateMesh()
     {
        
+        Destroy(mesh);
         mesh = new Mesh();
 
         mf.mesh = mesh;
@@ -155,8 +156,8 @@ public class ReactiveRingMesh : Assets.Scripts.ReactiveEffects.Base.Visualizatio
             Vector3 previousPoint = curvePoints[mayne];
             previousPoint.y = Mathf.Lerp(curvePoints[mayne].y, (curvePoints[prevIndex].y + curvePoints[nextIndex].y) / 2, ringSmoothing);
 
-            Vector3 dir = (transform.position - previousPoint).normalized;
-            Vector3 axis = Vector3.Cross(dir, transform.up).normalized;
+            Vector3 dir = (Vector3.zero - previousPoint).normalized;
+            Vector3 axis = Vector3.Cross(dir, Vector3.up).normalized;
             float segmentAngle = 360f / torusSegmentCount;
 
             for (int i = 0; i < torusSegmentCount; i++)
