@@ -147,7 +147,7 @@ public class ReactiveEffectsTests
     }
 
     [Fact]
-    public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChanges()
+    public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChangesUntilDestroyed()
     {
         ColourOverride coloured = Scenes.ColourOverride();
         coloured.myColourOffset = 1;
@@ -160,6 +160,11 @@ public class ReactiveEffectsTests
         Assert.Equal($"{palette[2]} {palette[0]}", Colours());
         AudioControls.instance.globalColors = new[] { Color.black, Color.white };
         Assert.Equal($"{Color.white} {Color.black}", Colours());
+        Material[] materials = coloured.GetComponent<MeshRenderer>().materials;
+        Object.Destroy(coloured.gameObject);
+        Host.Run(Host.FrameTime);
+        AudioControls.instance.globalColors = new[] { Color.white, Color.black };
+        Assert.Equal($"{Color.white} {Color.black}", string.Join(" ", materials.Select(m => m.color)));
     }
 
     [Fact]

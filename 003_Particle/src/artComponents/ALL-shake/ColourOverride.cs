@@ -15,6 +15,10 @@ public class ColourOverride : MonoBehaviour
     {
         StartCoroutine(WatForFrame());
     }
+    void OnDisable()
+    {
+        AudioControls.instance.OnUpdateColours -= SetColour;
+    }
     IEnumerator WatForFrame()
     {
         yield return new WaitForEndOfFrame();
