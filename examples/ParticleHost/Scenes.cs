@@ -74,12 +74,13 @@ public static class Scenes
         return Enumerable.Range(0, 4).Select(i => Host.Spawn<CloudScale>("Cloud " + i, c => c.filterBias = 0.3f)).ToArray();
     }
 
+    // ColorAudioSync taking red from band 3 (the 700 Hz tone), green from band 4 (no tone) and blue from band 1 (150 Hz)
     public static ColorAudioSync Colour(float level)
     {
         Host.NewScene(Chord(level));
         return Host.Spawn<ColorAudioSync>("Colour", c =>
         {
-            c.myBand = 3;
+            c.bandIndices = new[] { 3f, 4f, 1f };
             c.filterBias = 0.3f;
             c.smoothValue = 5f;
         }, typeof(MeshRenderer));

@@ -108,7 +108,7 @@ public class AudioSyncerTests
     }
 
     [Fact]
-    public void ColorAudioSyncColoursAndTurnsWithTheBand()
+    public void ColorAudioSyncColoursAndTurnsWithItsThreeBands()
     {
         var results = new[] { Quiet, Loud }.Select(level =>
         {
@@ -118,7 +118,7 @@ public class AudioSyncerTests
         }).ToList();
 
         Assert.True(results[0].colour.r < 0.05f && results[0].turn < 0.01f);
-        Assert.True(results[1].colour.r > 0.3f && results[1].turn > 0.05f);
+        Assert.True(results[1].colour.r > 0.3f && results[1].colour.g < 0.05f && results[1].colour.b > 0.2f && results[1].turn > 0.05f);
     }
 
     [Theory]

@@ -29,13 +29,13 @@ public class ColorAudioSync : AudioSyncer
             switch(myChannel)
             {
                 case Channel.Stereo:
-                    audioValue = AudioPeer.instance.freqBandStereo[myBand];
+                    audioValue = AudioPeer.instance.freqBandStereo[(int)bandIndices[i]];
                     break;
                 case Channel.Right:
-                    audioValue = AudioPeer.instance.freqBandR[myBand];
+                    audioValue = AudioPeer.instance.freqBandR[(int)bandIndices[i]];
                     break;
                 case Channel.Left:
-                    audioValue = AudioPeer.instance.freqBandL[myBand];
+                    audioValue = AudioPeer.instance.freqBandL[(int)bandIndices[i]];
                     break;
             }
 
