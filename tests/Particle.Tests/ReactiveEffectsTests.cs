@@ -117,8 +117,37 @@ public class ReactiveEffectsTests
         Assert.True(sizes[1] > sizes[0] + 0.5f, $"quiet {sizes[0]}, loud {sizes[1]}");
     }
 
+    // Quiet tones raise a low, gentle landscape: its slope shading stays low towards the next band as along the line
+    [Theory]
+    [InlineData(ReactiveLineMesh.UVProjection.Slope)]
+    [InlineData(ReactiveLineMesh.UVProjection.SlopeAndAltitude)]
+    public void ReactiveLineMeshShadesTheSlopeToItsNeighbouringBands(ReactiveLineMesh.UVProjection mode)
+    {
+        var line = (ReactiveLineMesh)Scenes.ReactiveMesh(typeof(ReactiveLineMesh), Quiet);
+        line.uvProjectionMode = mode;
+        Host.Run(1.5f);
+
+        Assert.All(line.GetComponent<MeshFilter>().mesh.uv, uv => Assert.InRange(uv.x, 0.02f, 0.1f));
+    }
+
+    // A silent ring: the same mesh wherever its object stands and however it is turned; each frame's mesh replaces the last
     [Fact]
-    public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChanges()
+    public void ReactiveRingMeshIsBuiltAroundItsOwnCentreAndReleasesTheMeshItReplaces()
+    {
+        VisualizationEffectBase ring = Scenes.ReactiveMesh(typeof(ReactiveRingMesh), 0f);
+        Host.Run(Host.FrameTime);
+        Mesh first = ring.GetComponent<MeshFilter>().mesh;
+        Vector3[] atTheOrigin = first.vertices;
+        ring.transform.position = new Vector3(3f, 2f, 0f);
+        ring.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        Host.Run(Host.FrameTime);
+
+        Assert.True(first == null);
+        Assert.Equal(atTheOrigin, ring.GetComponent<MeshFilter>().mesh.vertices);
+    }
+
+    [Fact]
+    public void ColourOverrideTakesThePaletteColoursAndFollowsTheirChangesUntilDestroyed()
     {
         ColourOverride coloured = Scenes.ColourOverride();
         coloured.myColourOffset = 1;
@@ -131,6 +160,11 @@ public class ReactiveEffectsTests
         Assert.Equal($"{palette[2]} {palette[0]}", Colours());
         AudioControls.instance.globalColors = new[] { Color.black, Color.white };
         Assert.Equal($"{Color.white} {Color.black}", Colours());
+        Material[] materials = coloured.GetComponent<MeshRenderer>().materials;
+        Object.Destroy(coloured.gameObject);
+        Host.Run(Host.FrameTime);
+        AudioControls.instance.globalColors = new[] { Color.white, Color.black };
+        Assert.Equal($"{Color.white} {Color.black}", string.Join(" ", materials.Select(m => m.color)));
     }
 
     [Fact]
@@ -177,8 +211,27 @@ public class ReactiveEffectsTests
         option.ReceiveInput(1f, 0f, false, false);
         option.ReceiveInput(0f, 0f, false, true);
         Assert.Equal((1, 1), (option.currentIndex, option.scrollPage));
-        Assert.Equal("TTTFTT", option.GetStringCode());
+        Assert.Equal("TTTFTF", option.GetStringCode());
         Assert.False(option.selected);
         Assert.Equal("TTTFTF", PlayerPrefs.GetString("SettingCode", ""));
+    }
+
+    // Six visualisers fill page 0 and half of page 1; eight fill both pages
+    [Fact]
+    public void SettingOptionVisualiserScrollsOverItsPagesOnlyAndTogglesOnlyItsVisualisers()
+    {
+        SettingOptionVisualiser option = Scenes.Settings();
+        option.selected = true;
+        option.ReceiveInput(0f, -1f, false, false);
+        option.ReceiveInput(1f, 0f, false, false);
+
+        Assert.Equal((3, 1, "TTTTTT"), (option.currentIndex, option.scrollPage, option.GetStringCode()));
+        option.visualisers.AddRange(new[] { new GameObject("Visualiser 6"), new GameObject("Visualiser 7") });
+        option.enabledArray.AddRange(new[] { true, true });
+        foreach (var (x, y) in new[] { (1f, 0f), (0f, 1f), (1f, 0f), (0f, -1f) })
+        {
+            option.ReceiveInput(x, y, false, false);
+        }
+        Assert.Equal((3, 1, "FTTTTTTF"), (option.currentIndex, option.scrollPage, option.GetStringCode()));
     }
 }
