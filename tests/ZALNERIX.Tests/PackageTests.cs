@@ -184,6 +184,19 @@ public class PackageTests : IDisposable
         Assert.Equal(new[] { "registry.json" }, Directory.GetFiles(_cli.Root, "*", SearchOption.AllDirectories).Where(f => !f.Contains("source")).Select(Path.GetFileName));
     }
 
+    [Fact]
+    public void RemoveLib_GoesOnWhenAFolderIsMissing()
+    {
+        Queued(_cli.App("hello.vpk", "hello", "1.0"));
+        Directory.Delete(_cli.In("shortcuts"));
+        Directory.Delete(_cli.In("media"), true);
+
+        string output = _cli.Run("system", "removelib", "-apps", "-media", "-shortcuts", "-packages", "-profiles", "-force");
+
+        Assert.DoesNotContain("Error", output);
+        Assert.False(Directory.Exists(_cli.In("packages", "queued")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]

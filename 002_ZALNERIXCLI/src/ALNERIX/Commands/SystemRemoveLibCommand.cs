@@ -114,7 +114,7 @@ namespace ALNERIX.Commands
                 {
                     string shortcutsPath = _pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_SHORTCUTS_PATH);
                     Theme.WriteHeadLine("Removing All Shortcuts in " + shortcutsPath);
-                    foreach (string file in Directory.GetFiles(shortcutsPath, "*.lnk"))
+                    foreach (string file in Directory.Exists(shortcutsPath) ? Directory.GetFiles(shortcutsPath, "*.lnk") : [])
                     {
                         Theme.WriteLine("Removing " + file);
                         if (!test)
@@ -249,7 +249,7 @@ namespace ALNERIX.Commands
                     // Get the path to the profiles directory
                     string profilesPath = Path.Combine(_pathsService.GetPathFromReg(PackageEnums.ZALNERIX_PATHS.ZALNERIX_RUNTIME_PATH), PackageEnums.ZALNERIX_RUNTIME_PATHS.PROFILES.GetStringValue());
                     Theme.WriteHeadLine("Removing All Profiles in " + profilesPath);
-                    foreach (string file in Directory.GetFiles(profilesPath, "*.ini"))
+                    foreach (string file in Directory.Exists(profilesPath) ? Directory.GetFiles(profilesPath, "*.ini") : [])
                     {
                         Theme.WriteLine("Removing " + file);
                         if (!test)

@@ -31,7 +31,7 @@ namespace ALNERIX.Services
             {
                 throw new DirectoryNotFoundException("ZALNERIX applications path not found.");
             }
-            string[] folders = Directory.GetDirectories(libraryPath);
+            string[] folders = Directory.Exists(libraryPath) ? Directory.GetDirectories(libraryPath) : [];
             
             foreach(string folder in folders) {
 
