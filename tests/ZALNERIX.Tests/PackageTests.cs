@@ -197,6 +197,15 @@ public class PackageTests : IDisposable
         Assert.False(Directory.Exists(_cli.In("packages", "queued")));
     }
 
+    [Fact]
+    public void MoveFile_ThatFailsKeepsTheFileItWouldReplace()
+    {
+        File.WriteAllText(_cli.In("packages", "archive", "hello.vpk"), "archived");
+
+        Assert.StartsWith("Error", new FileService().MoveFile(_cli.In("hello.vpk"), _cli.In("packages", "archive"), null, true));
+        Assert.Equal("archived", File.ReadAllText(_cli.In("packages", "archive", "hello.vpk")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]

@@ -106,18 +106,14 @@ namespace ALNERIX.Services
                 var destinationFilePath = Path.Combine(destinationFolderPath, destinationFileName);
                 if (File.Exists(destinationFilePath))
                 {
-                    if (overwrite)
-                    {
-                        File.Delete(destinationFilePath);
-                    }
-                    else
+                    if (!overwrite)
                     {
                         Theme.WriteWarnLine($"File already exists at the destination and overwrite is set to false: {destinationFilePath}");
                         return "Error: File already exists at the destination and overwrite is set to false.";
                     }
                 }
 
-                File.Move(sourceFilePath, destinationFilePath);
+                File.Move(sourceFilePath, destinationFilePath, overwrite);
                 Theme.WriteLine($"File moved successfully to: {destinationFilePath}");
                 return "Success: File moved.";
             }
