@@ -206,6 +206,16 @@ public class PackageTests : IDisposable
         Assert.Equal("archived", File.ReadAllText(_cli.In("packages", "archive", "hello.vpk")));
     }
 
+    [Fact]
+    public void PackageInstall_ThatCannotExtractStopsThereAndKeepsThePackage()
+    {
+        string package = _cli.App("hello.tgz", "hello", "1.0", """, "InstallArgs": "[shortcut=zalnerix,0]" """);
+
+        Assert.Contains("Install Error: Unsupported file format", _cli.Run("package", "install", package));
+        Assert.True(File.Exists(package));
+        Assert.False(File.Exists(_cli.In("shortcuts", "hello app.lnk")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]

@@ -217,7 +217,7 @@ namespace ALNERIX.Services
 
         }
 
-        public void Extract(string packagePath, string extractPath, bool overwrite, bool verbose = false)
+        public bool Extract(string packagePath, string extractPath, bool overwrite, bool verbose = false)
         {
             Theme.WriteMarkLine("Installing " + packagePath + " ZALNERIX Package to " + extractPath);
             try
@@ -286,9 +286,9 @@ namespace ALNERIX.Services
             catch (Exception ex)
             {
                 Theme.WriteErrorLine("Install Error: " + ex.Message);
-                return;
+                return false;
             }
-            
+            return true;
         }
 
         public bool MatchesVPackageCoreFilter(VPackageCore testObject, VPackageCore filterObject)
@@ -894,7 +894,10 @@ namespace ALNERIX.Services
             
             // INSTALL THE PACKAGE CONTENT
             
-            Extract(packageMeta.Path, installToPath, true, preserveArchive); // Overwrite existing files
+            if (!Extract(packageMeta.Path, installToPath, true, preserveArchive)) // Overwrite existing files
+            {
+                return "Install Error";
+            }
             ProcessShortCutLogic(packageMeta, installToPath);
             
             // MOVE PACKAGE TO ARCHIVE OR CACHE
