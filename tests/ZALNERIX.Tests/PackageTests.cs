@@ -216,6 +216,25 @@ public class PackageTests : IDisposable
         Assert.False(File.Exists(_cli.In("shortcuts", "hello app.lnk")));
     }
 
+    [Fact]
+    public void AppFilter_WithAWildcardPackageIdStillChecksTheOtherFields()
+    {
+        _cli.Run("package", "install", _cli.App("hello.vpk", "hello", "1.0"));
+        var paths = new PathsService(new Stubs.Registry.CliFileRegistryService(), new AppSettings());
+        var apps = new VAppService(paths, new PackageDetailsService(), new PackageService(paths, new FileService(), new PackageDetailsService(), new AppSettings()), new FileService());
+        VApp Filter(string? version, string? executable)
+        {
+            var filter = new VApp();
+            filter.ResetProperties();
+            (filter.PackageId, filter.Version, filter.ExecutableFile) = ("*ell*", version, executable);
+            return filter;
+        }
+
+        Assert.NotNull(apps.FindFirstInstalledApp(Filter("1.0", "run.sh")));
+        Assert.Null(apps.FindFirstInstalledApp(Filter("2.0", null)));
+        Assert.Null(apps.FindFirstInstalledApp(Filter(null, "other.sh")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]

@@ -78,9 +78,9 @@ namespace ALNERIX.Services
             if ((!string.IsNullOrEmpty(filter.PackageId) && filter.PackageId.Contains("*")))
             {
                 string pattern = "^" + Regex.Escape(filter.PackageId).Replace("\\*", ".*") + "$";
-                if (Regex.IsMatch(app.PackageId, pattern, RegexOptions.IgnoreCase))
+                if (!Regex.IsMatch(app.PackageId, pattern, RegexOptions.IgnoreCase))
                 {
-                    return true;
+                    return false;
                 }
             }
             

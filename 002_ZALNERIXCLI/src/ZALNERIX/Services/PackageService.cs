@@ -294,27 +294,27 @@ namespace ALNERIX.Services
         public bool MatchesVPackageCoreFilter(VPackageCore testObject, VPackageCore filterObject)
         {
             // Check if filter value contains '*' and skip the filter comparison if it does
-            if (!string.IsNullOrEmpty(filterObject.Name) && filterObject.Name.Contains('*') && testObject.Name != null)
+            if (!string.IsNullOrEmpty(filterObject.Name) && filterObject.Name.Contains('*'))
             {
                 string pattern = "^" + Regex.Escape(filterObject.Name).Replace("\\*", ".*") + "$"; 
-                if (Regex.IsMatch(testObject.Name, pattern, RegexOptions.IgnoreCase))
+                if (testObject.Name == null || !Regex.IsMatch(testObject.Name, pattern, RegexOptions.IgnoreCase))
                 {
-                    return true; // Skip this filter if it contains a wildcard and the test object matches  
+                    return false; // A wildcard filter is matched here, in place of the exact comparison below
                 }
             }
-            if (!string.IsNullOrEmpty(filterObject.PackageId) && filterObject.PackageId.Contains('*') && testObject.PackageId != null)
+            if (!string.IsNullOrEmpty(filterObject.PackageId) && filterObject.PackageId.Contains('*'))
             {
                 string pattern = "^" + Regex.Escape(filterObject.PackageId).Replace("\\*", ".*") + "$"; 
-                if (Regex.IsMatch(testObject.PackageId, pattern, RegexOptions.IgnoreCase))
+                if (testObject.PackageId == null || !Regex.IsMatch(testObject.PackageId, pattern, RegexOptions.IgnoreCase))
                 {
-                    return true; // Skip this filter if it contains a wildcard and the test object matches  
+                    return false; // A wildcard filter is matched here, in place of the exact comparison below
                 }
             }
-            if (filterObject.Name != null && testObject.Name != filterObject.Name)
+            if (filterObject.Name != null && !filterObject.Name.Contains('*') && testObject.Name != filterObject.Name)
             {
                 return false;
             }
-            if (filterObject.PackageId != null && testObject.PackageId != filterObject.PackageId)
+            if (filterObject.PackageId != null && !filterObject.PackageId.Contains('*') && testObject.PackageId != filterObject.PackageId)
             {
                 return false;
             }
