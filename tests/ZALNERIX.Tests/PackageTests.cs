@@ -235,6 +235,15 @@ public class PackageTests : IDisposable
         Assert.Null(apps.FindFirstInstalledApp(Filter(null, "other.sh")));
     }
 
+    [Fact]
+    public void PackageInstall_WritesNoFileOutsideTheInstallFolder()
+    {
+        _cli.Run("package", "install", _cli.App("hello.vpk", "hello", "1.0", """, "InstallArgs": "[writefile=../hello.ini|x][writefile={fullpath}/hello.ini|y]" """));
+
+        Assert.False(File.Exists(_cli.In("apps", "hello.ini")));
+        Assert.Equal("y", File.ReadAllText(_cli.In("apps", "hello", "hello.ini")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]
