@@ -184,6 +184,66 @@ public class PackageTests : IDisposable
         Assert.Equal(new[] { "registry.json" }, Directory.GetFiles(_cli.Root, "*", SearchOption.AllDirectories).Where(f => !f.Contains("source")).Select(Path.GetFileName));
     }
 
+    [Fact]
+    public void RemoveLib_GoesOnWhenAFolderIsMissing()
+    {
+        Queued(_cli.App("hello.vpk", "hello", "1.0"));
+        Directory.Delete(_cli.In("shortcuts"));
+        Directory.Delete(_cli.In("media"), true);
+
+        string output = _cli.Run("system", "removelib", "-apps", "-media", "-shortcuts", "-packages", "-profiles", "-force");
+
+        Assert.DoesNotContain("Error", output);
+        Assert.False(Directory.Exists(_cli.In("packages", "queued")));
+    }
+
+    [Fact]
+    public void MoveFile_ThatFailsKeepsTheFileItWouldReplace()
+    {
+        File.WriteAllText(_cli.In("packages", "archive", "hello.vpk"), "archived");
+
+        Assert.StartsWith("Error", new FileService().MoveFile(_cli.In("hello.vpk"), _cli.In("packages", "archive"), null, true));
+        Assert.Equal("archived", File.ReadAllText(_cli.In("packages", "archive", "hello.vpk")));
+    }
+
+    [Fact]
+    public void PackageInstall_ThatCannotExtractStopsThereAndKeepsThePackage()
+    {
+        string package = _cli.App("hello.tgz", "hello", "1.0", """, "InstallArgs": "[shortcut=zalnerix,0]" """);
+
+        Assert.Contains("Install Error: Unsupported file format", _cli.Run("package", "install", package));
+        Assert.True(File.Exists(package));
+        Assert.False(File.Exists(_cli.In("shortcuts", "hello app.lnk")));
+    }
+
+    [Fact]
+    public void AppFilter_WithAWildcardPackageIdStillChecksTheOtherFields()
+    {
+        _cli.Run("package", "install", _cli.App("hello.vpk", "hello", "1.0"));
+        var paths = new PathsService(new Stubs.Registry.CliFileRegistryService(), new AppSettings());
+        var apps = new VAppService(paths, new PackageDetailsService(), new PackageService(paths, new FileService(), new PackageDetailsService(), new AppSettings()), new FileService());
+        VApp Filter(string? version, string? executable)
+        {
+            var filter = new VApp();
+            filter.ResetProperties();
+            (filter.PackageId, filter.Version, filter.ExecutableFile) = ("*ell*", version, executable);
+            return filter;
+        }
+
+        Assert.NotNull(apps.FindFirstInstalledApp(Filter("1.0", "run.sh")));
+        Assert.Null(apps.FindFirstInstalledApp(Filter("2.0", null)));
+        Assert.Null(apps.FindFirstInstalledApp(Filter(null, "other.sh")));
+    }
+
+    [Fact]
+    public void PackageInstall_WritesNoFileOutsideTheInstallFolder()
+    {
+        _cli.Run("package", "install", _cli.App("hello.vpk", "hello", "1.0", """, "InstallArgs": "[writefile=../hello.ini|x][writefile={fullpath}/hello.ini|y]" """));
+
+        Assert.False(File.Exists(_cli.In("apps", "hello.ini")));
+        Assert.Equal("y", File.ReadAllText(_cli.In("apps", "hello", "hello.ini")));
+    }
+
     [Theory]
     [InlineData("package install {0}/missing.vpk", "No package name provided or found")]
     [InlineData("package install *missing*", "Package *missing* not found")]

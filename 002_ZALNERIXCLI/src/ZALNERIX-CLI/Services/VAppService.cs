@@ -31,7 +31,7 @@ namespace ALNERIX.Services
             {
                 throw new DirectoryNotFoundException("ZALNERIX applications path not found.");
             }
-            string[] folders = Directory.GetDirectories(libraryPath);
+            string[] folders = Directory.Exists(libraryPath) ? Directory.GetDirectories(libraryPath) : [];
             
             foreach(string folder in folders) {
 
@@ -78,9 +78,9 @@ namespace ALNERIX.Services
             if ((!string.IsNullOrEmpty(filter.PackageId) && filter.PackageId.Contains("*")))
             {
                 string pattern = "^" + Regex.Escape(filter.PackageId).Replace("\\*", ".*") + "$";
-                if (Regex.IsMatch(app.PackageId, pattern, RegexOptions.IgnoreCase))
+                if (!Regex.IsMatch(app.PackageId, pattern, RegexOptions.IgnoreCase))
                 {
-                    return true;
+                    return false;
                 }
             }
             
