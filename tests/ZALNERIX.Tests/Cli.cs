@@ -2,7 +2,10 @@ using System.Diagnostics;
 using System.Formats.Tar;
 using System.IO.Compression;
 using ALNERIX;
+using ALNERIX.DTOs;
+using ALNERIX.Services;
 using Stubs.Registry;
+using ZALNERIX_COMMON.Services;
 
 // SOLLAREX_REGISTRY and the console are process-wide: the CLI's tests run one at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -66,6 +69,26 @@ public sealed class Cli : IDisposable
         Run("package", "path", "-set", In("packages"), "-createdirs");
         Run("package", "path", "-setshortcuts", In("shortcuts"));
         Run("media", "path", "-set", In("media"), "-createdirs");
+    }
+
+    // the app, media and launch services as Main joins them, on this registry
+    public ProcessLaunchService Services(out VAppService apps, out VMediaService media)
+    {
+        var paths = new PathsService(new CliFileRegistryService(), new AppSettings());
+        var (files, details) = (new FileService(), new PackageDetailsService());
+        var packages = new PackageService(paths, files, details, new AppSettings());
+        apps = new VAppService(paths, details, packages, files);
+        media = new VMediaService(paths, details, packages, files);
+        return new ProcessLaunchService(apps, paths, new HardwareSettingsService());
+    }
+
+    // a search on PackageId alone (a * matches any text)
+    public static T Query<T>(string packageId) where T : VPackageCore, new()
+    {
+        var query = new T();
+        query.ResetProperties();
+        query.PackageId = packageId;
+        return query;
     }
 
     // a package made the way the README says: vpk-info.json and files, as .zip, .tar.gz or .vpk (gzip of a tar)

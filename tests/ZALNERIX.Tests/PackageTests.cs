@@ -220,13 +220,11 @@ public class PackageTests : IDisposable
     public void AppFilter_WithAWildcardPackageIdStillChecksTheOtherFields()
     {
         _cli.Run("package", "install", _cli.App("hello.vpk", "hello", "1.0"));
-        var paths = new PathsService(new Stubs.Registry.CliFileRegistryService(), new AppSettings());
-        var apps = new VAppService(paths, new PackageDetailsService(), new PackageService(paths, new FileService(), new PackageDetailsService(), new AppSettings()), new FileService());
+        _cli.Services(out VAppService apps, out _);
         VApp Filter(string? version, string? executable)
         {
-            var filter = new VApp();
-            filter.ResetProperties();
-            (filter.PackageId, filter.Version, filter.ExecutableFile) = ("*ell*", version, executable);
+            var filter = Cli.Query<VApp>("*ell*");
+            (filter.Version, filter.ExecutableFile) = (version, executable);
             return filter;
         }
 

@@ -3,7 +3,6 @@ using ALNERIX;
 using ALNERIX.DTOs;
 using ALNERIX.Services;
 using Stubs.Registry;
-using ZALNERIX_COMMON.Services;
 
 namespace ZALNERIX.Tests;
 
@@ -222,20 +221,7 @@ public class StartTests : IDisposable
     private ProcessLaunchService Launcher(out VAppService apps, out VMediaService media)
     {
         _cli.Library();
-        var paths = new PathsService(new CliFileRegistryService(), new AppSettings());
-        var (files, details) = (new FileService(), new PackageDetailsService());
-        var packages = new PackageService(paths, files, details, new AppSettings());
-        apps = new VAppService(paths, details, packages, files);
-        media = new VMediaService(paths, details, packages, files);
-        return new ProcessLaunchService(apps, paths, new HardwareSettingsService());
-    }
-
-    private static T Query<T>(string packageId) where T : VPackageCore, new()
-    {
-        var query = new T();
-        query.ResetProperties();
-        query.PackageId = packageId;
-        return query;
+        return _cli.Services(out apps, out media);
     }
 
     [Fact]
@@ -245,7 +231,7 @@ public class StartTests : IDisposable
         _cli.Run("package", "install", _cli.Package("loud.zip", """{ "Name": "Loud", "PackageId": "loud", "Version": "1.0", "Type": "application", "ExecutableFile": "run.sh" }""",
             ("run.sh", "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' e >&2\necho out\n")));
 
-        var launch = Task.Run(() => launcher.LaunchApp(apps.FindFirstInstalledApp(Query<VApp>("loud"))!, useShell: false));
+        var launch = Task.Run(() => launcher.LaunchApp(apps.FindFirstInstalledApp(Cli.Query<VApp>("loud"))!, useShell: false));
 
         Assert.True(launch.Wait(TimeSpan.FromSeconds(30)), "the launch hangs");
         Assert.StartsWith("out\n\r\nError: eee", launch.Result);
@@ -260,7 +246,7 @@ public class StartTests : IDisposable
             ("run.sh", "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$(dirname \"$0\")/ran.txt\"\n")));
         _cli.Run("package", "install", _cli.Media("cube.vpk"));
 
-        launcher.LaunchMedia(media.FindFirstInstalledMedia(Query<VMedia>("cube"))!);
+        launcher.LaunchMedia(media.FindFirstInstalledMedia(Cli.Query<VMedia>("cube"))!);
 
         Assert.Equal($"-batchmode\n-modelspath={_cli.In("media", "cube")}\n", File.ReadAllText(_cli.In("apps", "modelview", "ran.txt")));
     }
