@@ -491,7 +491,7 @@ namespace Sollarex
                 {
                     for (val = -1; val <= 1; val += 2) //gives us -1,1
                     {
-                        zVal = (int)(z * val * xyStep + x); //allows us to loop on the lower/front of the LED, and keep all values the same as top
+                        zVal = z * val * xyStep + x; //allows us to loop on the lower/front of the LED, and keep all values the same as top
                         ledHost.DrawPVox(ref vs, 0, z, zVal, col);
                     }
                 }
@@ -750,7 +750,6 @@ namespace Sollarex
                 int batchNo = 0;
 
                 int numBatches = (int)Math.Ceiling((float)vertice_count / batchSize);
-                int voxelIndex = 0;
                 Thread[] threads = new Thread[numBatches];
 
                 for (batchNo = 1; batchNo < numBatches + 1; batchNo++)
@@ -778,8 +777,7 @@ namespace Sollarex
                                     v++;
                                 }
                             }
-                            voxelIndex = v;
-                            ledHost.DrawVox_Batch(ref vs, ref voxelBatchX[0], ref voxelBatchY[0], ref voxelBatchZ[0], ref voxelBatchCol[0], voxelIndex, 1);
+                            ledHost.DrawVox_Batch(ref vs, ref voxelBatchX[0], ref voxelBatchY[0], ref voxelBatchZ[0], ref voxelBatchCol[0], v, 1);
                         }
                     });
                     threads[batchNo - 1].Start();
@@ -803,7 +801,6 @@ namespace Sollarex
                 int batchNo = 0;
 
                 int numBatches = (int)Math.Ceiling((float)vertice_count / batchSize);
-                int voxelIndex = 0;
 
                 for (batchNo = 1; batchNo < numBatches + 1; batchNo++)
                 {
@@ -825,8 +822,7 @@ namespace Sollarex
                             v++;
                         }
                     }
-                    voxelIndex = v;
-                    ledHost.DrawVox_Batch(ref vs, ref voxelBatchX[0], ref voxelBatchY[0], ref voxelBatchZ[0], ref voxelBatchCol[0], voxelIndex, worker);
+                    ledHost.DrawVox_Batch(ref vs, ref voxelBatchX[0], ref voxelBatchY[0], ref voxelBatchZ[0], ref voxelBatchCol[0], v, worker);
                 }
             }
             else if (flags == -1)
@@ -1227,7 +1223,7 @@ namespace Sollarex
         public int GetDitherMode()
         {
             if (!isLoaded()) return -1;
-            return (int)vs.dithmode;
+            return vs.dithmode;
         }
 
         public void SetTextureFilterMode(int value)
@@ -1239,7 +1235,7 @@ namespace Sollarex
         public int GetTextureFilterMode()
         {
             if (!isLoaded()) return -1;
-            return (int)vs.drawbilin;
+            return vs.drawbilin;
         }
 
         public int GetDotSize()
@@ -2211,8 +2207,7 @@ namespace Sollarex
             {
                 return;
             }
-            int tv1 = ((newAngleDegree * 65536 / 360) & 65535);
-            vs.rotoffs16 = tv1;
+            vs.rotoffs16 = (newAngleDegree * 65536 / 360) & 65535;
         }
 
         public int GetCentralRotationOffset()
