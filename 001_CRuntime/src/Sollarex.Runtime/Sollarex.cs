@@ -37,7 +37,7 @@ namespace Sollarex
         internal bool b_initialised = false; //is initialised - Initialise sets this to true, we will only allow to use it if it's true
 
         internal point3d aspectRatio = new point3d(1f, 1f, 1f);
-        internal vxl_nav_t[] spacenavs = new vxl_nav_t[4];
+        internal vxl_nav_t[] spacenavs = new vxl_nav_t[MAXSPACENAVS];
         internal int navCount = 0;
         private int currentNavIndex = 0;
         private const int MAXCONTROLLERS = 4;
@@ -959,7 +959,7 @@ namespace Sollarex
 
             if (ledWin.StartDirectDraw(ref ledWin.GetTT()) == 1)
             {
-                if (!ledWin.IsFlagSet(2))
+                if (!ledWin.IsFlagSet((int)LW_FLAGS.LW_FLAG_USE_DD_BUFFER))
                 {
                     ledWin.DrawRectFill(0, 0, ledWin.GetTT().width.ToInt32(), ledWin.GetTT().height.ToInt32(), 0);
                 }
@@ -967,7 +967,7 @@ namespace Sollarex
                 ledWin.StopDirectDraw();
 
 
-                if (!ledWin.IsFlagSet(3) || (vs.rpm <= 0 && ledWin.IsFlagSet(3)))
+                if (!ledWin.IsFlagSet((int)LW_FLAGS.LW_FLAG_EXCLUSIVE_LED) || (vs.rpm <= 0 && ledWin.IsFlagSet((int)LW_FLAGS.LW_FLAG_EXCLUSIVE_LED)))
                 {
                     ledHost.Rend2D(ref vs, ref ledWin.GetTT(), ledWin.GetEmuHAng(), ledWin.GetEmuVAng(), ledWin.GetEmuDist());
                 }
@@ -1079,17 +1079,17 @@ namespace Sollarex
                 return 0f;
 
             //axes 4 and 5 are the triggers
-            if (axis == 4)
-                return ledWin.GetJoyTriggerValue(joyID, 4);
-            if (axis == 5)
-                return ledWin.GetJoyTriggerValue(joyID, 5);
+            if (axis == (int)VX_JOY_AXIS_CODES.JOY_AXIS_LEFT_TRIGGER)
+                return ledWin.GetJoyTriggerValue(joyID, (int)VX_JOY_TRIGGER_CODES.JOY_LEFT_TRIGGER);
+            if (axis == (int)VX_JOY_AXIS_CODES.JOY_AXIS_RIGHT_TRIGGER)
+                return ledWin.GetJoyTriggerValue(joyID, (int)VX_JOY_TRIGGER_CODES.JOY_RIGHT_TRIGGER);
 
             switch (axis)
             {
-                case 0:
-                case 1:
-                case 2:
-                case 3:
+                case (int)VX_JOY_AXIS_CODES.JOY_AXIS_LEFT_STICK_X:
+                case (int)VX_JOY_AXIS_CODES.JOY_AXIS_LEFT_STICK_Y:
+                case (int)VX_JOY_AXIS_CODES.JOY_AXIS_RIGHT_STICK_X:
+                case (int)VX_JOY_AXIS_CODES.JOY_AXIS_RIGHT_STICK_Y:
                     return ledWin.GetJoyAxisValue(joyID, axis);
                 default:
                     return 0f;
@@ -1889,7 +1889,7 @@ namespace Sollarex
         public void SetMouseToNav(bool enable, int NavID)
         {
             sendMouseToNav = enable;
-            sendMouseToNavID = (NavID % 4); //NavID should go from 0-3 - should be fine, but just to make sure it's bound and cant break
+            sendMouseToNavID = (NavID % MAXSPACENAVS); //NavID should go from 0-3 - should be fine, but just to make sure it's bound and cant break
         }
 
         //Set Mouse to send raw data (either through is or the VOXIE client)
