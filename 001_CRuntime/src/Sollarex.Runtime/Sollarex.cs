@@ -268,10 +268,10 @@ namespace Sollarex
                 {
                     if ((OperatingSystem.IsWindows() ? zalnerixSubKey.GetValue("ZALNERIX_RUNTIME_PATH") : Stubs.Registry.FileRegistry.GetValue(@"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX", "ZALNERIX_RUNTIME_PATH")) is string zalnerixPath)
                     {
-                        string dllName = Path.Combine(zalnerixPath, fileName);
-                        if (System.IO.File.Exists(dllName))
+                        string zalnerixFilePath = Path.Combine(zalnerixPath, fileName);
+                        if (System.IO.File.Exists(zalnerixFilePath))
                         {
-                            filePath = dllName;
+                            filePath = zalnerixFilePath;
                             DLLsFoundString = DLLsFoundString + fileName + "=REG_USR_RT;";
                             LogToFile(fileName + " found in user \\ software \\ zalnerix \\ runtime registry, " + filePath);
                         }
@@ -648,19 +648,19 @@ namespace Sollarex
 
             float tv1, tv2;
 
-            float hAng1 = yawDegrees * (float)Math.PI / 180;   //important to convert the angles from degrees to radians before you use them in the Math.Cos and Math.Sin functions
-            float pitch1 = pitchDegrees * (float)Math.PI / 180;
-            float roll1 = rollDegrees * (float)Math.PI / 180;
+            float yawRadians = yawDegrees * (float)Math.PI / 180;   //important to convert the angles from degrees to radians before you use them in the Math.Cos and Math.Sin functions
+            float pitchRadians = pitchDegrees * (float)Math.PI / 180;
+            float rollRadians = rollDegrees * (float)Math.PI / 180;
 
-            rVec.x = (float)Math.Cos(hAng1);
-            rVec.y = (float)Math.Sin(hAng1);
+            rVec.x = (float)Math.Cos(yawRadians);
+            rVec.y = (float)Math.Sin(yawRadians);
             rVec.z = 0f;
 
-            tv1 = (float)Math.Cos(pitch1);
+            tv1 = (float)Math.Cos(pitchRadians);
             dVec.x = -rVec.y * tv1;
             dVec.y = rVec.x * tv1;
-            dVec.z = -(float)Math.Sin(pitch1);
-            ledWin.VxlMath_RotateVectors(roll1, ref rVec, ref dVec, false);
+            dVec.z = -(float)Math.Sin(pitchRadians);
+            ledWin.VxlMath_RotateVectors(rollRadians, ref rVec, ref dVec, false);
 
             for (int i = 0; i < 4; i++)
             {
@@ -1618,12 +1618,12 @@ namespace Sollarex
                 stepColor[0] = 0xFF0000;
             }
 
-            double tv1 = (currentVal - minVal) / (maxVal - minVal);
+            double fraction = (currentVal - minVal) / (maxVal - minVal);
 
-            float tv2 = (float)(maxVal - minVal) / 4f;
-            double[] steps = new double[] { maxVal, minVal + tv2 * 3.0f, minVal + tv2 * 2.0f, minVal + tv2, minVal };
+            float quarterRange = (float)(maxVal - minVal) / 4f;
+            double[] steps = new double[] { maxVal, minVal + quarterRange * 3.0f, minVal + quarterRange * 2.0f, minVal + quarterRange, minVal };
 
-            int tryStep = _sizeY / 4;
+            int gridStep = _sizeY / 4;
 
             ledWin.DrawRectFill((int)_x + 10, (int)_y, (int)_x + 10 + _sizeX, (int)_y + _sizeY, baseColor);
 
@@ -1631,21 +1631,21 @@ namespace Sollarex
             {
                 if (type < 2)
                 {
-                    ledWin.DrawHLine((int)_x + 10, (int)_x + 50, (int)_y + tryStep * i, gridColor);
+                    ledWin.DrawHLine((int)_x + 10, (int)_x + 50, (int)_y + gridStep * i, gridColor);
                 }
                 if (type < 2)
                 {
-                    LogToScreenExt((int)_x + 50, (int)_y + tryStep * i - 5, 0xFFFF80, -1, $"{steps[i]}");
+                    LogToScreenExt((int)_x + 50, (int)_y + gridStep * i - 5, 0xFFFF80, -1, $"{steps[i]}");
                 }
             }
 
             textColor = stepColor[5];
 
-            if (Math.Abs(tv1) > 0.25) { textColor = stepColor[4]; }
-            if (Math.Abs(tv1) > 0.5) { textColor = stepColor[3]; }
-            if (Math.Abs(tv1) > 0.75) { textColor = stepColor[2]; }
-            if (Math.Abs(tv1) >= 0.95) { textColor = stepColor[1]; }
-            if (Math.Abs(tv1) > 1.1) { textColor = stepColor[0]; }
+            if (Math.Abs(fraction) > 0.25) { textColor = stepColor[4]; }
+            if (Math.Abs(fraction) > 0.5) { textColor = stepColor[3]; }
+            if (Math.Abs(fraction) > 0.75) { textColor = stepColor[2]; }
+            if (Math.Abs(fraction) >= 0.95) { textColor = stepColor[1]; }
+            if (Math.Abs(fraction) > 1.1) { textColor = stepColor[0]; }
 
             if (type < 2)
             {
@@ -1653,26 +1653,26 @@ namespace Sollarex
             }
             if (type < 2)
             {
-                LogToScreenExt((int)_x, (int)_y + _sizeY + 15, textColor, -1, $"{currentVal} {tv1 * 100.0} %");
+                LogToScreenExt((int)_x, (int)_y + _sizeY + 15, textColor, -1, $"{currentVal} {fraction * 100.0} %");
             }
 
-            double tv1_cap = tv1;
+            double cappedFraction = fraction;
 
-            if (tv1_cap > 1.1)
+            if (cappedFraction > 1.1)
             {
-                tv1_cap = 1.1;
+                cappedFraction = 1.1;
             }
             if (type < 3)
             {
-                ledWin.DrawRectFill((int)_x + 10, (int)(_y + (_sizeY - (_sizeY * tv1_cap))), (int)_x + 10 + _sizeX, (int)_y + _sizeY, textColor);
+                ledWin.DrawRectFill((int)_x + 10, (int)(_y + (_sizeY - (_sizeY * cappedFraction))), (int)_x + 10 + _sizeX, (int)_y + _sizeY, textColor);
             }
             else
             {
-                tv1_cap = tv1_cap / 2.0;
-                ledWin.DrawRectFill((int)_x + 10, (int)(_y + (_sizeY / 2 - _sizeY * tv1_cap - 2.0)), (int)_x + 10 + _sizeX, (int)(_y + (_sizeY / 2 - _sizeY * tv1_cap + 2.0)), textColor);
+                cappedFraction = cappedFraction / 2.0;
+                ledWin.DrawRectFill((int)_x + 10, (int)(_y + (_sizeY / 2 - _sizeY * cappedFraction - 2.0)), (int)_x + 10 + _sizeX, (int)(_y + (_sizeY / 2 - _sizeY * cappedFraction + 2.0)), textColor);
             }
 
-            return tv1 * 100.0;
+            return fraction * 100.0;
         }
 
         #endregion GETFUNCS
@@ -1922,10 +1922,10 @@ namespace Sollarex
         {
             string loadedPaths = $"LedHost Path={ledHostDllPath};LedHostINI={ledHostIni};LedWin Path={ledWinDllPath};LedHost Ver={ledHost.GetVer()};";
 
-            string ledwinPath = string.Empty;
+            string ledWinInfo = string.Empty;
             if (ledWin != null)
             {
-                ledwinPath = $"LedWin Ver={ledWin.GetVersion()};LedWin Build={ledWin.GetBuildVersion()};" +
+                ledWinInfo = $"LedWin Ver={ledWin.GetVersion()};LedWin Build={ledWin.GetBuildVersion()};" +
                     $"Status:IsIntalised={isInitialised()};" +
                     $"Status:IsLoaded={isLoaded()};Status:IsActive={this.isActive()};";
             }
@@ -1934,7 +1934,7 @@ namespace Sollarex
             $"Flags={currentFlags};";
             string interfaceInfo = this.GetIVersion() + ";";
 
-            return bridgeInfo + interfaceInfo + loadedPaths + DLLsFoundString + ledwinPath;
+            return bridgeInfo + interfaceInfo + loadedPaths + DLLsFoundString + ledWinInfo;
         }
 
         //Display a string of the current flags
