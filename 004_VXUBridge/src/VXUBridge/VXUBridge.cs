@@ -42,8 +42,7 @@ namespace Sollarex
             // check to see if this is a full path name
             if (File.Exists(fileName))
             {
-                fileFound = fileName ?? "";
-                return fileFound;
+                return fileName;
             }
             // not a full path see if we can find voxiebox.dll in the user's environment
             // need to hunt in User scope
