@@ -35,7 +35,7 @@ public class LineSpawner : MonoBehaviour
         for (int i = indexOffset; i < (numberOfPrefabs + indexOffset); i++)
         {
             // Calculate the interpolation factor along the line (from 0.0 to 1.0)
-            float t = (float)incrementalBand / (float)(numberOfPrefabs - 1);
+            float t = (float)incrementalBand / (numberOfPrefabs - 1);
 
             // Interpolate between pointA and pointB to find the spawn position
             Vector3 spawnPosition = Vector3.Lerp(pointA, pointB, t);

@@ -15,8 +15,7 @@ public class CloudScale : AudioSyncer
         float rndScale = Random.Range(lowBeats, maxBeats);
         float scalePercent = Mathf.InverseLerp(lowBeats, maxBeats, rndScale);
 
-        int band = Mathf.RoundToInt(Mathf.Lerp((float)(AudioPeer.instance.freqBandStereo.Length - 1), 0f, scalePercent));
-        myBand = band;
+        myBand = Mathf.RoundToInt(Mathf.Lerp(AudioPeer.instance.freqBandStereo.Length - 1, 0f, scalePercent));
 
         // Larger clouds listen to lower bands; set rest and beat scale from the random size
         restScale = rndScale * Vector3.one;

@@ -21,7 +21,7 @@ public class AudioParticle : AudioSyncer
     public override void Initialise(int index, int maxCount)
     {
         var start = ps.main;
-        start.startColor = colourGradient.Evaluate((float)index / (float)maxCount);
+        start.startColor = colourGradient.Evaluate((float)index / maxCount);
     }
 
     public void LateUpdate()

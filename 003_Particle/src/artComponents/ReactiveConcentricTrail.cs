@@ -70,7 +70,7 @@ public class ReactiveConcentricTrail : VisualizationEffectBase
 
         }
         // Calculate the number of samples per segment
-        float samplesPerSegment = (float)(endSample - startSample + 1) / (float)vertexCount;
+        float samplesPerSegment = (float)(endSample - startSample + 1) / vertexCount;
 
         for (int i = 0; i < vertexCount; i++)
         {
@@ -94,7 +94,7 @@ public class ReactiveConcentricTrail : VisualizationEffectBase
 
         for (int i = 0; i < vertexCount; i++)
         {
-            float amplitude = storageTicks > 0 ? storedAmplitude[i] / (float)storageTicks : 0;
+            float amplitude = storageTicks > 0 ? storedAmplitude[i] / storageTicks : 0;
             float currValue = Mathf.Lerp(0, beatScale, amplitude);
             float angle = Mathf.Deg2Rad * (i * angleStep);
             ring[i] = new Vector3(
@@ -110,10 +110,9 @@ public class ReactiveConcentricTrail : VisualizationEffectBase
 
         for (int i = 0; i < vertexCount; i++)
         {
-            float normalizedIndex = (float)i / (float)(vertexCount - 1);
-            float u = normalizedIndex; // Adjusted mapping
+            float normalizedIndex = (float)i / (vertexCount - 1);
             float v = (ring[i].y / beatScale); // Normalize y to [0, 1]
-            ringUV[i] = new Vector2(u, v);
+            ringUV[i] = new Vector2(normalizedIndex, v);
         }
 
         ringUVs.Add(ringUV);

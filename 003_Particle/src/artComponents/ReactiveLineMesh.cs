@@ -73,7 +73,7 @@ public class ReactiveLineMesh : VisualizationEffectBase
 
         }
         // Calculate the number of samples per segment
-        float samplesPerSegment = (float)(endSample - startSample + 1) / (float)vertexCount;
+        float samplesPerSegment = (float)(endSample - startSample + 1) / vertexCount;
 
         for (int i = 0; i < vertexCount; i++)
         {

@@ -70,7 +70,7 @@ public class ReactivePipeMesh : VisualizationEffectBase
             Debug.LogError("startSampleIndex should not be greater than endSampleIndex");
         }
 
-        float indexIncreaseFactor = (float)(clampedEnd - clampedStart + 1) / (float)vertexCount;
+        float indexIncreaseFactor = (float)(clampedEnd - clampedStart + 1) / vertexCount;
 
 
         for (int i = 0; i < vertexCount; i++)

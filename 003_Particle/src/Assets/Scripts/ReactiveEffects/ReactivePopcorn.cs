@@ -31,7 +31,7 @@ public class ReactivePopcorn : VisualizationEffectBase
     public override void Start()
     {
         base.Start();
-        Color minCol = colGradient.Evaluate((float)startSampleIndex / 255.0f);
+        Color minCol = colGradient.Evaluate(startSampleIndex / 255.0f);
 
         float spectrumSample = 0.0f;
         float[] allSpectrumData = LoopbackAudio.GetAllSpectrumData(AudioVisualizationStrategy);
@@ -41,9 +41,7 @@ public class ReactivePopcorn : VisualizationEffectBase
             spectrumSample += allSpectrumData[sample];
         }
 
-        Color col = minCol + minCol * spectrumSample;
-
-        mat.color = col;
+        mat.color = minCol + minCol * spectrumSample;
     }
     public void LateUpdate()
     {
@@ -59,7 +57,7 @@ public class ReactivePopcorn : VisualizationEffectBase
         float averageSample = spectrumSample / (endSampleIndex - startSampleIndex);
         averageSample *= AudioControls.instance.globalAmplificationModifier * visualiserAmpMod;
 
-        Color minCol = colGradient.Evaluate((float)startSampleIndex / 255.0f);
+        Color minCol = colGradient.Evaluate(startSampleIndex / 255.0f);
 
         Color maxCol = minCol;
 

@@ -116,7 +116,7 @@ public class ReactiveRingMesh : Assets.Scripts.ReactiveEffects.Base.Visualizatio
         }
 
         // Calculate the number of samples per segment
-        float samplesPerSegment = (float)(endSample - startSample + 1) / (float)curveSegmentCount;
+        float samplesPerSegment = (float)(endSample - startSample + 1) / curveSegmentCount;
 
         // Loop through each vertex
         for (int i = 0; i < curveSegmentCount; i++)
