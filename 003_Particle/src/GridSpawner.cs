@@ -37,12 +37,12 @@ public class GridSpawner : MonoBehaviour
             {
                 Vector3 spawnPosition = new Vector3(x * spacing, 0, z * spacing) - offset;
                 int index = Random.Range(0, prefab.Count);
-                var gameObject = Instantiate(prefab[index], spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
+                var syncer = Instantiate(prefab[index], spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
 
-                if (gameObject != null)
+                if (syncer != null)
                 {
-                    gameObject.Initialise(incrementalBand, gridWidth * gridHeight);
-                    gameObject.myBand = incrementalBand;
+                    syncer.Initialise(incrementalBand, gridWidth * gridHeight);
+                    syncer.myBand = incrementalBand;
                 }
 
                 incrementalBand++;

@@ -41,12 +41,12 @@ public class LineSpawner : MonoBehaviour
             Vector3 spawnPosition = Vector3.Lerp(pointA, pointB, t);
 
             // Instantiate the prefab at the calculated position
-            var gameObject = Instantiate(prefab, spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
+            var syncer = Instantiate(prefab, spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
 
-            if (gameObject != null)
+            if (syncer != null)
             {
-                gameObject.Initialise(i, numberOfPrefabs + indexOffset);
-                gameObject.myBand = incrementalBand + indexOffset;
+                syncer.Initialise(i, numberOfPrefabs + indexOffset);
+                syncer.myBand = incrementalBand + indexOffset;
             }
 
             incrementalBand++;
