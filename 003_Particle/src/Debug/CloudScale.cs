@@ -9,11 +9,11 @@ public class CloudScale : AudioSyncer
     void Start()
     {
 
-        float lowBeats = 0.25f;
-        float maxBeats = 0.6f;
+        float minScale = 0.25f;
+        float maxScale = 0.6f;
 
-        float rndScale = Random.Range(lowBeats, maxBeats);
-        float scalePercent = Mathf.InverseLerp(lowBeats, maxBeats, rndScale);
+        float rndScale = Random.Range(minScale, maxScale);
+        float scalePercent = Mathf.InverseLerp(minScale, maxScale, rndScale);
 
         myBand = Mathf.RoundToInt(Mathf.Lerp(AudioPeer.instance.freqBandStereo.Length - 1, 0f, scalePercent));
 
