@@ -13,13 +13,13 @@ public class ColourOverride : MonoBehaviour
     }
     void OnEnable()
     {
-        StartCoroutine(WatForFrame());
+        StartCoroutine(WaitForFrame());
     }
     void OnDisable()
     {
         AudioControls.instance.OnUpdateColours -= SetColour;
     }
-    IEnumerator WatForFrame()
+    IEnumerator WaitForFrame()
     {
         yield return new WaitForEndOfFrame();
         SetColour();
@@ -31,9 +31,9 @@ public class ColourOverride : MonoBehaviour
         for (int i = 0; i < materials.Length; i++)
         {
 
-            int indChar = (AudioControls.instance.colourOffset + i + AudioControls.instance.currentVisualizer + myColourOffset) % (AudioControls.instance.globalColors.Length);
+            int colourIndex = (AudioControls.instance.colourOffset + i + AudioControls.instance.currentVisualizer + myColourOffset) % (AudioControls.instance.globalColors.Length);
 
-            materials[i].color = AudioControls.instance.globalColors[indChar];
+            materials[i].color = AudioControls.instance.globalColors[colourIndex];
         }
     }
 }
