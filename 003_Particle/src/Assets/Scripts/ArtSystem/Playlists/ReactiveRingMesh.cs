@@ -149,21 +149,21 @@ public class ReactiveRingMesh : Assets.Scripts.ReactiveEffects.Base.Visualizatio
 
         for (int j = 0; j < curveSegmentCount; j++)
         {
-            int mayne = j % curveSegmentCount;
-            int prevIndex = (mayne - 1 + curveSegmentCount) % curveSegmentCount;
-            int nextIndex = (mayne + 1) % curveSegmentCount;
+            int pointIndex = j % curveSegmentCount;
+            int prevIndex = (pointIndex - 1 + curveSegmentCount) % curveSegmentCount;
+            int nextIndex = (pointIndex + 1) % curveSegmentCount;
 
-            Vector3 previousPoint = curvePoints[mayne];
-            previousPoint.y = Mathf.Lerp(curvePoints[mayne].y, (curvePoints[prevIndex].y + curvePoints[nextIndex].y) / 2, ringSmoothing);
+            Vector3 smoothedPoint = curvePoints[pointIndex];
+            smoothedPoint.y = Mathf.Lerp(curvePoints[pointIndex].y, (curvePoints[prevIndex].y + curvePoints[nextIndex].y) / 2, ringSmoothing);
 
-            Vector3 dir = (Vector3.zero - previousPoint).normalized;
+            Vector3 dir = (Vector3.zero - smoothedPoint).normalized;
             Vector3 axis = Vector3.Cross(dir, Vector3.up).normalized;
             float segmentAngle = 360f / torusSegmentCount;
 
             for (int i = 0; i < torusSegmentCount; i++)
             {
                 Vector3 circlePoint = Quaternion.AngleAxis(segmentAngle * i, axis) * dir * torusRadius;
-                torusVertices[mayne * torusSegmentCount + i] = previousPoint + circlePoint;
+                torusVertices[pointIndex * torusSegmentCount + i] = smoothedPoint + circlePoint;
             }
         }
 
