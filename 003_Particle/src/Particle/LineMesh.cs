@@ -260,12 +260,12 @@ public class LineMesh : AudioSyncer
                                 Vector3 endToStart = startR[j] - frontBand[j];
 
                                 //entend that cut by getting its planar intercepts between end and beginning of sample
-                                Vector3 startToEnda = new Vector3(startToEnd.x, 0, startToEnd.z);
-                                Vector3 endToStarta = new Vector3(endToStart.x, 0, endToStart.z);
+                                Vector3 startToEndPlanar = new Vector3(startToEnd.x, 0, startToEnd.z);
+                                Vector3 endToStartPlanar = new Vector3(endToStart.x, 0, endToStart.z);
 
                                 //calc value associted with colored slope mapping
-                                float ratioStartToEnd = startToEnd.y / startToEnda.magnitude;
-                                float ratioEndToStart = endToStart.y / endToStarta.magnitude;
+                                float ratioStartToEnd = startToEnd.y / startToEndPlanar.magnitude;
+                                float ratioEndToStart = endToStart.y / endToStartPlanar.magnitude;
 
                                 thisSlope = Mathf.Max(thisSlope, Mathf.Abs(Mathf.Atan(ratioStartToEnd) / Mathf.PI), Mathf.Abs(Mathf.Atan(ratioEndToStart) / Mathf.PI));
                             }

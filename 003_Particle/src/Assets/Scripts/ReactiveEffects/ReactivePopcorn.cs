@@ -93,9 +93,9 @@ public class ReactivePopcorn : VisualizationEffectBase
                 Collider[] colliders = Physics.OverlapSphere(groundedPosition - groundedDirection * groundedRadius, Mathf.Lerp(transform.localScale.magnitude, maxForceRadius, averageSample));
 
                 // Iterate through the colliders and check for rigidbodies
-                foreach (Collider cols in colliders)
+                foreach (Collider hit in colliders)
                 {
-                    Rigidbody otherRb = cols.GetComponent<Rigidbody>();
+                    Rigidbody otherRb = hit.GetComponent<Rigidbody>();
 
                     // Apply force to the rigidbody if found
                     if (otherRb != null)
