@@ -35,18 +35,18 @@ public class LineSpawner : MonoBehaviour
         for (int i = indexOffset; i < (numberOfPrefabs + indexOffset); i++)
         {
             // Calculate the interpolation factor along the line (from 0.0 to 1.0)
-            float t = (float)incrementalBand / (float)(numberOfPrefabs - 1);
+            float t = (float)incrementalBand / (numberOfPrefabs - 1);
 
             // Interpolate between pointA and pointB to find the spawn position
             Vector3 spawnPosition = Vector3.Lerp(pointA, pointB, t);
 
             // Instantiate the prefab at the calculated position
-            var gameObject = Instantiate(prefab, spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
+            var syncer = Instantiate(prefab, spawnPosition, Quaternion.identity, transform).GetComponent<AudioSyncer>();
 
-            if (gameObject != null)
+            if (syncer != null)
             {
-                gameObject.Initialise(i, numberOfPrefabs + indexOffset);
-                gameObject.myBand = incrementalBand + indexOffset;
+                syncer.Initialise(i, numberOfPrefabs + indexOffset);
+                syncer.myBand = incrementalBand + indexOffset;
             }
 
             incrementalBand++;

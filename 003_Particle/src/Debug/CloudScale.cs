@@ -9,14 +9,13 @@ public class CloudScale : AudioSyncer
     void Start()
     {
 
-        float lowBeats = 0.25f;
-        float maxBeats = 0.6f;
+        float minScale = 0.25f;
+        float maxScale = 0.6f;
 
-        float rndScale = Random.Range(lowBeats, maxBeats);
-        float scalePercent = Mathf.InverseLerp(lowBeats, maxBeats, rndScale);
+        float rndScale = Random.Range(minScale, maxScale);
+        float scalePercent = Mathf.InverseLerp(minScale, maxScale, rndScale);
 
-        int band = Mathf.RoundToInt(Mathf.Lerp((float)(AudioPeer.instance.freqBandStereo.Length - 1), 0f, scalePercent));
-        myBand = band;
+        myBand = Mathf.RoundToInt(Mathf.Lerp(AudioPeer.instance.freqBandStereo.Length - 1, 0f, scalePercent));
 
         // Larger clouds listen to lower bands; set rest and beat scale from the random size
         restScale = rndScale * Vector3.one;
