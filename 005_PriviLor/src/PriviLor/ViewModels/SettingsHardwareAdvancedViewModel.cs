@@ -174,7 +174,7 @@ namespace PriviLor.ViewModels
         {
             try
             {
-                var selectedPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
+                var selectedPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(panelConfig => panelConfig.model == SelectedInstalledProfile);
                 if (selectedPanelConfig == null)
                     selectedPanelConfig = _PanelConfigContainer.PanelConfigList[0];
 
@@ -215,7 +215,7 @@ namespace PriviLor.ViewModels
                         tempHardwareSettings.AddFiles.Add(currentFile);
                 }
 
-                PanelConfigSettings? selectedPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile);
+                PanelConfigSettings? selectedPanelConfig = _PanelConfigContainer.PanelConfigList.FirstOrDefault(panelConfig => panelConfig.model == SelectedInstalledProfile);
                 if (selectedPanelConfig == null)
                     selectedPanelConfig = _PanelConfigContainer.PanelConfigList[0];
 
@@ -232,14 +232,14 @@ namespace PriviLor.ViewModels
         {
             try
             {
-                FilePickerOpenOptions exportSaveOptions = new FilePickerOpenOptions
+                FilePickerOpenOptions addFileOptions = new FilePickerOpenOptions
                 {
                     Title = "Add Model to LedHost",
                     SuggestedFileName = "*.*",
                     AllowMultiple = false
                 };
 
-                IStorageFile? storageFile = await _FileIOService.DoOpenFilePickerAsync(exportSaveOptions);
+                IStorageFile? storageFile = await _FileIOService.DoOpenFilePickerAsync(addFileOptions);
 
                 if (storageFile == null)
                     return;
@@ -259,14 +259,14 @@ namespace PriviLor.ViewModels
         {
             try
             {
-                FolderPickerOpenOptions exportSaveOptions = new FolderPickerOpenOptions
+                FolderPickerOpenOptions addFolderOptions = new FolderPickerOpenOptions
                 {
                     Title = "Add Folder to LedHost",
                     SuggestedFileName = "*.*",
                     AllowMultiple = false
                 };
 
-                IStorageFolder? storageFolder = await _FileIOService.DoOpenFolderPickerAsync(exportSaveOptions);
+                IStorageFolder? storageFolder = await _FileIOService.DoOpenFolderPickerAsync(addFolderOptions);
 
                 if (storageFolder == null)
                     return;
@@ -340,7 +340,7 @@ namespace PriviLor.ViewModels
                 RefreshCurrentValues();
                 UpdateSelectedProfileToString();
 
-                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(panelConfig => panelConfig.model == SelectedInstalledProfile));
 
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
                 UpdateAddedPathListFromHardwareSettings();
@@ -428,7 +428,7 @@ namespace PriviLor.ViewModels
 
             if (hasHardwareSettingsBeenImported == true)
             {
-                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                importedHardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(panelConfig => panelConfig.model == SelectedInstalledProfile));
                 importedHardwareSettings.AddFiles = _HardwareSettings.AddFiles;
                 _HardwareSettingsService.WriteHardwareSettingsIni(_AppSettings.LedHostPath, importedHardwareSettings);
                 _HardwareSettings.UpdateAllHardwareSettings(importedHardwareSettings);
@@ -436,7 +436,7 @@ namespace PriviLor.ViewModels
             }
             else
             {
-                _HardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(obj => obj.model == SelectedInstalledProfile));
+                _HardwareSettings.CurrentPanelConfig.UpdateSettings(_PanelConfigContainer.PanelConfigList.FirstOrDefault(panelConfig => panelConfig.model == SelectedInstalledProfile));
                 _HardwareSettingsService.WriteHardwareSettingsIni(_AppSettings.LedHostPath, _HardwareSettings);
                 _HardwareSettings.UpdateAllHardwareSettings(_HardwareSettings);
             }
