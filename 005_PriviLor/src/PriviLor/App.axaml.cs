@@ -54,8 +54,7 @@ public class App : Application
             _mainWindowViewModel.FooterMessageText = footerText;
             if (color != "")
             {
-                Color color1 = Color.Parse(color);
-                _mainWindowViewModel.FooterMessageColor = new SolidColorBrush(color1);
+                _mainWindowViewModel.FooterMessageColor = new SolidColorBrush(Color.Parse(color));
             }
             // Delay for a specified time
             await Task.Delay(Math.Max(delay, 0));

@@ -121,8 +121,7 @@ namespace PriviLor {
             
             // Trying to load LedHost.ini
             Trace.WriteLine("Attempting to read the LedHost.ini...");
-            var ledHostPath = appSettings.LedHostPath;
-            var fileLoadHadwareSettings = _hardwareService.ReadHardwareSettingsIni(ledHostPath);
+            var fileLoadHadwareSettings = _hardwareService.ReadHardwareSettingsIni(appSettings.LedHostPath);
             if(fileLoadHadwareSettings == null)
             {
                 Trace.WriteLine("Couldn't load LedHost.ini making a default");
