@@ -55,7 +55,7 @@ public sealed class PriviLorStart
         BindingPlugins.DataValidators.Insert(0, new DataAnnotationsValidationPlugin());
         App = new App();
         App.Initialize();
-        App.ApplicationLifetime = (IClassicDesktopStyleApplicationLifetime)(object)Lifetime;
+        App.ApplicationLifetime = (IClassicDesktopStyleApplicationLifetime)Lifetime;
         App.OnFrameworkInitializationCompleted();
         return this;
     }
@@ -95,7 +95,7 @@ public sealed class PriviLorStart
     public SettingsHardwareAdvancedViewModel AdvancedPage(out Pickers pickers)
     {
         pickers = Pickers.Over(DIUtils.GetRequiredService<IFileIOService>());
-        Locator.CurrentMutable.RegisterConstant((IFileIOService)(object)pickers, typeof(IFileIOService));
+        Locator.CurrentMutable.RegisterConstant((IFileIOService)pickers, typeof(IFileIOService));
         return new SettingsHardwareAdvancedViewModel();
     }
 }
@@ -108,7 +108,7 @@ public class Pickers : DispatchProxy
 
     public static Pickers Over(IFileIOService service)
     {
-        var pickers = (Pickers)(object)Create<IFileIOService, Pickers>();
+        var pickers = (Pickers)Create<IFileIOService, Pickers>();
         pickers._service = service;
         return pickers;
     }
@@ -159,7 +159,7 @@ public class TestLifetime : Bag
     public int ShutdownCalls { get; private set; }
     public Window? MainWindow => this["MainWindow"] as Window;
 
-    public static TestLifetime Create() => (TestLifetime)(object)Create<IClassicDesktopStyleApplicationLifetime, TestLifetime>();
+    public static TestLifetime Create() => (TestLifetime)Create<IClassicDesktopStyleApplicationLifetime, TestLifetime>();
 
     /// <summary>What closing the window does: asks to shut down; [true] when nothing cancelled it.</summary>
     public bool RequestShutdown()
