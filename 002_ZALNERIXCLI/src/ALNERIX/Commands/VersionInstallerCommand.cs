@@ -11,11 +11,11 @@ namespace ALNERIX.Commands
         public string Description => "Recalls the current ZALNERIX Installer Version - based on the registry";
         public Dictionary<string, ICommand> Subcommands { get; } = new();
 
-        public VersionInstallerCommand(IAppSettings a, IRegistryService r, Dictionary<string, CommandOption> o)
+        public VersionInstallerCommand(IAppSettings appSettings, IRegistryService registryService, Dictionary<string, CommandOption> options)
         {
-            _appSettings = a;
-            _registryService = r;
-            Options = o;
+            _appSettings = appSettings;
+            _registryService = registryService;
+            Options = options;
         }
 
         public Dictionary<string, CommandOption> Options { get; set; }

@@ -10,10 +10,10 @@ namespace ALNERIX.Commands
         public string Description => "Queries LedHost.dll for its build version";
         public Dictionary<string, ICommand> Subcommands { get; } = new();
 
-        public VersionLedHostCommand(ILedHostService l, Dictionary<string, CommandOption> o)
+        public VersionLedHostCommand(ILedHostService ledHostService, Dictionary<string, CommandOption> options)
         {
-            _ledHostService = l;
-            Options = o;
+            _ledHostService = ledHostService;
+            Options = options;
         }
 
         public void Execute(string[] args)

@@ -9,10 +9,10 @@ namespace ALNERIX.Commands
         public string Description => "Queries LedWin.dll for its build version";
         public Dictionary<string, ICommand> Subcommands { get; } = new();
 
-        public VersionLedWinCommand(ILedWinService l, Dictionary<string, CommandOption> o)
+        public VersionLedWinCommand(ILedWinService ledWinService, Dictionary<string, CommandOption> options)
         {
-            _ledWinService = l;
-            Options = o;
+            _ledWinService = ledWinService;
+            Options = options;
         }
 
         public Dictionary<string, CommandOption> Options { get; set; }
