@@ -10,7 +10,7 @@ namespace ALNERIX.Commands
 
         public override Dictionary<string, ICommand> Subcommands { get; }
 
-        public AppCommand(IPathsService _pathsService, IVAppService _appService, IProcessLaunchService _processLaunchService)
+        public AppCommand(IPathsService pathsService, IVAppService appService, IProcessLaunchService processLaunchService)
         {
             Options = new Dictionary<string, CommandOption>
                 {
@@ -20,7 +20,7 @@ namespace ALNERIX.Commands
 
             Subcommands = new Dictionary<string, ICommand>
                 {
-                    { "run", new AppRunCommand(_pathsService, _appService, _processLaunchService, Options) }
+                    { "run", new AppRunCommand(pathsService, appService, processLaunchService, Options) }
                 };
         }
     }

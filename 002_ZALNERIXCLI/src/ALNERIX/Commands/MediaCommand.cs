@@ -10,7 +10,7 @@ namespace ALNERIX.Commands
 
         public override Dictionary<string, ICommand> Subcommands { get; }
 
-        public MediaCommand(IPathsService _pathsService, IPackageDetailsService _packageDetailsService, IVMediaService _mediaService, IProcessLaunchService _processLaunchService)
+        public MediaCommand(IPathsService pathsService, IPackageDetailsService packageDetailsService, IVMediaService mediaService, IProcessLaunchService processLaunchService)
         {
             Options = new Dictionary<string, CommandOption>
                 {
@@ -27,11 +27,11 @@ namespace ALNERIX.Commands
 
             Subcommands = new Dictionary<string, ICommand>
                 {
-                    { "path", new MediaPathCommand(_pathsService, _mediaService, Options) },
-                    { "list", new MediaListCommand(_pathsService, _packageDetailsService, _mediaService, Options) },
-                    { "info", new MediaInfoCommand(_pathsService, _packageDetailsService, _mediaService, Options) },
-                    { "remove", new MediaRemoveCommand(_pathsService, _packageDetailsService, _mediaService, _processLaunchService, Options) },
-                    { "run", new MediaRunCommand(_pathsService, _packageDetailsService, _mediaService, _processLaunchService, Options) }
+                    { "path", new MediaPathCommand(pathsService, mediaService, Options) },
+                    { "list", new MediaListCommand(pathsService, packageDetailsService, mediaService, Options) },
+                    { "info", new MediaInfoCommand(pathsService, packageDetailsService, mediaService, Options) },
+                    { "remove", new MediaRemoveCommand(pathsService, packageDetailsService, mediaService, processLaunchService, Options) },
+                    { "run", new MediaRunCommand(pathsService, packageDetailsService, mediaService, processLaunchService, Options) }
                 };
         }
     }

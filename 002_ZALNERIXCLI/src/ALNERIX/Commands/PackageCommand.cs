@@ -11,7 +11,7 @@ namespace ALNERIX.Commands
 
         public override Dictionary<string, ICommand> Subcommands { get; }
 
-        public PackageCommand(IPathsService _pathsService, IFileService _fileService, IPackageDetailsService _packageDetailsService, IPackageService _packageService)
+        public PackageCommand(IPathsService pathsService, IFileService fileService, IPackageDetailsService packageDetailsService, IPackageService packageService)
         {
             Options = new Dictionary<string, CommandOption>
                 {
@@ -37,10 +37,10 @@ namespace ALNERIX.Commands
 
             Subcommands = new Dictionary<string, ICommand>
                 {
-                    { "path", new PackagePathCommand(_pathsService, _fileService, Options) },
-                    { "info", new PackageInfoCommand(_pathsService, _packageDetailsService,_packageService, Options) },
-                    { "list", new PackageListCommand(_pathsService, _packageDetailsService,_packageService, Options) },
-                    { "install",new PackageInstallCommand(_pathsService, _fileService,_packageService, Options)}
+                    { "path", new PackagePathCommand(pathsService, fileService, Options) },
+                    { "info", new PackageInfoCommand(pathsService, packageDetailsService,packageService, Options) },
+                    { "list", new PackageListCommand(pathsService, packageDetailsService,packageService, Options) },
+                    { "install",new PackageInstallCommand(pathsService, fileService,packageService, Options)}
                 };
         }
         public override void Execute(string[] args)

@@ -13,9 +13,9 @@ namespace ALNERIX.Commands
         public string Description => "Gets the details packages path. [packageName] -details show details (default) contents shows contents option to set";
         public Dictionary<string, ICommand> Subcommands { get; } = new Dictionary<string, ICommand>();
 
-        public PackageInfoCommand(IPathsService pathsService, IPackageDetailsService packageDetailsService, IPackageService _packageService, Dictionary<string, CommandOption> options)
+        public PackageInfoCommand(IPathsService pathsService, IPackageDetailsService packageDetailsService, IPackageService packageService, Dictionary<string, CommandOption> options)
         {
-            this._packageService = _packageService;
+            _packageService = packageService;
             _pathsService = pathsService;
             _packageDetailsService = packageDetailsService;
             Options = options;
