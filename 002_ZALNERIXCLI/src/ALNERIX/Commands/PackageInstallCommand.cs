@@ -68,9 +68,9 @@ namespace ALNERIX.Commands
             {
                 Theme.WriteErrorLine("No package name provided or found");
             }
-          string queuedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), (string)ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue(),Path.GetFileName(packagePath));
-          string cachedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), (string)ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue(), Path.GetFileName(packagePath));
-          string tempPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), (string)ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue(), Path.GetFileName(packagePath));
+          string queuedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue(),Path.GetFileName(packagePath));
+          string cachedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue(), Path.GetFileName(packagePath));
+          string tempPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue(), Path.GetFileName(packagePath));
           if (processQueue)
           {
                 _packageService.InstallAllQueuedPackages(showOutput,testMode);

@@ -97,12 +97,12 @@ namespace ALNERIX.Commands
             if (doCreateDirectories)
             {
                 string path = _pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH);
-                _fileService.CreateDirectory(Path.Combine(path, (string)ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue()));
-                _fileService.CreateDirectory(Path.Combine(path, (string)ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue()));
-                _fileService.CreateDirectory(Path.Combine(path, (string)ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue()));
-                _fileService.CreateDirectory(Path.Combine(path, (string)ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue()));
-                _fileService.CreateDirectory(Path.Combine(path, ((string)ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue()), (string)ZALNERIX_PACKAGES_DOWNLOADS_SUB_PATHS.INPROGRESS.GetStringValue()));
-                _fileService.CreateDirectory(Path.Combine(path, ((string)ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue()), (string)ZALNERIX_PACKAGES_DOWNLOADS_SUB_PATHS.INCOMPLETE.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue(), ZALNERIX_PACKAGES_DOWNLOADS_SUB_PATHS.INPROGRESS.GetStringValue()));
+                _fileService.CreateDirectory(Path.Combine(path, ZALNERIX_PACKAGES_PATHS.DOWNLOADS.GetStringValue(), ZALNERIX_PACKAGES_DOWNLOADS_SUB_PATHS.INCOMPLETE.GetStringValue()));
                 Theme.WriteMarkLine("All package directories created successfully");
             } else
             {
