@@ -33,7 +33,7 @@ namespace ALNERIX.Commands
         public void Execute(string[] args)
         {
             string? pathToFile = null;
-            int idMatch = -1;
+            int launchParam = -1;
             List<string> mediaArgs = new List<string>();
             VMedia? vMedia = null;
             if (!System.IO.Directory.Exists(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH)))
@@ -76,9 +76,9 @@ namespace ALNERIX.Commands
                     }
                     else
                     {
-                        if (Int32.TryParse(arg, out int idNumber))
+                        if (Int32.TryParse(arg, out int number))
                         {
-                            idMatch = idNumber;
+                            launchParam = number;
                         }
                         else if (arg.Contains("*") || !arg.StartsWith("-"))
                         {
@@ -124,7 +124,7 @@ namespace ALNERIX.Commands
 
 
 
-            _processLaunchService.LaunchMedia(vMedia, mediaArgs.ToArray(), idMatch, true);
+            _processLaunchService.LaunchMedia(vMedia, mediaArgs.ToArray(), launchParam, true);
         }
     }
 }

@@ -69,8 +69,8 @@ namespace ALNERIX.Commands
                 Theme.WriteErrorLine("No package name provided or found");
             }
           string queuedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue(),Path.GetFileName(packagePath));
-          string cachedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue(), Path.GetFileName(packagePath));
-          string tempPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue(), Path.GetFileName(packagePath));
+          string archivePath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue(), Path.GetFileName(packagePath));
+          string cachePath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.CACHE.GetStringValue(), Path.GetFileName(packagePath));
           if (processQueue)
           {
                 _packageService.InstallAllQueuedPackages(showOutput,testMode);
@@ -87,16 +87,16 @@ namespace ALNERIX.Commands
                 _packageService.InstallPackage(queuedPath, showOutput, testMode);
                 return;
           }
-          if (File.Exists(cachedPath))
+          if (File.Exists(archivePath))
           {
                 Theme.WriteErrorLine("Package found in archive folder: " + packagePath);
-                _packageService.InstallPackage(cachedPath, showOutput, testMode);
+                _packageService.InstallPackage(archivePath, showOutput, testMode);
                 return;
           }
-          if (File.Exists(tempPath))
+          if (File.Exists(cachePath))
           {
                 Theme.WriteErrorLine("Package found in cache folder: " + packagePath);
-                _packageService.InstallPackage(tempPath, showOutput, testMode);
+                _packageService.InstallPackage(cachePath, showOutput, testMode);
                 return;
           }
           Theme.WriteErrorLine("Package not found: " + packagePath);

@@ -537,17 +537,17 @@ namespace ALNERIX.Services
         /// <summary>
         /// Installs all queued packages in the designated "queued" folder.
         /// </summary>
-        /// <param name="overwrite">Indicates whether to overwrite existing packages.</param>
-        /// <param name="preserveArchive">Determines if the original package should be archived after installation.</param>
+        /// <param name="showOutput">Shows each file as it is extracted.</param>
+        /// <param name="testOnly">Only checks that each package is valid; nothing is installed.</param>
         /// <returns>A message summarizing the installation outcome.</returns>
-        public string InstallAllQueuedPackages(bool overwrite, bool preserveArchive = false)
+        public string InstallAllQueuedPackages(bool showOutput, bool testOnly = false)
         {
             Dictionary<string, string> queuedPackages = ListAllPackagesLocallyByPathFiltered(
                 null,new[] { ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue() });
             
             foreach (var package in queuedPackages)
             {
-                InstallPackage(package.Key, overwrite, preserveArchive);
+                InstallPackage(package.Key, showOutput, testOnly);
             }
             
             return("Sucessfully installed all queued packages");
@@ -803,9 +803,9 @@ namespace ALNERIX.Services
         ///  It also optionally creates shortcuts based on the install arguments and settings.
         /// </summary>
         /// <param name="packageMeta"></param>
-        /// <param name="preserveArchive"></param>
+        /// <param name="showOutput"></param>
         /// <returns></returns>
-        public string InstallPackage(VPackage packageMeta, bool preserveArchive, bool forceInstall = false)
+        public string InstallPackage(VPackage packageMeta, bool showOutput, bool forceInstall = false)
         {
              
             bool overwrite = true;
@@ -894,7 +894,7 @@ namespace ALNERIX.Services
             
             // INSTALL THE PACKAGE CONTENT
             
-            if (!Extract(packageMeta.Path, installToPath, true, preserveArchive)) // Overwrite existing files
+            if (!Extract(packageMeta.Path, installToPath, true, showOutput)) // Overwrite existing files
             {
                 return "Install Error";
             }

@@ -159,28 +159,28 @@ namespace ALNERIX.Services
             return result;
         }
         
-        private bool MatchesVMediaFilter(VMedia app, VMedia filter)
+        private bool MatchesVMediaFilter(VMedia media, VMedia filter)
         {
                 // Filter by mediaFileTypes if provided
                 if (filter.MediaFileTypes != null)
                 {
-                    if (!filter.MediaFileTypes.SequenceEqual(app.MediaFileTypes)) return false;
+                    if (!filter.MediaFileTypes.SequenceEqual(media.MediaFileTypes)) return false;
                 }
 
                 //Filter by LaunchParams if provided
                 if (filter.LaunchParams != null)
                 {
-                    if (!filter.LaunchParams.SequenceEqual(app.LaunchParams)) return false;
+                    if (!filter.LaunchParams.SequenceEqual(media.LaunchParams)) return false;
                 }
 
                 // Filter by DefaultViewer if provided (assuming you want exact match)
                 if (filter.DefaultViewer != null)
                 {
-                    if (app.DefaultViewer != filter.DefaultViewer) return false;
+                    if (media.DefaultViewer != filter.DefaultViewer) return false;
                 }
 
             // Filter by the core package fields
-            return _packageService.MatchesVPackageCoreFilter(app,filter);
+            return _packageService.MatchesVPackageCoreFilter(media,filter);
         }
 
         public VMedia? FindFirstInstalledMedia(VMedia? filter = null)
