@@ -115,11 +115,11 @@ namespace ALNERIX.Commands
 
             if (showDetails)
             {
-                var detials = _packageDetailsService.GetPackageDetails(mediaPath);
-                if (detials != null)
+                var details = _packageDetailsService.GetPackageDetails(mediaPath);
+                if (details != null)
                 {
                     Theme.WriteHead("Property : Value\n");
-                    foreach (var item in detials)
+                    foreach (var item in details)
                     {
                         Theme.WriteHead(item.Key + ": ");
                         Theme.WriteSub($"{item.Value} \n");

@@ -113,11 +113,11 @@ namespace ALNERIX.Commands
 
                 if (showDetails)
                 {
-                    var detials = _packageDetailsService.GetPackageDetails(path);
-                    if (detials != null)
+                    var details = _packageDetailsService.GetPackageDetails(path);
+                    if (details != null)
                     {
                         Theme.WriteHeadLine("Package Details");
-                        foreach (var item in detials)
+                        foreach (var item in details)
                         {
                             Theme.WriteSub(item.Key??"");
                             Theme.Write($" : {item.Value} \n");
