@@ -4,10 +4,10 @@ namespace ALNERIX.Interfaces
 {
     public interface IPackageService
     {
-        string InstallPackage(string pathToPackage, bool isDev, bool shortcut);
-        string InstallAllQueuedPackages(bool shortcut, bool copy);
+        string InstallPackage(string packageSearchPattern, bool showOutput, bool testOnly);
+        string InstallAllQueuedPackages(bool showOutput, bool testOnly);
         bool MatchesVPackageCoreFilter(VPackageCore packageToTest, VPackageCore filter);
-        Dictionary<string, string> ListAllPackagesLocallyByPathFiltered(string fullPath = null, string[] filters = null);
+        Dictionary<string, string> ListAllPackagesLocallyByPathFiltered(string fileExtensionFilter = null, string[] searchFolderFilter = null);
         string FindFirstPackagePath(string path);
     }
 }

@@ -6,6 +6,6 @@ namespace ALNERIX.Interfaces
     {
         string GetPathFromReg(ZALNERIX_PATHS pathType);
         int SetPathToReg(ZALNERIX_PATHS pathType, string path);
-        string FindPathFromZALNERIXFile(string path, bool isInstall);
+        string FindPathFromZALNERIXFile(string fileName, bool alwaysLookLocalFirst);
     }
 }

@@ -6,6 +6,6 @@ namespace ALNERIX.Interfaces
     {
         string Remove(VApp package);
         VApp FindFirstInstalledApp(VApp filter = null);
-        Dictionary<string, VApp> SearchInstalledApps(VApp filter = null, bool reset = false);
+        Dictionary<string, VApp> SearchInstalledApps(VApp filter = null, bool onefile = false);
     }
 }

@@ -6,7 +6,7 @@ namespace ALNERIX.Interfaces
     {
         string Remove(VMedia package);
         VMedia FindFirstInstalledMedia(VMedia filter = null);
-        Dictionary<string, VMedia> SearchInstalledMedia(VMedia filter = null, bool reset = false);
-        bool CheckAndCreateMyMediaPath(bool isMyMedia);
+        Dictionary<string, VMedia> SearchInstalledMedia(VMedia filter = null, bool onefile = false);
+        bool CheckAndCreateMyMediaPath(bool createPath);
     }
 }

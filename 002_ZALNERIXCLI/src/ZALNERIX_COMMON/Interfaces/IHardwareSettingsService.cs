@@ -7,6 +7,6 @@ namespace ZALNERIX_Common.Interfaces
         bool                   WriteHardwareSettingsIni(string path, HardwareSettings settings);
         HardwareSettings        ReadHardwareSettingsIni(string path);
 
-        string GetPropertyDataType(string jsonPath);
+        string GetPropertyDataType(string propertyName);
     }
 }
