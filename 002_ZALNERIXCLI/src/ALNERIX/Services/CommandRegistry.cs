@@ -79,10 +79,8 @@ public class CommandRegistry : ICommandRegistry
             Theme.WriteHeadLine("\n Global Arguments:\n");
             foreach (var (arg, description) in GlobalArguments.Arguments)
             {
-                var a = arg;
-                var d = description;
-                Theme.WriteSub($"       {a}");
-                Theme.Write($" : {d}\n");
+                Theme.WriteSub($"       {arg}");
+                Theme.Write($" : {description}\n");
             }
             Theme.WriteLine("");
             Theme.WriteHeadLine(" Commands:\n");

@@ -626,9 +626,7 @@ namespace ALNERIX.Services
                         
                         try
                         {
-                            int launchParam = shortCutTypeArgs.Length > 1 ? int.Parse(shortCutTypeArgs[1].Trim()) : 0; // Default to index 0 if not specified
-
-                            installerArgs.LaunchParam = launchParam;
+                            installerArgs.LaunchParam = shortCutTypeArgs.Length > 1 ? int.Parse(shortCutTypeArgs[1].Trim()) : 0; // Default to index 0 if not specified
                             
                         }
                         catch (Exception ex)

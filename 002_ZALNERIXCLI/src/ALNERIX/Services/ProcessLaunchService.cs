@@ -20,13 +20,12 @@ namespace ALNERIX.Services
         }
         public string Launch(string executablePath, string[]? arguments = null, ProcessStartInfo? startInfo = null)
         {
-            bool useShell = true;
             string output = "";
             if (startInfo == null)
             {
                 startInfo = new ProcessStartInfo(executablePath)
                 {
-                    UseShellExecute = useShell,
+                    UseShellExecute = true,
                 };
             }
             if (startInfo.UseShellExecute)
@@ -203,8 +202,7 @@ namespace ALNERIX.Services
                 string? launcherSettings = media.LaunchParams[launchParamItemIndex].LedHostSettingsOveride; 
                 if (media.LaunchParams[launchParamItemIndex].WriteFile != null)
                 {
-                    string writeFileData = media.LaunchParams[launchParamItemIndex].WriteFile;
-                    FileUtils.WriteFileFromMetaData(path, writeFileData);
+                    FileUtils.WriteFileFromMetaData(path, media.LaunchParams[launchParamItemIndex].WriteFile);
                 }
             }
 

@@ -166,12 +166,7 @@ namespace ALNERIX.Services
 
         public VApp? FindFirstInstalledApp(VApp? filter = null)
         {
-            VApp? returnVal = SearchInstalledApps(filter,true).Values.FirstOrDefault();
-            if (returnVal == null)
-            {
-                returnVal = null;
-            }
-            return returnVal;
+            return SearchInstalledApps(filter,true).Values.FirstOrDefault();
         }
     }
 }

@@ -185,12 +185,7 @@ namespace ALNERIX.Services
 
         public VMedia? FindFirstInstalledMedia(VMedia? filter = null)
         {
-            VMedia? returnVal = SearchInstalledMedia(filter,true).Values.FirstOrDefault();
-            if (returnVal == null)
-            {
-                returnVal = null;
-            }
-            return returnVal;
+            return SearchInstalledMedia(filter,true).Values.FirstOrDefault();
         }
     }
 }
