@@ -19,7 +19,6 @@ namespace ALNERIX.Commands
             _pathsService = pathsService;
             _packageDetailsService = packageDetailsService;
             _mediaService = mediaService;
-            _pathsService = pathsService;
             Options = options;
 
         }

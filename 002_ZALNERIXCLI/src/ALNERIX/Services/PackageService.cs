@@ -742,7 +742,7 @@ namespace ALNERIX.Services
 
                     if (packageMeta.Type == ZALNERIX_PACKAGE_TYPE.PACKAGE_APP) // Use 'type' here
                     {
-                        launchArgsParam = $"app run {packageID} {installArgsObj.LaunchParam}";;
+                        launchArgsParam = $"app run {packageID} {installArgsObj.LaunchParam}";
                     }
                     CreateShortcut(shortCutFileName,Path.Combine(packageInstallPath, targetEXEPath), Path.Combine(packageInstallPath, ZALNERIX_PACKAGE_FILE_NAMES.VPACK_METADATA_FOLDER.GetStringValue(), "icon.ico"), launchArgsParam    );
                     return true;

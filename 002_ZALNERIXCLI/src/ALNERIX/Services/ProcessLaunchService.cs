@@ -143,7 +143,7 @@ namespace ALNERIX.Services
                 UseShellExecute = useShell,
             };
 
-            if (vApp.LaunchParams != null && vApp.LaunchParams != null && launchParamItemIndex >= 0 && launchParamItemIndex < vApp.LaunchParams.Count)
+            if (vApp.LaunchParams != null && launchParamItemIndex >= 0 && launchParamItemIndex < vApp.LaunchParams.Count)
             {
                 if (vApp.LaunchParams[launchParamItemIndex].Arguments != null)
                 {
