@@ -65,7 +65,7 @@ public class HardwareSettingsService : IHardwareSettingsService
         hardwareSettings.CurrentPanelConfig.modules.Clear();
         hardwareSettings.RawValues = new Dictionary<string, string>();
 
-        string _namecheck = "[LEDHOST]";
+        string header = "[LEDHOST]";
         try
         {
             string[] lines = File.ReadAllLines(filePath);
@@ -77,13 +77,13 @@ public class HardwareSettingsService : IHardwareSettingsService
                     hardwareSettings.Name = line.Trim();
                 }
                 lineCounter++;
-                if (!string.IsNullOrWhiteSpace(line) && !line.StartsWith(_namecheck))
+                if (!string.IsNullOrWhiteSpace(line) && !line.StartsWith(header))
                 {
                     string cleanedLine = line.Trim();
                     string[] parameters = cleanedLine.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var parameter in parameters)
                     {
-                        string _parameter = parameter.ToLower();
+                        string lowerParameter = parameter.ToLower();
                         if (parameter.Contains("="))
                         {
                             string[] keyValue = parameter.Split(new char[] { '=' }, 2, StringSplitOptions.None);
@@ -116,104 +116,104 @@ public class HardwareSettingsService : IHardwareSettingsService
                         }
                         else
                         {
-                            if (_parameter.Contains("comtyp="))
+                            if (lowerParameter.Contains("comtyp="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.comtyp = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("timerscale="))
+                            if (lowerParameter.Contains("timerscale="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.timerscale = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
-                            if (_parameter.Contains("disablemot="))
+                            if (lowerParameter.Contains("disablemot="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.disablemot = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("badslicemode="))
+                            if (lowerParameter.Contains("badslicemode="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.badslicemode = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("minsliceby="))
+                            if (lowerParameter.Contains("minsliceby="))
                             {
                                 hardwareSettings.GeneralHardwareSettings.minsliceby = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("dithmode="))
+                            if (lowerParameter.Contains("dithmode="))
                             {
                                 hardwareSettings.SoftwareSettings.dithmode = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("dithresh="))
+                            if (lowerParameter.Contains("dithresh="))
                             {
                                 hardwareSettings.SoftwareSettings.dithresh = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("gammapow="))
+                            if (lowerParameter.Contains("gammapow="))
                             {
                                 hardwareSettings.SoftwareSettings.gammapow = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
-                            if (_parameter.Contains("drawbord="))
+                            if (lowerParameter.Contains("drawbord="))
                             {
                                 hardwareSettings.SoftwareSettings.drawbord = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("rotoffs="))
+                            if (lowerParameter.Contains("rotoffs="))
                             {
                                 hardwareSettings.SoftwareSettings.rotoffs = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("drawbilin="))
+                            if (lowerParameter.Contains("drawbilin="))
                             {
                                 hardwareSettings.SoftwareSettings.drawbilin = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("wireframe="))
+                            if (lowerParameter.Contains("wireframe="))
                             {
                                 hardwareSettings.SoftwareSettings.wireframe = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("logfile="))
+                            if (lowerParameter.Contains("logfile="))
                             {
                                 hardwareSettings.SoftwareSettings.logfile = parameter.Split('=')[1].Split(new[] {"//"}, StringSplitOptions.None)[0].Trim();
                             }
-                            if (_parameter.Contains("model="))
+                            if (lowerParameter.Contains("model="))
                             {
                                 hardwareSettings.CurrentPanelConfig.model = parameter.Split('=')[1].Split(';')[0].Trim();
                             }
-                            if (_parameter.Contains("hub75per="))
+                            if (lowerParameter.Contains("hub75per="))
                             {
                                 hardwareSettings.CurrentPanelConfig.hub75per = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("ft_presc="))
+                            if (lowerParameter.Contains("ft_presc="))
                             {
                                 hardwareSettings.CurrentPanelConfig.ft_presc = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("config="))
+                            if (lowerParameter.Contains("config="))
                             {
                                 hardwareSettings.CurrentPanelConfig.config = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("offaxdist="))
+                            if (lowerParameter.Contains("offaxdist="))
                             {
                                 hardwareSettings.CurrentPanelConfig.offaxdist = float.Parse(parameter.Split('=')[1].Split(';')[0], CultureInfo.InvariantCulture);
                             }
-                            if (_parameter.Contains("xsiz="))
+                            if (lowerParameter.Contains("xsiz="))
                             {
                                 hardwareSettings.CurrentPanelConfig.xsiz = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("ysiz="))
+                            if (lowerParameter.Contains("ysiz="))
                             {
                                 hardwareSettings.CurrentPanelConfig.ysiz = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("minrpm="))
+                            if (lowerParameter.Contains("minrpm="))
                             {
                                 hardwareSettings.CurrentPanelConfig.minrpm = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("defrpm="))
+                            if (lowerParameter.Contains("defrpm="))
                             {
                                 hardwareSettings.CurrentPanelConfig.defrpm = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("maxrpm="))
+                            if (lowerParameter.Contains("maxrpm="))
                             {
                                 hardwareSettings.CurrentPanelConfig.maxrpm = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
-                            if (_parameter.Contains("stprpm="))
+                            if (lowerParameter.Contains("stprpm="))
                             {
                                 hardwareSettings.CurrentPanelConfig.stprpm = int.Parse(parameter.Split('=')[1].Split(';')[0]);
                             }
 
-                            if (_parameter.Contains("addfiles="))
+                            if (lowerParameter.Contains("addfiles="))
                             {
                                 hardwareSettings.AddFiles.Add(parameter.Split('=')[1].Trim());
                             }
@@ -270,12 +270,12 @@ public class HardwareSettingsService : IHardwareSettingsService
 
     public bool WriteHardwareSettingsIni(string filePath, HardwareSettings settings)
     {
-        string _namecheck = "[LEDHOST]";
+        string header = "[LEDHOST]";
         try
         {
             var fileContentBuilder = new StringBuilder();
             
-            fileContentBuilder.AppendLine($"{_namecheck}");
+            fileContentBuilder.AppendLine($"{header}");
             if(!string.IsNullOrEmpty(settings.Name))
             {
                 if (settings.Name.Contains("//"))
