@@ -5,7 +5,7 @@ using ALNERIX.Services;
 
 namespace ZALNERIX.Tests;
 
-// issue 4: packages, media, apps, removelib
+// packages, media, apps, removelib
 public class PackageTests : IDisposable
 {
     private readonly Cli _cli = new();

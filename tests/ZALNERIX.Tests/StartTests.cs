@@ -6,7 +6,7 @@ using Stubs.Registry;
 
 namespace ZALNERIX.Tests;
 
-// issue 3: help, version, system hardware
+// help, version, system hardware
 public class StartTests : IDisposable
 {
     private const string Ini = """
