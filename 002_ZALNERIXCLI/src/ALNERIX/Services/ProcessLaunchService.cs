@@ -191,7 +191,6 @@ namespace ALNERIX.Services
             }
             
             
-            string? pathToMediaFile = media.Path;
             string? path = media.Path;
 
 
@@ -199,7 +198,6 @@ namespace ALNERIX.Services
             if (media.LaunchParams != null && launchParamItemIndex >= 0 && launchParamItemIndex < media.LaunchParams.Count)
             {
                 Theme.WriteLine($"Using Launch Params {launchParamItemIndex} : {media.LaunchParams[launchParamItemIndex].ToString()}");
-                string? launcherSettings = media.LaunchParams[launchParamItemIndex].LedHostSettingsOveride; 
                 if (media.LaunchParams[launchParamItemIndex].WriteFile != null)
                 {
                     FileUtils.WriteFileFromMetaData(path, media.LaunchParams[launchParamItemIndex].WriteFile);

@@ -38,7 +38,6 @@ namespace ALNERIX.Services
                 try {
 
                 VApp thisApp = _packageDetailsService.CreateVAppFromPath(folder);
-                string folderName = Path.GetFileName(folder);
 
                 if (thisApp.Type != ZALNERIX_PACKAGE_TYPE.PACKAGE_APP)
                     {

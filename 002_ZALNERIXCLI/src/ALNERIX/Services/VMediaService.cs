@@ -44,7 +44,6 @@ namespace ALNERIX.Services
 
                 
                 VMedia thisMedia = _packageDetailsService.CreateVMediaFromPath(folder);
-                string folderName = Path.GetFileName(folder);
 
                 if (thisMedia.Type != ZALNERIX_PACKAGE_TYPE.PACKAGE_MEDIA)
                     {
@@ -80,8 +79,6 @@ namespace ALNERIX.Services
 
         public bool CheckAndCreateMyMediaPath(bool createPath)
         {
-            var results = new Dictionary<string, VMedia>();
-            
             //get the list of current folders...
             string[] folders = Directory.GetDirectories(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_MEDIA_PATH));
             bool exists = false;
