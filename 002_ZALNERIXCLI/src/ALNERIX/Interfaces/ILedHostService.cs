@@ -5,7 +5,7 @@ namespace ALNERIX.Interfaces
     public interface ILedHostService
     {
         string LedHostPath { get; }
-        void   CreateInstance(vxl_state_t? s = null, string path = null);
+        void   CreateInstance(vxl_state_t? vs = null, string path = null);
         int    StatusReport();
         IntPtr GetHandle();
         string GetVersion();
