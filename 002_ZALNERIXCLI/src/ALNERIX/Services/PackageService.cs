@@ -299,22 +299,22 @@ namespace ALNERIX.Services
                 string pattern = "^" + Regex.Escape(filterObject.Name).Replace("\\*", ".*") + "$"; 
                 if (testObject.Name == null || !Regex.IsMatch(testObject.Name, pattern, RegexOptions.IgnoreCase))
                 {
-                    return false; // A wildcard filter is matched here, in place of the exact comparison below
+                    return false; // A wildcard filter is matched here, in place of the exact comparison
                 }
+            }
+            else if (filterObject.Name != null && testObject.Name != filterObject.Name)
+            {
+                return false;
             }
             if (!string.IsNullOrEmpty(filterObject.PackageId) && filterObject.PackageId.Contains('*'))
             {
                 string pattern = "^" + Regex.Escape(filterObject.PackageId).Replace("\\*", ".*") + "$"; 
                 if (testObject.PackageId == null || !Regex.IsMatch(testObject.PackageId, pattern, RegexOptions.IgnoreCase))
                 {
-                    return false; // A wildcard filter is matched here, in place of the exact comparison below
+                    return false; // A wildcard filter is matched here, in place of the exact comparison
                 }
             }
-            if (filterObject.Name != null && !filterObject.Name.Contains('*') && testObject.Name != filterObject.Name)
-            {
-                return false;
-            }
-            if (filterObject.PackageId != null && !filterObject.PackageId.Contains('*') && testObject.PackageId != filterObject.PackageId)
+            else if (filterObject.PackageId != null && testObject.PackageId != filterObject.PackageId)
             {
                 return false;
             }
