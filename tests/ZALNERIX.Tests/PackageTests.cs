@@ -2,6 +2,7 @@ using ALNERIX;
 using ALNERIX.DTOs;
 using ALNERIX.PackageEnums;
 using ALNERIX.Services;
+using Stubs.Registry;
 
 namespace ZALNERIX.Tests;
 
@@ -45,6 +46,7 @@ public class PackageTests : IDisposable
         Assert.Contains("cube.zip  PACKAGE_MEDIA", all);
         Assert.DoesNotContain("hello.vpk", _cli.Run("package", "list", "-media"));
         Assert.DoesNotContain("cube.zip", _cli.Run("package", "list", "-queue"));
+        Assert.Contains("hello.vpk  PACKAGE_APP", _cli.Run("package", "list", "-queue", "-queue"));
     }
 
     [Fact]
@@ -109,6 +111,17 @@ public class PackageTests : IDisposable
         Assert.Contains("Test: hello app 1.0 is a valid application package", _cli.Run("package", "install", "*hello*", "-test"));
         Assert.True(File.Exists(app));
         Assert.False(Directory.Exists(_cli.In("apps")));
+    }
+
+    [Fact]
+    public void ProcessQueue_SaysWhichQueuedPackagesWereNotInstalled()
+    {
+        Queued(_cli.App("hello.vpk", "hello", "1.0"));
+        File.WriteAllText(_cli.In("packages", "queued", "corrupt.vpk"), "not a gzip");
+        var packages = new PackageService(new PathsService(new CliFileRegistryService(), new AppSettings()), new FileService(), new PackageDetailsService(), new AppSettings());
+
+        Assert.Equal("Not installed: " + _cli.In("packages", "queued", "corrupt.vpk"), packages.InstallAllQueuedPackages(false));
+        Assert.True(File.Exists(_cli.In("apps", "hello", "run.sh")));
     }
 
     [Fact]
@@ -252,7 +265,9 @@ public class PackageTests : IDisposable
     {
         Directory.CreateDirectory(_cli.In("apps"));
         File.WriteAllText(_cli.In("corrupt.vpk"), "not a gzip");
-        Assert.Contains(message, _cli.Run(args.Split(' ').Select(arg => string.Format(arg, _cli.Root)).ToArray()));
+        string output = _cli.Run(args.Split(' ').Select(arg => string.Format(arg, _cli.Root)).ToArray());
+        Assert.Contains(message, output);
+        Assert.DoesNotContain("Package not found", output);
     }
 
     [Theory]
@@ -270,6 +285,7 @@ public class PackageTests : IDisposable
     [InlineData("[writefile=a.txt|x][shortcut=zalnerix]", VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_ZALNERIX, 0)]
     [InlineData("[shortcut=desktop,1]", VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_NULL, 1)]
     [InlineData("", VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_NULL, 0)]
+    [InlineData("[shortcut]", VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_NULL, 0)]
     public void InstallArgs_GiveTheShortcutTypeAndLaunchParameter(string installArgs, VPACK_INSTALL_ARGS_SHORTCUTS_VALUES type, int launchParam)
     {
         var packages = new PackageService(null!, null!, null!, new AppSettings());

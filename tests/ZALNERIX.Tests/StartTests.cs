@@ -132,6 +132,8 @@ public class StartTests : IDisposable
     [InlineData("package", "Missing or invalid subcommand for 'package'")]
     [InlineData("system hardware -set defrpm", "Nothing to set: use -set PROPERTY=VALUE")]
     [InlineData("system hardware -report /nowhere/ledhost.ini", "LedHost.ini file not found at /nowhere/ledhost.ini")]
+    [InlineData("system hardware -get {defrpm} {defrpm}", "Error adding defrpm to getsetValues")]
+    [InlineData("system hardware -set defrpm=fast", "Not a valid int for defrpm: fast")]
     public void Mistakes_GetAClearMessage(string args, string message)
     {
         Assert.Contains(message, _cli.Run(args.Split(' ')));

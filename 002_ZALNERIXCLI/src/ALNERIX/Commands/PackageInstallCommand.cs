@@ -67,6 +67,7 @@ namespace ALNERIX.Commands
             if (packagePath == null && !processQueue)
             {
                 Theme.WriteErrorLine("No package name provided or found");
+                return;
             }
           string queuedPath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue(),Path.GetFileName(packagePath));
           string archivePath = Path.Join(_pathsService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_PACKAGES_PATH), ZALNERIX_PACKAGES_PATHS.ARCHIVE.GetStringValue(), Path.GetFileName(packagePath));

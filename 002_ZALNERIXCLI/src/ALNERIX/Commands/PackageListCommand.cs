@@ -65,7 +65,7 @@ namespace ALNERIX.Commands
                     {
                         if (package.Key.Contains(pathArg))
                         {
-                            filteredPackages.Add(package.Key, package.Value);
+                            filteredPackages[package.Key] = package.Value;
                         }
                     }
                 } else

@@ -82,7 +82,7 @@ namespace ALNERIX.Commands
                             }
                             catch (Exception ex)
                             {
-                                Theme.WriteErrorLine($"Error adding {keyValue[0]} = {keyValue[1]} to getsetValues: {ex.Message}");
+                                Theme.WriteErrorLine($"Error adding {keyValue[0]} to getsetValues: {ex.Message}");
                             }
                         }
                     }
@@ -282,6 +282,11 @@ namespace ALNERIX.Commands
                                         hardwareSetting.GeneralHardwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.GeneralHardwareSettings, intValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid int for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "float":
                                     if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
@@ -289,13 +294,18 @@ namespace ALNERIX.Commands
                                         hardwareSetting.GeneralHardwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.GeneralHardwareSettings, floatValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid float for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "string":
                                     hardwareSetting.GeneralHardwareSettings.GetType().GetProperty(setting.Key).SetValue(hardwareSetting.GeneralHardwareSettings, setting.Value);
                                     break;
                                 default:
                                     Theme.WriteErrorLine("Unknown property type for " + setting.Key + " - " + propertyDataType);
-                                    break;
+                                    continue;
                             }
                             Theme.WriteMark("Updated " + setting.Key + " to " + setting.Value);
                             changes = true;
@@ -319,6 +329,11 @@ namespace ALNERIX.Commands
                                         hardwareSetting.SoftwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.SoftwareSettings, intValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid int for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "float":
                                     if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
@@ -326,13 +341,18 @@ namespace ALNERIX.Commands
                                         hardwareSetting.SoftwareSettings.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.SoftwareSettings, floatValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid float for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "string":
                                     hardwareSetting.SoftwareSettings.GetType().GetProperty(setting.Key).SetValue(hardwareSetting.SoftwareSettings, setting.Value);
                                     break;
                                 default:
                                     Theme.WriteErrorLine("Unknown property type for " + setting.Key + " - " + propertyDataType);
-                                    break;
+                                    continue;
                             }
                             Theme.WriteMark("Updated " + setting.Key + " to " + setting.Value);
                             changes = true;
@@ -356,6 +376,11 @@ namespace ALNERIX.Commands
                                         hardwareSetting.CurrentPanelConfig.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.CurrentPanelConfig, intValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid int for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "float":
                                     if (float.TryParse(setting.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
@@ -363,13 +388,18 @@ namespace ALNERIX.Commands
                                         hardwareSetting.CurrentPanelConfig.GetType().GetProperty(setting.Key)
                                             .SetValue(hardwareSetting.CurrentPanelConfig, floatValue);
                                     }
+                                    else
+                                    {
+                                        Theme.WriteErrorLine("Not a valid float for " + setting.Key + ": " + setting.Value);
+                                        continue;
+                                    }
                                     break;
                                 case "string":
                                     hardwareSetting.CurrentPanelConfig.GetType().GetProperty(setting.Key).SetValue(hardwareSetting.CurrentPanelConfig, setting.Value);
                                     break;
                                 default:
                                     Theme.WriteErrorLine("Unknown property type for " + setting.Key + " - " + propertyDataType);
-                                    break;
+                                    continue;
                             }
                             Theme.WriteMark("Updated " + setting.Key + " to " + setting.Value);
                             changes = true;

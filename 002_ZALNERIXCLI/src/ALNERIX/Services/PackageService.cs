@@ -146,7 +146,7 @@ namespace ALNERIX.Services
 
         }
         
-        public void CreateShortcut(string shortcutFilename, string targetEXEPath, string icoPath, string launchArgs)
+        public bool CreateShortcut(string shortcutFilename, string targetEXEPath, string icoPath, string launchArgs)
         {
           
             // This code works on windows, but must be checked on macOS or on Linux
@@ -155,7 +155,10 @@ namespace ALNERIX.Services
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
                 // Windows shortcut creation
-                CreateWindowsShortcut(shortcutFilename, targetEXEPath, icoPath, launchArgs);
+                if (!CreateWindowsShortcut(shortcutFilename, targetEXEPath, icoPath, launchArgs))
+                {
+                    return false;
+                }
             }
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
@@ -172,9 +175,10 @@ namespace ALNERIX.Services
                 throw new PlatformNotSupportedException("Unsupported OS platform");
             }
             Theme.WriteLine("Shortcut Created " + shortcutFilename);
+            return true;
         }
 
-        private void CreateWindowsShortcut(string shortcutFilename, string targetEXEPath, string icoPath, string launchArgs)
+        private bool CreateWindowsShortcut(string shortcutFilename, string targetEXEPath, string icoPath, string launchArgs)
         {
             string workingDirectory;
             try
@@ -199,7 +203,9 @@ namespace ALNERIX.Services
             catch (Exception ex)
             {
                 Theme.WriteLine("Warning creating shortcut: " + ex.Message);
+                return false;
             }
+            return true;
         }
         
         // Placeholder for Linux shortcut creation logic
@@ -545,12 +551,17 @@ namespace ALNERIX.Services
             Dictionary<string, string> queuedPackages = ListAllPackagesLocallyByPathFiltered(
                 null,new[] { ZALNERIX_PACKAGES_PATHS.QUEUED.GetStringValue() });
             
+            List<string> notInstalled = new List<string>();
             foreach (var package in queuedPackages)
             {
-                InstallPackage(package.Key, showOutput, testOnly);
+                string result = InstallPackage(package.Key, showOutput, testOnly);
+                if (result != "installed" && !result.StartsWith("Test:"))
+                {
+                    notInstalled.Add(package.Key);
+                }
             }
             
-            return("Sucessfully installed all queued packages");
+            return notInstalled.Count == 0 ? "Sucessfully installed all queued packages" : "Not installed: " + string.Join(", ", notInstalled);
         }
         
         public string InstallPackage(string packageSearchPattern, bool showOutput, bool testOnly = false)
@@ -618,6 +629,11 @@ namespace ALNERIX.Services
                     case "shortcut":
 
                         Theme.WriteLine("Install Arg 'shortcut' found: " + value);
+                        if (string.IsNullOrEmpty(value))
+                        {
+                            Theme.WriteErrorLine("shortcut argument is missing a value.");
+                            continue;
+                        }
                        
                         // This is the default value
                         shortCutTypeArgs = value.Split(',', 2);
@@ -744,8 +760,7 @@ namespace ALNERIX.Services
                     {
                         launchArgsParam = $"app run {packageID} {installArgsObj.LaunchParam}";
                     }
-                    CreateShortcut(shortCutFileName,Path.Combine(packageInstallPath, targetEXEPath), Path.Combine(packageInstallPath, ZALNERIX_PACKAGE_FILE_NAMES.VPACK_METADATA_FOLDER.GetStringValue(), "icon.ico"), launchArgsParam    );
-                    return true;
+                    return CreateShortcut(shortCutFileName,Path.Combine(packageInstallPath, targetEXEPath), Path.Combine(packageInstallPath, ZALNERIX_PACKAGE_FILE_NAMES.VPACK_METADATA_FOLDER.GetStringValue(), "icon.ico"), launchArgsParam    );
                 case VPACK_INSTALL_ARGS_SHORTCUTS_VALUES.VPACK_INSTALLERARGS_SHORTCUTS_EXE:
                     Theme.WriteMarkLine($"Creating shortcut to EXE for {packageName}");
                     shortCutFileName = Path.Combine(_pathService.GetPathFromReg(ZALNERIX_PATHS.ZALNERIX_SHORTCUTS_PATH), $"{packageName}.lnk");
@@ -783,8 +798,7 @@ namespace ALNERIX.Services
                     {
                         Theme.WriteWarnLine("No executable file found in package " + packageName + " - Shortcut won't be valid");
                     }
-                    CreateShortcut(shortCutFileName, Path.Combine(packageInstallPath, targetEXEPath), Path.Combine(packageInstallPath, ZALNERIX_PACKAGE_FILE_NAMES.VPACK_METADATA_FOLDER.GetStringValue(), "icon.ico"), launchArgsParam);
-                    return true;
+                    return CreateShortcut(shortCutFileName, Path.Combine(packageInstallPath, targetEXEPath), Path.Combine(packageInstallPath, ZALNERIX_PACKAGE_FILE_NAMES.VPACK_METADATA_FOLDER.GetStringValue(), "icon.ico"), launchArgsParam);
                 default:
                     Theme.WriteErrorLine("Package " + packageName + " is not a valid package type for shortcut creation");
                     return false; // Skip if package type is not valid for shortcut creation

@@ -31,7 +31,7 @@ namespace ALNERIX.Services
             if (startInfo.UseShellExecute)
             {
                 // Use ShellExecute
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo = startInfo;
                 process.Start();
                 process.WaitForExit();
