@@ -150,6 +150,18 @@ public class HardwareTests
         Assert.Equal($"LedHost could not be started: {ledHost}", start.MainViewModel.FooterMessageText);
     }
 
+    [Fact]
+    public void ACopiedPanelProfileKeepsModulesOfItsOwn()
+    {
+        var profile = new PanelConfigSettings();
+        profile.modules.Add(new Module(0, 0, 128, 64, 90, 1));
+        var current = new HardwareSettings();
+        current.CurrentPanelConfig.UpdateSettings(profile);
+
+        profile.modules[0].x0 = 64;
+        Assert.Equal(0, current.CurrentPanelConfig.modules[0].x0);
+    }
+
     [Theory]
     [InlineData("en-US")]
     [InlineData("de-DE")]

@@ -116,7 +116,7 @@ public class PanelConfigSettings
         foreach (var property in typeof(PanelConfigSettings).GetProperties().Where(p => p.CanWrite))
             property.SetValue(this, property.GetValue(panelConfigSettings));
         _modules.Clear();
-        _modules.AddRange(panelConfigSettings.modules);
+        _modules.AddRange(panelConfigSettings.modules.Select(m => new Module(m.x0, m.y0, m.xs, m.ys, m.rot, m.rbswap)));
     }
     
     public override string ToString()
