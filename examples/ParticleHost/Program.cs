@@ -158,7 +158,7 @@ public static class Program
         VisualizationEffectBase[] dancers = Scenes.Dancers(level);
         Host.Run(1f);
         yield return $"HokeyPokey at {dancers[0].transform.localPosition} (4 from its parent when loudest, 2 when silent)";
-        yield return $"RingAround turned to {dancers[1].transform.forward} in 1 s (1 to 2 degrees a frame)";
+        yield return $"RingAround turned to {dancers[1].transform.forward} in 1 s (60 to 120 degrees a second)";
     }
 
     private static IEnumerable<string> Cloud(float level)

@@ -22,12 +22,18 @@ public class AudioSyncerTests
 
     private static string Text(Color c) => c.ToString();
 
-    [Fact]
-    public void AudioPeerGroupsEachChannelIntoObjectCountBands()
+    // a second of a 700 Hz tone on the left channel, silence on the right
+    private static AudioClip LeftOnly()
     {
         var clip = AudioClip.Create("left only", 48000, 2, 48000, false);
         clip.SetData(Enumerable.Range(0, 96000).Select(i => i % 2 == 0 ? 0.5f * Mathf.Sin(2f * Mathf.PI * 700f * (i / 2) / 48000f) : 0f).ToArray(), 0);
-        Host.NewScene(clip);
+        return clip;
+    }
+
+    [Fact]
+    public void AudioPeerGroupsEachChannelIntoObjectCountBands()
+    {
+        Host.NewScene(LeftOnly());
         AudioPeer.instance.objectCount = 12;
         Host.Run(0.1f);
 
@@ -105,6 +111,19 @@ public class AudioSyncerTests
 
         float cloudKick = Mathf.InverseLerp(cloud.restScale.y, cloud.beatScale.y, cloud.transform.localScale.y);
         Assert.InRange(cloudKick, (lowest - 1f) / 3f, (highest - 1f) / 3f);
+    }
+
+    [Fact]
+    public void CloudScaleFollowsTheBandOfItsChannel()
+    {
+        Host.NewScene(LeftOnly());
+        var clouds = new[] { AudioSyncer.Channel.Left, AudioSyncer.Channel.Right }.Select(channel => Host.Spawn<CloudScale>("Cloud", c => (c.myChannel, c.filterBias) = (channel, 0.3f))).ToList();
+        Host.Run(Host.FrameTime);
+        clouds.ForEach(c => c.myBand = 3);
+        Host.Run(1f);
+
+        Assert.Equal(clouds[0].beatScale.y, clouds[0].transform.localScale.y, 0.01f);
+        Assert.Equal(clouds[1].restScale.y, clouds[1].transform.localScale.y, 0.01f);
     }
 
     [Fact]
@@ -224,6 +243,32 @@ public class AudioSyncerTests
         }).ToList();
 
         Assert.True(sizes[1] > sizes[0] * 1.5f, $"quiet {sizes[0]}, loud {sizes[1]}");
+    }
+
+    [Fact]
+    public void ConcentricTrailTexturesEachRingAllTheWayRound()
+    {
+        Scenes.Mesh(typeof(ConcentricTrail), Loud);
+        Host.Run(1.5f);
+
+        Assert.Equal(1f, Object.FindObjectsOfType<MeshFilter>().Single().mesh.uv.Max(uv => uv.x));
+    }
+
+    [Theory]
+    [InlineData(typeof(LineMesh))]
+    [InlineData(typeof(PipeMesh))]
+    [InlineData(typeof(ConcentricTrail))]
+    [InlineData(typeof(RingMesh))]
+    public void MeshesReleaseTheMeshTheyReplaceWhenEnabledAgain(System.Type type)
+    {
+        AudioSyncer effect = Scenes.Mesh(type, Quiet);
+        Host.Run(Host.FrameTime);
+        Mesh first = effect.GetComponent<MeshFilter>().mesh;
+        effect.gameObject.SetActive(false);
+        effect.gameObject.SetActive(true);
+        Host.Run(Host.FrameTime);
+
+        Assert.True(first == null);
     }
 
     [Fact]

@@ -46,6 +46,24 @@ public class ReactiveEffectsTests
         Assert.Equal(2f, results[0].x, 3);
         Assert.True(results[1].x < 2.1f && results[2].x > 3f);
         Assert.True(results[2].spin > results[1].spin + 0.3f);
+
+        VisualizationEffectBase[] moved = Scenes.Dancers(0f);
+        moved[0].transform.parent.position = new Vector3(10f, 0f, 0f);
+        Host.Run(1f);
+        Assert.Equal(2f, moved[0].transform.localPosition.x, 3);
+    }
+
+    [Fact]
+    public void RingAroundTurnsAsFarInASecondAtAnyFrameRate()
+    {
+        var turns = new[] { 50, 100 }.Select(frames =>
+        {
+            VisualizationEffectBase[] dancers = Scenes.Dancers(Loud);
+            PlayerLoop.Run(frames, 1f / frames);
+            return Vector3.Distance(dancers[1].transform.forward, Vector3.forward);
+        }).ToList();
+
+        Assert.Equal(turns[0], turns[1], 0.05f);
     }
 
     [Fact]
@@ -74,6 +92,11 @@ public class ReactiveEffectsTests
 
         Assert.True(results[1].color.r > results[0].color.r + 0.1f);
         Assert.True(results[0].x < 1.05f && results[1].x > 1.3f);
+
+        ReactivePopcorn oneBin = Scenes.ReactivePopcorn(Quiet);
+        oneBin.startSampleIndex = oneBin.endSampleIndex = 7;
+        Host.Run(1f);
+        Assert.True(oneBin.transform.localScale.x < 1.05f);
     }
 
     [Fact]
@@ -93,6 +116,17 @@ public class ReactiveEffectsTests
         firework.gameObject.SetActive(false);
         Host.Run(Host.FrameTime);
         Assert.Empty(firework.transform.Cast<Transform>());
+    }
+
+    [Fact]
+    public void ReactiveFireworkOnOneBinLaunchesAtTheSpeedThatBinGives()
+    {
+        ReactiveFirework firework = Scenes.ReactiveFirework(Loud);
+        (firework.startSampleIndex, firework.endSampleIndex, firework.threshold) = (7, 7, 0.2f);
+        Host.Run(Host.FrameTime);
+
+        FireworkTrail trail = firework.transform.Cast<Transform>().Select(t => t.GetComponent<FireworkTrail>()).Single(t => t != null);
+        Assert.InRange(trail.speed, 1f, firework.launchSpeed * 0.9f);
     }
 
     [Theory]
@@ -115,6 +149,15 @@ public class ReactiveEffectsTests
         }).ToList();
 
         Assert.True(sizes[1] > sizes[0] + 0.5f, $"quiet {sizes[0]}, loud {sizes[1]}");
+    }
+
+    [Fact]
+    public void ReactiveConcentricTrailInSilenceHasNumbersForTextureCoordinates()
+    {
+        VisualizationEffectBase trail = Scenes.ReactiveMesh(typeof(ReactiveConcentricTrail), 0f);
+        Host.Run(1.5f);
+
+        Assert.All(trail.GetComponent<MeshFilter>().mesh.uv, uv => Assert.False(float.IsNaN(uv.y)));
     }
 
     // Quiet tones raise a low, gentle landscape: its slope shading stays low towards the next band as along the line

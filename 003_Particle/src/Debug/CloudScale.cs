@@ -37,8 +37,6 @@ public class CloudScale : AudioSyncer
                 break;
         }
 
-        audioValue = AudioPeer.instance.freqBandStereo[myBand];
-
         //  Each frame, move transform.localScale towards the rest/beat blend with damping
         float magnitude = audioValue / filterBias;
         transform.localScale = Vector3.Lerp(transform.localScale, Vector3.Lerp(restScale, beatScale, magnitude), smoothValue * Time.deltaTime);

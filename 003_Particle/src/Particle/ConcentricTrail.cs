@@ -39,6 +39,7 @@ public class ConcentricTrail : AudioSyncer
         AudioPeer.instance.objectCount = vertexCount;
         storedAmplitude = new float[vertexCount];
 
+        Destroy(mesh);
         mesh = new Mesh();
         GetComponent<MeshFilter>().mesh = mesh;
     }
@@ -171,10 +172,10 @@ public class ConcentricTrail : AudioSyncer
                 vertices.Add(endR[nextVertex]);
 
                 // Put a texture coordinate to the vertices of the quad
-                uvs.Add(new Vector2((float)j / (vertexCount - 1), (startR[j]).y) / beatScale);
-                uvs.Add(new Vector2((float)j / (vertexCount - 1), (endR[j]).y) / beatScale);
-                uvs.Add(new Vector2((float)nextVertex / (vertexCount - 1), (startR[nextVertex]).y) / beatScale);
-                uvs.Add(new Vector2((float)nextVertex / (vertexCount - 1), (endR[nextVertex]).y) / beatScale);
+                uvs.Add(new Vector2((float)j / (vertexCount - 1), (startR[j]).y / beatScale));
+                uvs.Add(new Vector2((float)j / (vertexCount - 1), (endR[j]).y / beatScale));
+                uvs.Add(new Vector2((float)nextVertex / (vertexCount - 1), (startR[nextVertex]).y / beatScale));
+                uvs.Add(new Vector2((float)nextVertex / (vertexCount - 1), (endR[nextVertex]).y / beatScale));
 
                 // Create reference of the vertices added on this iteration
                 int baseIndex = (i * vertexCount + j) * 4;

@@ -62,6 +62,7 @@ public class LineMesh : AudioSyncer
         //record all previous ring data
         storedAmplitude = new float[AudioPeer.instance.objectCount];
 
+        Destroy(mesh);
         mesh = new Mesh();
         GetComponent<MeshFilter>().mesh = mesh;
     }

@@ -47,6 +47,7 @@ public class PipeMesh : AudioSyncer
         }
         storedAmplitude = new float[vertexCount];
 
+        Destroy(mesh);
         mesh = new Mesh();
         GetComponent<MeshFilter>().mesh = mesh;
     }

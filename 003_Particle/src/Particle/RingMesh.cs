@@ -25,6 +25,7 @@ public class RingMesh : AudioSyncer
         AudioPeer.instance.objectCount = sides;
         storedAmplitude = new float[sides];
 
+        Destroy(mesh);
         mesh = new Mesh();
         GetComponent<MeshFilter>().mesh = mesh;
     }

@@ -111,7 +111,7 @@ public class ReactiveConcentricTrail : VisualizationEffectBase
         for (int i = 0; i < vertexCount; i++)
         {
             float normalizedIndex = (float)i / (vertexCount - 1);
-            float v = (ring[i].y / beatScale); // Normalize y to [0, 1]
+            float v = beatScale != 0 ? (ring[i].y / beatScale) : 0f; // Normalize y to [0, 1]
             ringUV[i] = new Vector2(normalizedIndex, v);
         }
 

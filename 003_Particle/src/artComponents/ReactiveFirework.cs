@@ -48,7 +48,7 @@ public class ReactiveFirework : VisualizationEffectBase
         {
             totalAmplitude += spectrumData[i];
         }
-        float aveAmplitude = totalAmplitude / (endSampleIndex - startSampleIndex); // Normalize
+        float aveAmplitude = totalAmplitude / (endSampleIndex - startSampleIndex + 1); // Normalize
         if (Mathf.Abs(totalAmplitude - previousAudioValue) > threshold * AudioControls.instance.globalAmplificationModifier * visualiserAmpMod && aveAmplitude >(this.LoopbackAudio.PostScaledEnergy * multi))
         {
 

@@ -54,7 +54,7 @@ public class ReactivePopcorn : VisualizationEffectBase
             spectrumSample += allSpectrumData[sample];
         }
 
-        float averageSample = spectrumSample / (endSampleIndex - startSampleIndex);
+        float averageSample = spectrumSample / (endSampleIndex - startSampleIndex + 1);
         averageSample *= AudioControls.instance.globalAmplificationModifier * visualiserAmpMod;
 
         Color minCol = colGradient.Evaluate(startSampleIndex / 255.0f);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class RingAround : VisualizationEffectBase
 {
-    [SerializeField] private Vector2 rotateSpeedMinMax = new Vector2(1.0f, 2.0f);
+    [SerializeField] private Vector2 rotateSpeedMinMax = new Vector2(60.0f, 120.0f); // degrees a second
     [SerializeField] private float restScale = 0.5f;
 
     private float prevValue;
@@ -37,6 +37,6 @@ public class RingAround : VisualizationEffectBase
 
     public void Rotate(float t)
     {
-        transform.Rotate(Vector3.up, Mathf.Lerp(rotateSpeedMinMax.x, rotateSpeedMinMax.y, t));
+        transform.Rotate(Vector3.up, Mathf.Lerp(rotateSpeedMinMax.x, rotateSpeedMinMax.y, t) * Time.deltaTime);
     }
 }

@@ -16,9 +16,9 @@ public class HokeyPokey : VisualizationEffectBase
         // Store the initial position of the object
         startPosition = transform.localPosition;
 
-        // Calculate the target position on the opposite side of the parent's position
-        Vector3 direction = (transform.parent.position - startPosition).normalized;
-        float distance = Vector3.Distance(startPosition, transform.parent.position);
+        // Calculate the target position on the opposite side of the parent's position (the origin of the local space)
+        Vector3 direction = (Vector3.zero - startPosition).normalized;
+        float distance = Vector3.Distance(startPosition, Vector3.zero);
         targetPosition = startPosition + direction * distance * restScale;
     }
 
