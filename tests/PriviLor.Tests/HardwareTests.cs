@@ -71,6 +71,20 @@ public class HardwareTests
     }
 
     [AvaloniaFact]
+    public async Task AFileThatCannotBeMadeRelativeToTheRuntimeFolderIsReported()
+    {
+        var start = new PriviLorStart();
+        var registry = Path.Combine(start.Root, "registry.json");
+        File.WriteAllText(registry, File.ReadAllText(registry).Replace($"\"ZALNERIX_RUNTIME_PATH\": \"{start.Runtime}\"", "\"ZALNERIX_RUNTIME_PATH\": \"\""));
+        var page = start.Start().AdvancedPage(out var pickers);
+        page.UseRelativePaths = true;
+        pickers.Picked = Path.Combine(start.Root, "a.stl");
+
+        await page.AddPathByFileCommand.Execute();
+        Assert.StartsWith("File could not be added: ", start.MainViewModel.FooterMessageText);
+    }
+
+    [AvaloniaFact]
     public async Task LedHostIniIsImportedAndExported()
     {
         var start = new PriviLorStart().WriteProfiles("VX2", "VX3").Start();
@@ -127,6 +141,10 @@ public class HardwareTests
         pickers.Picked = Path.Combine(start.Root, "none", "Profiles.json");
         await page.ExportProfilesCommand.Execute();
         Assert.Equal($"Profiles could not be exported: {pickers.Picked}", start.MainViewModel.FooterMessageText);
+        pickers.Picked = Path.Combine(start.Root, "empty.json");
+        File.WriteAllText(pickers.Picked, """{ "PanelConfigList": [] }""");
+        await page.ImportProfilesCommand.Execute();
+        Assert.StartsWith("Profiles could not be imported: ", start.MainViewModel.FooterMessageText);
         start.Start();
         Assert.Equal(new[] { "VX7", "VX9" }, DIUtils.GetRequiredService<PanelConfigContainer>().PanelConfigList.Select(p => p.model));
     }

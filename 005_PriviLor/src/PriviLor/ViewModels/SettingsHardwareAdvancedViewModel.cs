@@ -252,7 +252,7 @@ namespace PriviLor.ViewModels
                 await AddToPath(pathToFile);
                 _App.SetFooterText("File Added to LedHost Paths", "", 2000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { _App.SetFooterText("File could not be added: " + ex.Message, "", 4000); }
         }
 
         private async Task AddPathByFolderAction()
@@ -282,7 +282,7 @@ namespace PriviLor.ViewModels
                 await AddToPath(pathToFile);
                 _App.SetFooterText("Folder Added to LedHost Paths", "", 2000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { _App.SetFooterText("Folder could not be added: " + ex.Message, "", 4000); }
         }
 
         private async Task AddPathByStringAction()
@@ -387,7 +387,7 @@ namespace PriviLor.ViewModels
 
                 _App.SetFooterText("Profiles Imported", "", 2000);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { _App.SetFooterText("Profiles could not be imported: " + ex.Message, "", 4000); }
         }
 
         private async Task ExportHardwareProfiles()

@@ -52,7 +52,7 @@ public class FileIOService : IFileIOService
     public async Task<IStorageFolder?> DoOpenFolderPickerAsync(FolderPickerOpenOptions options) =>
         (await StorageProvider.OpenFolderPickerAsync(options)).FirstOrDefault();
 
-    public string GetRelativePath(string path, string? basePath) => Path.GetRelativePath(basePath ?? "", path);
+    public string GetRelativePath(string path, string? basePath) => basePath == null ? path : Path.GetRelativePath(basePath, path);
 
     public bool IsPathValid(string? path) => !string.IsNullOrWhiteSpace(path) && path.IndexOfAny(Path.GetInvalidPathChars()) < 0;
 }
