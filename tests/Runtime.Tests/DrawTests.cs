@@ -75,6 +75,15 @@ namespace Runtime.Tests
         }
 
         [Fact]
+        public void DrawQuad_BeforeLoadDrawsNothing()
+        {
+            tiletype t = new tiletype();
+            point3d p = new point3d(0, 0, 0);
+
+            Assert.Equal(-1, new RuntimeVXL().DrawQuad(ref t, ref p, 1, 1, 0, 0, 0, 7, 1, 1));
+        }
+
+        [Fact]
         public void ThreadedMesh_DrawsEachVoxelOnce()
         {
             using Display display = new Display();

@@ -263,7 +263,7 @@ namespace Sollarex
 
             if (filePath == "" && (currentFlags & (1 << (int)VXU_FLAG_IDS.VXU_FLAG_DoNotSearchZALNERIXReg)) == 0)
             {
-                RegistryKey zalnerixSubKey = Registry.CurrentUser?.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
+                using RegistryKey zalnerixSubKey = Registry.CurrentUser?.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
                 if (zalnerixSubKey != null || !OperatingSystem.IsWindows())
                 {
                     if ((OperatingSystem.IsWindows() ? zalnerixSubKey.GetValue("ZALNERIX_RUNTIME_PATH") : Stubs.Registry.FileRegistry.GetValue(@"HKEY_CURRENT_USER\Software\Sollarex\ZALNERIX", "ZALNERIX_RUNTIME_PATH")) is string zalnerixPath)
@@ -639,6 +639,11 @@ namespace Sollarex
             float uValue,
             float vValue)
         {
+            if (!isActive())
+            {
+                return -1;
+            }
+
             int return_value = 0;
             poltex[] pp = new poltex[4];
 
