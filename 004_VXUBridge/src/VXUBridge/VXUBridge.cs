@@ -85,12 +85,12 @@ namespace Sollarex
             { 
                 // Sollarex ~ ZALNERIX ~ runttime path lookup
                 // Check platform runtime requirements if not already defined
-                RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
+                using RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Sollarex\ZALNERIX");
                 if (key != null)
                 {
                     if (key.GetValue("ZALNERIX_RUNTIME_PATH") is string fpath)
                     {
-                        fileFound = fpath + fileName;
+                        fileFound = Path.Combine(fpath, fileName);
                     }
                 }
             }
