@@ -248,10 +248,10 @@ public class AudioSyncerTests
     [Fact]
     public void ConcentricTrailTexturesEachRingAllTheWayRound()
     {
-        Scenes.Mesh(typeof(ConcentricTrail), Loud);
+        AudioSyncer trail = Scenes.Mesh(typeof(ConcentricTrail), Loud);
         Host.Run(1.5f);
 
-        Assert.Equal(1f, Object.FindObjectsOfType<MeshFilter>().Single().mesh.uv.Max(uv => uv.x));
+        Assert.Equal(1f, trail.GetComponent<MeshFilter>().mesh.uv.Max(uv => uv.x));
     }
 
     [Theory]

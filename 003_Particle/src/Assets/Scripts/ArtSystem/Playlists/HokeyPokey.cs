@@ -17,8 +17,8 @@ public class HokeyPokey : VisualizationEffectBase
         startPosition = transform.localPosition;
 
         // Calculate the target position on the opposite side of the parent's position (the origin of the local space)
-        Vector3 direction = (Vector3.zero - startPosition).normalized;
-        float distance = Vector3.Distance(startPosition, Vector3.zero);
+        Vector3 direction = (-startPosition).normalized;
+        float distance = startPosition.magnitude;
         targetPosition = startPosition + direction * distance * restScale;
     }
 
